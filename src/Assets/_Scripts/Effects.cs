@@ -1,0 +1,107 @@
+using Assets._Scripts;
+
+namespace Assets._Scripts
+{
+    /// <summary>
+    /// Members take implicit byte values in declaration order, starting at 0, so at most 256 fit.
+    /// Add new members just before None, because inserting or reordering shifts every later value.
+    /// </summary>
+    public enum ObjectEffect : byte {
+        Bash,
+        BashStop,
+        Blessing,
+        BlessingStop,
+        ArmorAura,
+        ArmorAuraStop,
+        HolyPower,
+        HolyPowerStop,
+        Chamber,
+        ChainLighting,
+        Cleaving,
+        CallToArms,
+        CriticalStrike,
+        Defend,
+        Evade,
+        SplashDamage,
+        Ressurection,
+        Bomb,
+        SlowPoison,
+        SlowPoisonStop,
+        Web,
+        WebStop,
+        Split,
+        Infest,
+        InfestStop,
+        Rejuvenation,
+        RejuvenationStop,
+        Manaburn,
+        AbolishMagic,
+        SpellRezist,
+        NaturesTouch,
+        NaturesTouchStop,
+        SummonTreants,
+        SpellImmune,
+        NaturesAura,
+        NaturesAuraStop,
+        Incorporeal,
+        TreantsSprout,
+        FeralRage,
+        CorrosiveBeath,
+        GrabTree,
+        Pulverize,
+        HardenedSkin,
+        ResistantSkin,
+        Taunt,
+        NL_GolemAttack,
+        Thorns,
+        Cyclone,
+        CycloneStop,
+        CallOfNature,
+        Thornshell,
+        BouncingAttack,
+        LegendaryShellResistance,
+        Purget,
+        PurgetStop,
+        Earthquake,
+        EarthquakeStop,
+        ControlEnamy,
+        RestoreArea,
+        RestoreAreaStop,
+        Tsunami,
+        DamageReduce,
+        Rot,
+        PlagueAttack,
+        PlagueAttackStop,
+        VampireAttack,
+        ReflectMeleeDamage,
+        CycloneAura,
+        CycloneAuraStop,
+        SmallBomb,
+        AttackAura,
+        AttackAuraStop,
+        PlayerArmorAura,
+        PlayerArmorAuraStop,
+        PlayerHill,
+        Slumber,
+        SlumberStop,
+        Banish,
+        BanishStop,
+        AttackReduceAura,
+        AttackReduceAuraStop,
+        DoubleAttack,
+        AttackAura2,
+        PlayerArmor2,
+        PlayerHeal,
+        PoisonSplesh,
+        MeleeAttack,
+        /// <summary>
+        /// None sits last, so its numeric value changes whenever a member is added before it. Never
+        /// rely on it as a fixed number.
+        /// </summary>
+        None
+    }
+
+    public enum LocalEffect {
+        FX_CoinUnitDeath
+    }
+}

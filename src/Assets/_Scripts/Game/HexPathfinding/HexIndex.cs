@@ -1,0 +1,9 @@
+namespace Assets._Scripts.Game.HexPathfinding
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class HexIndex
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public static class GooglePlayGame
+{
+  public static void Conncet()
+    {
+
+    }
+}

@@ -1,0 +1,5 @@
+public class Parametr
+{
+    public string Key;
+    public string Value;
+}
