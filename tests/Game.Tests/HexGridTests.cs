@@ -1,0 +1,37 @@
+using Assets._Scripts.Game.HexPathfinding;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HexGridTests
+    {
+        [Fact]
+        public void SettingAnySizeOfAHexRecomputesTheOthers()
+        {
+            var hex = new Hex { r = 1f };
+            Assert.Equal(2f / System.MathF.Sqrt(3f), hex.R, 4);
+            Assert.Equal(hex.R, hex.T);
+
+            hex.R = 2f;
+            Assert.Equal(System.MathF.Sqrt(3f), hex.r, 4);
+            Assert.Equal(2f, hex.T);
+
+            hex.T = 4f;
+            Assert.Equal(4f, hex.R);
+            Assert.Equal(2f * System.MathF.Sqrt(3f), hex.r, 4);
+        }
+
+        [Fact]
+        public void IndexDistancesAreChebyshevAndOctile()
+        {
+            var from = new Index(1, 2);
+            var to = new Index(4, 8);
+            Assert.Equal(6, Index.Distance(from, to));
+            Assert.Equal(6, Index.Distance(to, from));
+            // three diagonal steps and three straight ones
+            Assert.Equal(3 * 1.4142135f + 3, Index.DiagonalDistance(from, to), 4);
+            Assert.Equal(new Index(5, 10).W, (from + to).W);
+            Assert.Equal(new Index(1, 2).L, (new Index(3, 5) * 0.5f).L);
+        }
+    }
+}
