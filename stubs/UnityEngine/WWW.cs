@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine's WWW: a real HTTP GET through System.Net.Http (which honours the http_proxy
+// setting); a coroutine that yields it resumes when the reply is in.
+using System;
+using System.Net.Http;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient client = new HttpClient();
+        volatile bool done;
+        byte[] body = new byte[0];
+        string failure;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Get();
+        }
+
+        async void Get()
+        {
+            try
+            {
+                using (var reply = await client.GetAsync(url).ConfigureAwait(false))
+                {
+                    body = await reply.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (!reply.IsSuccessStatusCode) failure = $"{(int)reply.StatusCode} {reply.ReasonPhrase}";
+                }
+            }
+            catch (Exception e) { failure = e.GetBaseException().Message; }
+            finally { done = true; }
+        }
+
+        public string url { get; }
+        public bool isDone => done;
+        public string error => done ? failure : null;
+        public string text => done ? Encoding.UTF8.GetString(body) : "";
+        public byte[] bytes => done ? body : new byte[0];
+        public override bool keepWaiting => !done;
+        public void Dispose() { }
+    }
+}
