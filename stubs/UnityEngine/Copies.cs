@@ -65,8 +65,8 @@ namespace UnityStandIn
                 map[c] = copy;
                 copies.Add((c, copy));
             }
-            foreach (var child in source.transform.children) CopyObjects(child.gameObject, go.transform, map, copies);
             foreach (var (_, copy) in copies) if (copy.gameObject == go && !(copy is Transform)) Engine.Added(copy);
+            foreach (var child in source.transform.children) CopyObjects(child.gameObject, go.transform, map, copies);
             return go;
         }
 

@@ -109,9 +109,10 @@ namespace UnityEngine
         }
 
         // Calls the method of that name on every MonoBehaviour of this object (any access level), with
-        // the argument if the method takes one.
+        // the argument if the method takes one; an inactive object gets no message.
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            if (!activeInHierarchy) return;
             foreach (var c in components.OfType<MonoBehaviour>().ToArray())
                 Messages.Send(c, methodName, value);
         }
