@@ -290,14 +290,14 @@ namespace UnityStandIn
             foreach (var c in go.components.ToArray())
                 if (c.awoken) Messages.Call(c, "OnDestroy", null, false);
             foreach (var c in go.components) Remove(c);
-            go.destroyed = true;
             gameObjects.Remove(go);
+            go.destroyed = true;
         }
 
         static void Remove(Component c)
         {
-            c.destroyed = true;
             components.Remove(c);
+            c.destroyed = true;
             invokes.RemoveAll(i => i.owner == c);
             foreach (var co in coroutines.ToArray()) if (co.owner == c) co.Stop();
         }
