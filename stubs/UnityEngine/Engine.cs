@@ -56,7 +56,7 @@ namespace UnityStandIn
             buildDepth = assetDepth = 0;
             activeScene = new Scene(++sceneHandles, "", -1);
             Time.time = Time.realtimeSinceStartup = 0f;
-            Time.frameCount = 0; Time.timeScale = 1f;
+            Time.frameCount = 0; Time.timeScale = 1f; Time.deltaTime = Time.unscaledDeltaTime = 0.02f;
             Input.Clear();
             PlayerPrefs.cache = null;
             Version = "1.0";
