@@ -1,5 +1,14 @@
 using UnityEngine;
 public class BasicPage : MonoBehaviour {
+    /// <summary>
+    /// Pages by their UIManager.Tab_Press ids. The race map leads on to the Battle tab, both in
+    /// the tutorial (World, where the new player's battle hint waits) and after it (MatchCheck).
+    /// </summary>
+    public enum Pages {
+        World = 2,
+        MatchCheck = 2
+    }
+
     protected Animator anim;
     public bool IsActive {
         get { return gameObject.activeSelf; }

@@ -4,6 +4,50 @@ using System.Collections.Generic;
 namespace MainMenu.AdditionsToQuest
 {
     #region Enums
+    /// <summary>
+    /// Quest groups; the names are the server's "group" strings.
+    /// </summary>
+    public enum QuestType
+    {
+        _unknown,
+        UseGold,
+        UseTalisman,
+        UseCrystal,
+        OpenWoodChest,
+        OpenGoldChest,
+        Builder,
+        WarTimer,
+        WinVsHuman,
+        WinVsNatures,
+        WinVsNaga,
+        WinInTime,
+        WinBattleCounts,
+        WinThreeRaces,
+        WinInRow,
+        FinishDailyQuest
+    }
+
+    /// <summary>
+    /// NotStarted and NotCompleted are other names of New: a quest the player has not begun.
+    /// </summary>
+    public enum QuestStatus
+    {
+        New,
+        NotStarted = New,
+        NotCompleted = New,
+        InProgress,
+        Ready,
+        Received
+    }
+
+    public enum QAwardsType
+    {
+        Golds,
+        Talismans,
+        Crystals,
+        Chests
+    }
+
     public static class QConvertEnum
     {
         public static QuestType StrToQType(string str)

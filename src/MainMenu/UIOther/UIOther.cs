@@ -95,4 +95,49 @@ namespace MainMenu.UIOther
             }
         }
     }
+
+    /// <summary>
+    /// The frame sprite and colour of a unit of one talisman colour.
+    /// </summary>
+    [System.Serializable]
+    public class UnitFrameColor
+    {
+        public UserData.ColorType colorType;
+        public Sprite frame;
+        public Color color;
+    }
+
+    /// <summary>
+    /// A race's coat of arms: its logos, its character picture and its background colour.
+    /// </summary>
+    [System.Serializable]
+    public class CoatOfArmsRace
+    {
+        public UserData.RaceType race;
+        public Sprite logo;
+        public Sprite logoSmall;
+        public Sprite charLogo;
+        public Color color;
+    }
+
+    /// <summary>
+    /// The goblet icon and colour of one rank title.
+    /// </summary>
+    [System.Serializable]
+    public class RangGoblet
+    {
+        public Sprite iconGoblet;
+        public Color color;
+    }
+
+    /// <summary>
+    /// The closed and open sprites of the chest with this name.
+    /// </summary>
+    [System.Serializable]
+    public class UIChestSprite
+    {
+        public string name;
+        public Sprite chestClose;
+        public Sprite chestOpen;
+    }
 }
