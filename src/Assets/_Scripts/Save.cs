@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Assets._Scripts;
-using UserData;
 using System.IO;
 
 namespace Assets._Scripts

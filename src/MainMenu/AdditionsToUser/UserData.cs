@@ -19,6 +19,8 @@ public class UserData
 
     public enum ColorType
     {
+        // No talisman colour; it indexes nothing.
+        None = -1,
         /// <summary>
         /// The int value is used as an index into the LvlUnitGame arrays, so the order and the 0..5
         /// range matter.

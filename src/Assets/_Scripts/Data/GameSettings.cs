@@ -1,4 +1,3 @@
-using Assets._Scripts.SettingsData;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 using Assets._Scripts.All;
-using Assets._Scripts.CrossPlatform;
 using Assets._Scripts.Data;
 using Assets._Scripts.Game.GamePlayer;
 

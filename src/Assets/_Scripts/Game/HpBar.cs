@@ -189,9 +189,14 @@ namespace Assets._Scripts.Game
 				}
 			}
 		}
+		/// <summary>
+		/// Indexes the bar's colours: 0 red, 1 green. The local player's side (Blue, Friendly)
+		/// takes the green one, the other side (Enemy) the red one.
+		/// </summary>
 		public enum ColorType
 		{
-			Red, Green
+			Red, Green,
+			Blue = Green, Friendly = Green, Enemy = Red
 		}
 	}
 }

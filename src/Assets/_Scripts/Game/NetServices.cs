@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract.Interfaces;
-using Assets._Scripts.Data.GameSettings;
-using Assets._Scripts.Game.ControllComponents.BuildingPlacer;
 using Assets._Scripts.Game.GameControll;
 using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.GamePlayer.Effects;
@@ -16,7 +14,6 @@ using Assets._Scripts.Game.GamePlayer.FightSystem;
 using Assets._Scripts.Game.GamePlayer.Sync;
 using Assets._Scripts.Game.HexPathfinding;
 using Assets._Scripts.Game.Ui;
-using Assets._Scripts.Menus.LevelCompleteControll;
 using Assets._Scripts.AudioControl;
 
 namespace Assets._Scripts.Game

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets._Scripts.Configs;
 using System.Collections.Generic;
 using System;
 using System.Linq;

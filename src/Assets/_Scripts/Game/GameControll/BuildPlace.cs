@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract.Interfaces;
 using Assets._Scripts.Game.ControllComponents;
 using Assets._Scripts.Game.GamePlayer;
@@ -84,13 +85,13 @@ namespace Assets._Scripts.Game.GameControll
 
             _building = NetServices.Instance.GetFreeObject(first_cassle_name, 0, this._buildingPlacer.GetStartPoint(0),
                 Quaternion.identity, false).transform;
-            _buildingPlacer.Place(_building, 0);
+            _buildingPlacer.Place(_building, 0, _buildingPlacer.GetIndex(0, _building.position));
             _building.transform.position = new Vector3(_building.transform.position.x, 3.4f, _building.transform.position.z);
             var deathScript = _building.GetComponent<DeathAction>();
             deathScript.ComplateEvent += _ => NetServices.Instance.OnCommandLoose(0);
 
             _building = NetServices.Instance.GetFreeObject(second_cassle_name, 1, _buildingPlacer.GetStartPoint(1), Quaternion.Euler(0, 160, 0), false).transform;
-            _buildingPlacer.Place(_building, 1); 
+            _buildingPlacer.Place(_building, 1, _buildingPlacer.GetIndex(1, _building.position));
             _building.transform.position = new Vector3(_building.transform.position.x, 3.4f, _building.transform.position.z);
             var deathScript2 = _building.GetComponent<DeathAction>();
             deathScript2.ComplateEvent += _ => NetServices.Instance.OnCommandLoose(1);

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets._Scripts.All.Abstract.Interfaces;
-using Assets._Scripts.CrossPlatform;
 using Assets._Scripts.Game;
 using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.GamePlayer.FightSystem;

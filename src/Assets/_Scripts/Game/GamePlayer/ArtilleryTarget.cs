@@ -265,7 +265,7 @@ namespace Assets._Scripts.Game.GamePlayer
 		public void Init()
 		{
 			var ct = GetComponent<Target>();
-			Current = ct;
+			Current = (IDynamicTarget)ct;
 			Registration (Current);
 			// The enemy set and physics layer follow this unit's team when it changes.
 			ct.CommandChange += (id) =>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets._Scripts.All.Abstract.Interfaces;
-using Assets._Scripts.All.Feature;
+using static Assets._Scripts.All.Feature;
 using Assets._Scripts.AudioControl;
 using Assets._Scripts.Game.GamePlayer.Effects;
 using UnityEngine;

@@ -420,7 +420,7 @@ namespace Assets._Scripts.Game.GamePlayer
                     NeadNewTarget(true);
                 }
             };
-            Current = target;
+            Current = (IDynamicTarget)target;
             Registration(Current);
             SysReinit(NetServices.Instance.IsMainPlayer);
         }

@@ -1,4 +1,3 @@
-using Assets._Scripts.Game.Network;
 
 namespace Assets._Scripts.Game.GamePlayer
 {

@@ -9,11 +9,6 @@ using UnityEngine;
 
 namespace Assets._Scripts.Game.GamePlayer
 {
-    public enum DefType
-    {
-        Fortired, Unfortified
-    }
-
     public abstract class Target : MonoBehaviour, ITarget, IInitializable, IPlayerComponent
     {
         public event Action<byte> CommandChange;

@@ -1,8 +1,6 @@
 using System;
 using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract;
-using Assets._Scripts.Canvas;
-using Assets._Scripts.Common.ResourceController;
 using Assets._Scripts.Data;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,8 +23,8 @@ namespace Assets._Scripts.Game.GamePlayer
         {
             // The main player controls command 0 and the other client command 1. The button shows
             // only for targets on the local side.
-            if((NetServices.NetServices.Instance.IsMainPlayer && Target.CommandId == 1) || 
-                (!NetServices.NetServices.Instance.IsMainPlayer && Target.CommandId == 0))
+            if((NetServices.Instance.IsMainPlayer && Target.CommandId == 1) || 
+                (!NetServices.Instance.IsMainPlayer && Target.CommandId == 0))
             {
                 gameObject.SetActive(false);
                 return;

@@ -2,7 +2,6 @@ using Assets._Scripts.All;
 using Assets._Scripts.Data;
 using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.Ui;
-using Assets._Scripts.Singltons;
 using UnityEngine;
 
 namespace Assets._Scripts.Game.OfflineMod

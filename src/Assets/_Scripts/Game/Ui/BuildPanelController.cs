@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract.Interfaces;
-using Assets._Scripts.All.SoundController;
-using Assets._Scripts.FirstTimeStart;
 using Assets._Scripts.Game;
 using Assets._Scripts.Game.GameControll;
 using Assets._Scripts.Game.Ui;
-using Assets._Scripts.LoadScreen.Scripts;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 namespace Assets._Scripts.Game.Ui

@@ -2,14 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets._Scripts.All;
-using Assets._Scripts.All.SoundController;
 using Assets._Scripts.Data;
-using Assets._Scripts.FirstTimeStart;
 using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.GameControll;
-using Assets._Scripts.Game.UnitBehaviour;
-using Com.LuisPedroFonseca.ProCamera2D;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using System;
-using UserData;
+using static UserData;
 
 namespace Assets._Scripts.TransferData.DataModel
 {

@@ -35,7 +35,7 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills
                 // Respawns from the pool by prefab name, so the "(Clone)" that Unity adds to
                 // instance names is removed.
                 NetServices.Instance.GetFreeObject(unit.name.Replace("(Clone)", string.Empty), target.CommandId, unit.transform.position, unit.transform.rotation);
-            });
+            }, true);
         }
 
         public void Stop()

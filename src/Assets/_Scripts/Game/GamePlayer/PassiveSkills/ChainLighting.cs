@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets._Scripts.All.Abstract.AuraActions;
 using Assets._Scripts.AudioControl;
 using Assets._Scripts.Game.GamePlayer.FightSystem;
 using UnityEngine;

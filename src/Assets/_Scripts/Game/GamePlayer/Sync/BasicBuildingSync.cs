@@ -1,8 +1,6 @@
 using System;
 using Photon;
 using UnityEngine;
-using Assets._Scripts.Game.Helpers;
-using Assets._Scripts.Game.Network;
 using Assets._Scripts.All.Abstract.Interfaces;
 using Assets._Scripts.Game.GamePlayer.OrderableActions;
 

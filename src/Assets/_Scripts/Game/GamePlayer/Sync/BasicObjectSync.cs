@@ -1,7 +1,6 @@
 using System;
 using Photon;
 using UnityEngine;
-using Assets._Scripts.Game.Helpers;
 using Assets._Scripts.All.Abstract.Interfaces;
 using Assets._Scripts.Game.GamePlayer.OrderableActions;
 

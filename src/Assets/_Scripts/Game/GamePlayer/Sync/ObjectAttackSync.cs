@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets._Scripts.All.Abstract.Interfaces;
 using Assets._Scripts.Game.GamePlayer.OrderableActions;
-using Assets._Scripts.Game.Network;
 
 namespace Assets._Scripts.Game.GamePlayer.Sync
 {

@@ -43,12 +43,12 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
 
         public override void ScaleStats(float coef)
         {
-            AoeDamagePerSecond = NetServices.NetServices.CalculateCoeffDamage(aoeDamagePerSecond, coef);
+            AoeDamagePerSecond = NetServices.CalculateCoeffDamage(aoeDamagePerSecond, coef);
         }
 
         public void Update()
         {
-            if (!NetServices.NetServices.Instance.IsMainPlayer) return;
+            if (!NetServices.Instance.IsMainPlayer) return;
 
             if (_nextUseTime > Time.time) return;
             _nextUseTime = Time.time + RollbackTime;
@@ -87,7 +87,7 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
         {
             // -100 lies in the past, so the first Update after a reset fires at once.
             _nextUseTime = -100;
-            SysReinit(NetServices.NetServices.Instance.IsMainPlayer);
+            SysReinit(NetServices.Instance.IsMainPlayer);
         }
 
         public void SysReinit(bool isController)

@@ -1,7 +1,6 @@
 using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract.Interfaces;
 using Assets._Scripts.Game.HexPathfinding;
-using Assets._Scripts.Game.LogicController;
 using System.Linq;
 using UnityEngine;
 
@@ -70,7 +69,7 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
                 print(objectName);
                 throw;
             }
-            if (NetServices.NetServices.Instance.IsMainPlayer)Spawn();
+            if (NetServices.Instance.IsMainPlayer)Spawn();
         }
 
         public void SysReinit(bool isController)
@@ -117,7 +116,7 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
         {
             CheckNode();
             for (int i = 0; i < spawnCount; i++)
-                Feature.Invoke(i / 2f, ()=>NetServices.NetServices.Instance.GetFreeObject(objectName, _commandId, _pathNode.Index, _unitRotation, false));
+                Feature.Invoke(i / 2f, ()=>NetServices.Instance.GetFreeObject(objectName, _commandId, _pathNode.Index, _unitRotation, false));
             ActionRegistration();
         }
     }

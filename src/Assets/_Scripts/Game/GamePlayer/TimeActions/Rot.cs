@@ -53,13 +53,13 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
 
         public override void ScaleStats(float coef)
         {
-            Damage = NetServices.NetServices.CalculateCoeffDamage(damage, coef);
-            AttackData.Attack = NetServices.NetServices.CalculateCoeffDamage(Damage, coef);
+            Damage = NetServices.CalculateCoeffDamage(damage, coef);
+            AttackData.Attack = NetServices.CalculateCoeffDamage(Damage, coef);
         }
 
         public void ResetComponent()
         {
-            SysReinit(NetServices.NetServices.Instance.IsMainPlayer);
+            SysReinit(NetServices.Instance.IsMainPlayer);
         }
 
         public void SysReinit(bool isController)

@@ -40,8 +40,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
         public override void ScaleStats(float coef)
         {
             // Both rates scale with the same coefficient.
-            UnitHill = NetServices.NetServices.CalculateCoeffDamage(unitHill, coef);
-            BuildingHill = NetServices.NetServices.CalculateCoeffDamage(buildingHill, coef);
+            UnitHill = NetServices.CalculateCoeffDamage(unitHill, coef);
+            BuildingHill = NetServices.CalculateCoeffDamage(buildingHill, coef);
         }
 
         public void Stop()
@@ -51,7 +51,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
 
         public void ResetComponent()
         {
-            SysReinit(NetServices.NetServices.Instance.IsMainPlayer);
+            SysReinit(NetServices.Instance.IsMainPlayer);
         }
 
 

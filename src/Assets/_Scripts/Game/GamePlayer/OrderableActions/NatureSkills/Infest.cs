@@ -237,7 +237,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         public override void TimeEffectTarget(ObjectData user, ObjectData target)
         {
             // Damage over time, applied each effect tick through the normal damage calculation.
-            target.Target.Hp -= MergeAttack.GetDamage(DamagePerSecond, AttackData.AttackType, Parametrs, target, AttackData);
+            target.Target.Hp -= MergeAttack.GetDamage(DamagePerSecond, AttackData.AttackType, Parametrs, target.Target.DefendData, AttackData);
             
             if (target.Target.Hp <= 0)
             {

@@ -46,7 +46,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
         public void ResetComponent()
         {
-            SysReinit(NetServices.NetServices.Instance.IsMainPlayer);
+            SysReinit(NetServices.Instance.IsMainPlayer);
         }
 
         public void SysReinit(bool isController)
@@ -65,7 +65,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
         public override void ScaleStats(float coef)
         {
-            HpPerSecond = NetServices.NetServices.CalculateCoeffDamage(hpPerSecond, coef);
+            HpPerSecond = NetServices.CalculateCoeffDamage(hpPerSecond, coef);
         }
 
         public override ObjectEffect Effect => ObjectEffect.NaturesAura;

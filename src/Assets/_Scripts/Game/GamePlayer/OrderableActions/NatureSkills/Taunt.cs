@@ -139,7 +139,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
             // without a TargetSystem are left alone.
             if (target.TargetSystem)
             {
-                target.TargetSystem.AddAttacker(user.TargetSystem.Current);
+                target.TargetSystem.AddAttacker(user.TargetSystem.Current, TargetSystem.TargetOrder.PRIORITY_ORDER);
             }
         }
 
