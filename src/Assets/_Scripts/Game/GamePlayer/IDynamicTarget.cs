@@ -5,5 +5,6 @@ namespace Assets._Scripts.Game.GamePlayer
     /// </summary>
     public interface IDynamicTarget : ITarget
     {
+        bool IsFly { get; }
     }
 }

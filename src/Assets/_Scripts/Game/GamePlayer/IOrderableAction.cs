@@ -9,5 +9,10 @@ namespace Assets._Scripts.Game.GamePlayer
     /// </summary>
     public interface IOrderableAction : IPlayerComponent
     {
+        int Order { get; }
+        bool IsCanInvoke { get; }
+        bool IsContinuous { get; }
+        event Action<IOrderableAction> ComplateEvent;
+        void Action();
     }
 }

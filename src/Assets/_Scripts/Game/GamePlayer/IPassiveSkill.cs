@@ -1,3 +1,5 @@
+using Assets._Scripts.Game.GamePlayer.FightSystem;
+
 namespace Assets._Scripts.Game.GamePlayer
 {
     /// <summary>
@@ -6,5 +8,7 @@ namespace Assets._Scripts.Game.GamePlayer
     /// </summary>
     public interface IPassiveSkill : ISkill
     {
+        bool IsRezist { get; }
+        bool Invoke(AttackType attackType, AttackParametr[] attackParametrs, AttackData attackData, DefendData defendData, float force, out float modify);
     }
 }

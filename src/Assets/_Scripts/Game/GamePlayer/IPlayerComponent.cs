@@ -6,5 +6,7 @@ namespace Assets._Scripts.Game.GamePlayer
     /// </summary>
     public interface IPlayerComponent
     {
+        void Stop();
+        void ResetComponent();
     }
 }

@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.HexPathfinding;
+using UnityEngine;
+
 namespace Assets._Scripts.Game.GamePlayer
 {
     /// <summary>
@@ -5,5 +11,15 @@ namespace Assets._Scripts.Game.GamePlayer
     /// </summary>
     public interface ITarget
     {
+        float Hp { get; set; }
+        byte CommandId { get; }
+        DefType DefType { get; }
+        PathNode Hex { get; set; }
+        bool IsAttackable { get; }
+        bool IsBuilding { get; }
+        DefendData DefendData { get; }
+        List<Predicate<ITarget>> TargetingPredicates { get; }
+        Vector3 ObjectCenterOffset { get; }
+        T GetComponent<T>();
     }
 }
