@@ -83,6 +83,6 @@ namespace UnityStandIn
         /// </summary>
         public static void ApproveNextPurchase(string sku) => Approved.Add(sku);
 
-        internal static void Deliver(Action answer) => answer(); // TODO: on the frame loop
+        internal static void Deliver(Action answer) => FrameCallbacks.Of("AndroidNative").Post(answer);
     }
 }
