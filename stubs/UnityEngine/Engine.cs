@@ -116,6 +116,8 @@ namespace UnityStandIn
             Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += dt;
             Input.NextFrame();
+            if (Input.GetMouseButtonDown(0) && !pressOnUi && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(null);
+            pressOnUi = false;
             LoadScene();
             foreach (var b in Behaviours())
                 if (!b.started && b.awoken && b.isActiveAndEnabled)
@@ -145,7 +147,7 @@ namespace UnityStandIn
             }
         }
 
-        static bool quitSent;
+        static bool quitSent, pressOnUi;
 
         // Runs frames of dt game seconds for the given time, or until Application.Quit.
         public static void Run(float seconds, float dt = 1f / 30f)
@@ -175,7 +177,12 @@ namespace UnityStandIn
             if (!target || !target.activeInHierarchy) return false;
             var data = new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerPress = target };
             if (kind == PointerEvent.Down && EventSystem.current != null)
-                EventSystem.current.SetSelectedGameObject(target.GetComponentInParent<UnityEngine.UI.Selectable>()?.gameObject);
+            {
+                // A press selects the interactable Selectable it lands on, or nothing.
+                var selectable = target.GetComponentInParent<UnityEngine.UI.Selectable>();
+                EventSystem.current.SetSelectedGameObject(selectable != null && selectable.IsActive() ? selectable.gameObject : null);
+                pressOnUi = true;
+            }
             for (var t = target.transform; t != null; t = t.parent)
             {
                 var handlers = t.GetComponents<MonoBehaviour>().Where(h => h.isActiveAndEnabled && Handles(h, kind)).ToArray();
