@@ -20,9 +20,7 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -62,16 +60,8 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var co = StartCoroutine((IEnumerator)Messages.Call(this, methodName, value, true));
-            if (co != null) co.methodName = methodName;
-            return co;
-        }
-
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine) => Engine.coroutines.ForEach(c => { if (c.owner == this && c.root == routine) c.Stop(); });
-        public void StopCoroutine(string methodName) => Engine.coroutines.ForEach(c => { if (c.owner == this && c.methodName == methodName) c.Stop(); });
         public void StopAllCoroutines() => Engine.coroutines.ForEach(c => { if (c.owner == this) c.Stop(); });
 
         // Calls the named method (any access level) after time game seconds, then every repeatRate seconds.
@@ -80,7 +70,6 @@ namespace UnityEngine
             => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + Math.Max(0f, time), repeatRate));
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object

@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 namespace UnityStandIn
 {
-    public enum PointerEvent { Down, Up, Click, BeginDrag, Drag, EndDrag }
+    public enum PointerEvent { Down, Up, Click, Drag }
 
     public static class Engine
     {
@@ -60,7 +60,7 @@ namespace UnityStandIn
             Input.Clear();
             PlayerPrefs.cache = null;
             Version = "1.0";
-            QuitRequested = quitSent = false;
+            QuitRequested = quitSent = pressOnUi = false;
             EventSystem.current = null;
         }
 
@@ -175,7 +175,7 @@ namespace UnityStandIn
         public static bool Pointer(GameObject target, PointerEvent kind, Vector2 position = default)
         {
             if (!target || !target.activeInHierarchy) return false;
-            var data = new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerPress = target };
+            var data = new PointerEventData(EventSystem.current) { position = position };
             if (kind == PointerEvent.Down && EventSystem.current != null)
             {
                 // A press selects the interactable Selectable it lands on, or nothing.
@@ -198,8 +198,7 @@ namespace UnityStandIn
 
         static bool Handles(MonoBehaviour h, PointerEvent kind) =>
             kind == PointerEvent.Down ? h is IPointerDownHandler : kind == PointerEvent.Up ? h is IPointerUpHandler
-            : kind == PointerEvent.Click ? h is IPointerClickHandler : kind == PointerEvent.Drag ? h is IDragHandler
-            : kind == PointerEvent.BeginDrag ? h is IBeginDragHandler : h is IEndDragHandler;
+            : kind == PointerEvent.Click ? h is IPointerClickHandler : h is IDragHandler;
 
         static void Raise(MonoBehaviour h, PointerEvent kind, PointerEventData data)
         {
@@ -208,9 +207,7 @@ namespace UnityStandIn
                 case PointerEvent.Down: ((IPointerDownHandler)h).OnPointerDown(data); break;
                 case PointerEvent.Up: ((IPointerUpHandler)h).OnPointerUp(data); break;
                 case PointerEvent.Click: ((IPointerClickHandler)h).OnPointerClick(data); break;
-                case PointerEvent.Drag: ((IDragHandler)h).OnDrag(data); break;
-                case PointerEvent.BeginDrag: ((IBeginDragHandler)h).OnBeginDrag(data); break;
-                default: ((IEndDragHandler)h).OnEndDrag(data); break;
+                default: ((IDragHandler)h).OnDrag(data); break;
             }
         }
 

@@ -46,12 +46,10 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition => mouse;
-        public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && held && !wasHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && !held && wasHeld;
         public static Touch[] touches => (Touch[])frameTouches.Clone();
         public static int touchCount => frameTouches.Length;
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && lastKeys.Contains(key);
     }

@@ -13,7 +13,6 @@ namespace UnityEngine
         {
             [SerializeField] float m_Constant;
             public MinMaxCurve(float constant) { m_Constant = constant; }
-            public float constant { get => m_Constant; set => m_Constant = value; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -43,9 +42,6 @@ namespace UnityEngine
         public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(this);
 
         void OnEnable() { if (m_PlayOnAwake && !playing) Play(false); }
-
-        public bool isPlaying => playing && IsAlive(false);
-        public bool isStopped => !isPlaying;
 
         public bool IsAlive(bool withChildren = true)
         {

@@ -89,19 +89,18 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1 }
+    public enum ForceMode { Impulse = 1 }
 
     public class Rigidbody : Component
     {
-        public float mass { get; set; } = 1f;
-        public Vector3 velocity { get; set; }
+        public Vector3 velocity { get; private set; }
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
         {
             var away = transform.position - explosionPosition;
             if (away.magnitude > explosionRadius) return;
             var impulse = away.normalized * explosionForce * (1f - away.magnitude / explosionRadius) + Vector3.up * upwardsModifier;
-            velocity += mode == ForceMode.Impulse ? impulse / mass : impulse * Time.deltaTime / mass;
+            velocity += impulse;
         }
     }
 

@@ -13,21 +13,16 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
+            color = source.color;
             floats = new Dictionary<int, float>(source.floats);
             colors = new Dictionary<int, Color>(source.colors);
         }
 
         public Material(Shader shader) { }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Color color { get; set; } = Color.white;
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out var v) ? v : 0f;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetColor(int nameID, Color value) => colors[nameID] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out var v) ? v : Color.white;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
     }
 
     public struct CharacterInfo
@@ -53,17 +48,14 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; }
-        public int height { get; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }
 
     public class Renderer : Component
@@ -73,7 +65,6 @@ namespace UnityEngine
         bool instanced;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public Material sharedMaterial { get => m_Material; set { m_Material = value; instanced = false; } }
 
         // The renderer's own copy of its material, made on first use as in Unity.
         public Material material

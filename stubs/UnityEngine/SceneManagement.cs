@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
         public int buildIndex { get; }
-        public bool isLoaded => handle == Engine.activeScene.handle;
 
         // The scene's live root objects (those marked DontDestroyOnLoad aside).
         public GameObject[] GetRootGameObjects() => Engine.Roots(handle);

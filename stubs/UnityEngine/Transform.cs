@@ -6,8 +6,6 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentValue;
@@ -34,7 +32,7 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => parentValue == null ? m_LocalScale : Vector3.Scale(parentValue.lossyScale, m_LocalScale);
+        internal Vector3 lossyScale => parentValue == null ? m_LocalScale : Vector3.Scale(parentValue.lossyScale, m_LocalScale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
@@ -56,8 +54,7 @@ namespace UnityEngine
 
         public void Rotate(Vector3 axis, float angle) => m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-            => position += relativeTo == Space.Self ? rotation * translation : translation;
+        public void Translate(Vector3 translation) => position += rotation * translation;
 
         public Transform parent { get => parentValue; set => SetParent(value); }
         public Transform root => parentValue == null ? this : parentValue.root;
@@ -123,7 +120,6 @@ namespace UnityEngine
         }
 
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         // The rectangle's corners, clockwise from the bottom left, in its own space or in the world.
         public void GetLocalCorners(Vector3[] corners)
         {

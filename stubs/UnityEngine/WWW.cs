@@ -13,13 +13,9 @@ namespace UnityEngine
         byte[] body = new byte[0];
         string failure;
 
-        public WWW(string url)
-        {
-            this.url = url;
-            Get();
-        }
+        public WWW(string url) => Get(url);
 
-        async void Get()
+        async void Get(string url)
         {
             try
             {
@@ -33,11 +29,9 @@ namespace UnityEngine
             finally { done = true; }
         }
 
-        public string url { get; }
         public bool isDone => done;
         public string error => done ? failure : null;
         public string text => done ? Encoding.UTF8.GetString(body) : "";
-        public byte[] bytes => done ? body : new byte[0];
         public override bool keepWaiting => !done;
         public void Dispose() { }
     }
