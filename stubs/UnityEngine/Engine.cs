@@ -61,6 +61,7 @@ namespace UnityStandIn
             PlayerPrefs.cache = null;
             Version = "1.0";
             QuitRequested = quitSent = pressOnUi = false;
+            mouseOver = mousePressed = null;
             EventSystem.current = null;
         }
 
@@ -118,6 +119,7 @@ namespace UnityStandIn
             Input.NextFrame();
             if (Input.GetMouseButtonDown(0) && !pressOnUi && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(null);
             pressOnUi = false;
+            MouseMessages();
             LoadScene();
             foreach (var b in Behaviours())
                 if (!b.started && b.awoken && b.isActiveAndEnabled)
@@ -153,6 +155,21 @@ namespace UnityStandIn
         public static void Run(float seconds, float dt = 1f / 30f)
         {
             for (float t = 0f; t < seconds - 1e-5f && !QuitRequested; t += dt) Frame(dt);
+        }
+
+        static GameObject mouseOver, mousePressed;
+
+        // OnMouseOver/OnMouseExit/OnMouseUp to the object whose collider is under the mouse, as Unity sends them.
+        static void MouseMessages()
+        {
+            var camera = Camera.main;
+            GameObject over = null;
+            if (camera != null && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out var hit)) over = hit.collider.gameObject;
+            if (mouseOver && mouseOver != over) mouseOver.SendMessage("OnMouseExit");
+            mouseOver = over;
+            if (over) over.SendMessage("OnMouseOver");
+            if (Input.GetMouseButtonDown(0)) mousePressed = over;
+            if (Input.GetMouseButtonUp(0) && mousePressed) { mousePressed.SendMessage("OnMouseUp"); mousePressed = null; }
         }
 
         static MonoBehaviour[] Behaviours() => components.OfType<MonoBehaviour>().ToArray();
