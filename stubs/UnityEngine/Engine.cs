@@ -56,7 +56,7 @@ namespace UnityStandIn
             buildDepth = assetDepth = 0;
             activeScene = new Scene(++sceneHandles, "", -1);
             Time.time = Time.realtimeSinceStartup = 0f;
-            Time.frameCount = 0; Time.timeScale = 1f;
+            Time.frameCount = 0; Time.timeScale = 1f; Time.deltaTime = Time.unscaledDeltaTime = 0.02f;
             Input.Clear();
             PlayerPrefs.cache = null;
             Version = "1.0";
@@ -290,14 +290,14 @@ namespace UnityStandIn
             foreach (var c in go.components.ToArray())
                 if (c.awoken) Messages.Call(c, "OnDestroy", null, false);
             foreach (var c in go.components) Remove(c);
-            go.destroyed = true;
             gameObjects.Remove(go);
+            go.destroyed = true;
         }
 
         static void Remove(Component c)
         {
-            c.destroyed = true;
             components.Remove(c);
+            c.destroyed = true;
             invokes.RemoveAll(i => i.owner == c);
             foreach (var co in coroutines.ToArray()) if (co.owner == c) co.Stop();
         }
