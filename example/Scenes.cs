@@ -5,6 +5,8 @@ namespace Example
     {
         internal static void Register()
         {
+            ResourceFiles.Register();
+            UnitDatabases.Load();
         }
     }
 }
