@@ -7,6 +7,7 @@ namespace Example
         {
             ResourceFiles.Register();
             UnitDatabases.Load();
+            BattleScenes.Register();
         }
     }
 }

@@ -1,0 +1,50 @@
+// The battlefield as a player reads it: `units` lists every unit, building, castle and tower in play with its
+// team, health, position, hex and what it is doing (`show` would print hundreds of objects).
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Assets._Scripts.Game.GamePlayer;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+    internal static class UnitsCommand
+    {
+        internal static void Add()
+        {
+            Program.Commands["units"] = ("units [team|name]   (the units and buildings in play: team, health, position, hex, action)", List);
+            Program.Commands["cells"] = ("cells   (the free cells of the open build grid: name and position to tap)", Cells);
+        }
+
+        // BuildPlace raises a marker, tagged BuildGrid and named "x z", over each free cell of the player's grid.
+        static void Cells(string[] args)
+        {
+            var cells = Object.FindObjectsOfType<Collider>().Where(c => c.CompareTag("BuildGrid") && c.transform.position.y < 50f).ToArray();
+            foreach (var c in cells.OrderBy(c => c.name))
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "cell {0,-6} at {1:0.0} {2:0.0}", c.name, c.transform.position.x, c.transform.position.z));
+            Console.WriteLine(cells.Length == 0 ? "no build grid is open (click Build Button)" : cells.Length + " free cells");
+        }
+
+        static void List(string[] args)
+        {
+            var filter = string.Join(" ", args);
+            var inPlay = Object.FindObjectsOfType<Target>()
+                .Where(t => !(t is TempTarget) && t.IsRegistaratedTarget && t.Hex != null && t.transform.position.y < 50f)
+                .Where(t => filter == "" || t.CommandId.ToString() == filter || t.name.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)
+                .OrderBy(t => t.CommandId).ThenBy(t => !t.IsBuilding).ThenBy(t => t.name).ToArray();
+            var text = new StringBuilder();
+            foreach (var t in inPlay)
+            {
+                var p = t.transform.position;
+                var action = t.GetComponent<BasicPlayerController>()?.ActionName;
+                text.AppendFormat(CultureInfo.InvariantCulture, "team {0}  {1,-22} hp {2,5:0}/{3,-5:0} at {4,6:0.0} {5,6:0.0}  hex {6},{7}{8}\n",
+                    t.CommandId, t.name.Replace("(Clone)", ""), t.Hp, t.MaxHp, p.x, p.z, t.Hex.Index.W, t.Hex.Index.L,
+                    string.IsNullOrEmpty(action) ? "" : "  " + action);
+            }
+            text.AppendFormat("{0} in play: team 0 {1}, team 1 {2}\n", inPlay.Length, inPlay.Count(t => t.CommandId == 0), inPlay.Count(t => t.CommandId == 1));
+            Console.Write(text.ToString());
+        }
+    }
+}
