@@ -159,7 +159,7 @@ namespace Example
 
         static GameObject Building(UnitData data)
         {
-            var go = Body(data.key, new Vector3(0, -2.9f, 0), new Vector3(2, 1, 2));
+            var go = Body(data.key, new Vector3(0, 0.5f, 0), new Vector3(2, 1, 2));
             var view = Add<PhotonView>(go);
             Add<BasicBuildingSync>(go, ("PhotonView", view));
             Add<ObjectStats>(go).SetFromUnitStats(data.unitStats);
@@ -184,7 +184,8 @@ namespace Example
         static GameObject Fort(UnitData data)
         {
             var castle = data.key.Contains("Castle");
-            var go = Body(data.key, new Vector3(0, -2.4f, 0), castle ? new Vector3(4, 2, 4) : new Vector3(2, 2, 2));
+            // BuildPlace raises the castles to 3.4 above the ground; towers stand on their cell like the rest.
+            var go = castle ? Body(data.key, new Vector3(0, -2.4f, 0), new Vector3(4, 2, 4)) : Body(data.key, new Vector3(0, 0.6f, 0), new Vector3(2, 2, 2));
             var view = Add<PhotonView>(go);
             Add<BasicBuildingSync>(go, ("PhotonView", view));
             Add<ObjectStats>(go).SetFromUnitStats(data.unitStats);

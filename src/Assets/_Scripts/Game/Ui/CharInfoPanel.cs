@@ -140,8 +140,7 @@ namespace Assets._Scripts.Game.Ui
             }
             
             AttakType.sprite = AttakTypes[(byte)stats.AttackType];
-            // Both icons are indexed by the attack type.
-            DefenceType.sprite = DefenceTypes[(byte)stats.AttackType];
+            DefenceType.sprite = DefenceTypes[(byte)stats.DefType];
 
             // The "####" format prints nothing for a value of zero.
             AttakForce.text = stats.minDamage.ToString("####") + " - " + stats.maxDamage.ToString("####");
