@@ -174,8 +174,10 @@ namespace Example
             Add<CoinVisualize>(coins, ("CoinCountText", coins.AddComponent<Text>()));
             var points = Ui("Battle Points", ui);
             Add<BattlePointVisualize>(points, ("BattlePointText", points.AddComponent<Text>()));
+            // The clock hides while the build panel is open; the timer counting behind it keeps running.
             var timer = Ui("Timer", ui);
-            Add<TimerVisualize>(timer, ("timer_txt", timer.AddComponent<Text>()));
+            var clock = Ui("Clock", timer.transform);
+            Add<TimerVisualize>(timer, ("timer_txt", clock.AddComponent<Text>()));
 
             Press("Build Button", ui, gameUi.ViewBuildGrid);
             Press("Settings Button", ui, gameUi.SettingsBtn_Click);
@@ -216,7 +218,7 @@ namespace Example
                 ("listColorsFramesUnit", new[] { "Green", "Blue", "Purple", "Orange", "Red" }.Select(c => Placeholders.Sprite("Frame " + c)).ToList()),
                 ("mc_ConnectEmptyPanel", connectPanel), ("mc_BuildPanelController", build), ("CharInfoPanel", charInfo),
                 ("Preloader", preloader), ("WinPanel", win), ("LoosePanel", lose),
-                ("SettingsPanel", settings), ("ActionTextPanel", actionPanel), ("TimerObject", timer),
+                ("SettingsPanel", settings), ("ActionTextPanel", actionPanel), ("TimerObject", clock),
                 ("player_name_txt", playerName), ("opponent_name_txt", opponentName),
                 ("listTutorialObjects", hints), ("smallBomb", smallBomb), ("attack", attack), ("armor", armor), ("hill", hill));
         }
