@@ -1,10 +1,13 @@
 // The example's scene builders, registered by the build index and name that the game's code loads.
+using UnityStandIn;
+
 namespace Example
 {
     internal static class Scenes
     {
         internal static void Register()
         {
+            Engine.RegisterScene(0, "MainMenu", MenuScene.Build);
         }
     }
 }
