@@ -25,7 +25,7 @@ namespace Example
             new GameObject("EventSystem").AddComponent<EventSystem>();
             // First, so that Localizer is ready when the texts below wake.
             Set(new GameObject("Localization").AddComponent<CSVReader>(),
-                ("csvFile_en", Data("Localization_En.csv")), ("csvFile_ru", Data("Localization_Ru.csv")));
+                ("csvFile_en", Resources.Load<TextAsset>("Localization_En")), ("csvFile_ru", Resources.Load<TextAsset>("Localization_Ru")));
 
             var preloader = Add<PreloaderGame>("Preloader", null);
             Set(preloader, ("lebelProgress", Label("Progress", preloader.transform)), ("imageProgress", Picture("Bar", preloader.transform, "bar")),
@@ -59,23 +59,14 @@ namespace Example
             var colors = new[] { Color.white, new Color(0.3f, 0.85f, 0.2f), new Color(0.2f, 0.5f, 1f), new Color(0.6f, 0.3f, 0.9f), new Color(1f, 0.6f, 0.1f), Color.red };
             var raceColors = new[] { new Color(0.2f, 0.4f, 0.9f), new Color(0.2f, 0.7f, 0.2f), new Color(0.1f, 0.6f, 0.6f), new Color(0.5f, 0.5f, 0.5f) };
             Set(new GameObject("CoreMenu").AddComponent<CoreMenu>(), ("gamePreloader", preloader),
-                ("unitsHuman", Units(Race.Human)), ("unitsNature", Units(Race.Nature)), ("unitsNaga", Units(Race.Naga)), ("unitsUndead", Units(Race.Undead)),
+                ("unitsHuman", UnitDatabases.Human), ("unitsNature", UnitDatabases.Nature), ("unitsNaga", UnitDatabases.Naga),
                 ("colorUnitFrame", Enumerable.Range(0, 6).Select(c => (object)new UnitFrameColor
                     { colorType = (UserData.ColorType)c, frame = Art("frame_" + (UserData.ColorType)c), color = colors[c] }).ToArray()),
                 ("logaRace", Races.Select((r, i) => (object)new CoatOfArmsRace
                     { race = r, logo = Art("logo_" + r), logoSmall = Art("logo_small_" + r), charLogo = Art("hero_" + r), color = raceColors[i] }).ToArray()),
                 ("rangGoblet", Enumerable.Range(0, 10).Select(t => (object)new RangGoblet { iconGoblet = Art("goblet_" + t), color = Color.Lerp(Color.white, Color.red, t / 9f) }).ToArray()),
                 ("spriteChest", Chests.Select(c => (object)new UIChestSprite { name = c, chestClose = Art("chest_" + c), chestOpen = Art("chest_open_" + c) }).ToArray()),
-                ("txtNickNames", Data("NickNames.txt")));
-        }
-
-        // Each race's units: the battle's databases are not merged yet.
-        static UnitsDatabase Units(Race race)
-        {
-            var units = ScriptableObject.CreateInstance<UnitsDatabase>();
-            units.name = race + "Units";
-            units.UnitsData = new System.Collections.Generic.List<UnitData>();
-            return units;
+                ("txtNickNames", Resources.Load<TextAsset>("NickNames")));
         }
 
         // The player's name, level and experience, the balances, and the buttons that open the shop on gold or crystals.

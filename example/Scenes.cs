@@ -7,6 +7,8 @@ namespace Example
     {
         internal static void Register()
         {
+            ResourceFiles.Register();
+            UnitDatabases.Load();
             Engine.RegisterScene(0, "MainMenu", MenuScene.Build);
         }
     }

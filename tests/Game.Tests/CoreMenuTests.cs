@@ -36,7 +36,7 @@ namespace Game.Tests
             var player = CoreMenu.userData.playerInfo;
             Assert.Equal((300, 100, 30), (player.golds, player.crystals, player.talismans));
             Assert.Equal(UserData.RaceType.Human, CoreMenu.CurrentRace);
-            Assert.Equal(3, CoreMenu.userData.GetUnits(UserData.RaceType.Naga).Count);
+            Assert.Equal(6, CoreMenu.userData.GetUnits(UserData.RaceType.Naga).Count);
             Assert.Equal("Wood new", string.Join(",", CoreMenu.userData.chestInfo.Select(c => c.chestName + " " + c.status)));
             Assert.Equal(new[] { "Wood", "Silver", "Gold" }, CoreMenu.shopData.chests.Select(c => c.Name));
             Assert.Equal(new[] { 250, 700, 1500 }, CoreMenu.shopData.golds.Select(g => g.Reward));
