@@ -193,7 +193,7 @@ namespace Example
                     var slot = Node(i.ToString(), panel.transform).AddComponent<ChestBoxElement>();
                     var s = slot.transform;
                     var top = Node("Top", s, false).transform;
-                    var openNow = Node("OpenNow", top, false).transform;
+                    var openNow = Node("Price", top, false).transform;
                     var tap = Node("TapToUnlock", s, false).transform;
                     var locked = Node("Locked", s, false).transform;
                     var opening = Node("OpeningTime", s, false).transform;

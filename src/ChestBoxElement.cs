@@ -78,6 +78,7 @@ public class ChestBoxElement : MonoBehaviour , IPointerUpHandler
     public void Clear()
     {
         curChest = null;
+        isTime = false;
         topPanel.SetActive(false); 
         lebelTitle.gameObject.SetActive(false);    
         objOpenNow.SetActive(false);
