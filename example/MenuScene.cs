@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using Assets._Scripts;
-using Assets._Scripts.Data;
 using MainMenu.UIOther;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -208,7 +207,8 @@ namespace Example
         }
 
         // The race map: a country per race (its border's button calls UIMapCountries.ClickBorder), the race's
-        // description with the Select button (MapPage.Buttom_Selected), and the first launch's tutorial arrows.
+        // description with Select (MapPage.Buttom_Selected) and Close (MapPage.ResetSelected), and the first launch's
+        // tutorial arrows.
         static MapPage Map(Transform pages)
         {
             var page = Add<MapPage>("Map", pages, false);
@@ -224,6 +224,7 @@ namespace Example
             var description = Node("Description", t, false).transform;
             var tutorial = Node("Tutorial", t, false).transform;
             Press("Select", description, page, "Buttom_Selected");
+            Press("Close", description, page, "ResetSelected");
             page.selectAnimation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
             return Set(page, ("countries", countries.Cast<object>().ToArray()),
                 ("LebelsNameRace", countries.Select(c => (object)F(("lebel", Picture("Name", c.transform)),
