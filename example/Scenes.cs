@@ -1,4 +1,6 @@
 // The example's scene builders, registered by the build index and name that the game's code loads.
+using UnityStandIn;
+
 namespace Example
 {
     internal static class Scenes
@@ -7,6 +9,7 @@ namespace Example
         {
             ResourceFiles.Register();
             UnitDatabases.Load();
+            Engine.RegisterScene(0, "MainMenu", MenuScene.Build);
             BattleScenes.Register();
         }
     }
