@@ -233,8 +233,7 @@ namespace Example
         static T Skill<T>(GameObject go, float rollback, float duration, params (string, object)[] fields) where T : Component
         {
             var skill = Add<T>(go, ("rollbackTime", rollback), ("duration", duration), ("audioTag", Tag(typeof(T).Name)));
-            foreach (var (field, value) in fields) Set(skill, field, value);
-            return skill;
+            return Builder.Set(skill, fields);
         }
 
         static readonly Dictionary<string, Action<GameObject>> Skills = new Dictionary<string, Action<GameObject>>
@@ -368,8 +367,7 @@ namespace Example
             Shell<Shell>("Magic Bolt", arc);
             Shell<RotateShell>("Harpoon", arc);
             var stone = Shell<BombShell>("Stone", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.4f, 4f), new Keyframe(0.8f, 0)));
-            Set(stone, "FlyEffect", Particles("Stone Trail", stone.transform));
-            Set(stone, "SpleshEffect", Particles("Stone Splash", stone.transform));
+            Builder.Set(stone, ("FlyEffect", Particles("Stone Trail", stone.transform)), ("SpleshEffect", Particles("Stone Splash", stone.transform)));
         }
 
         static T Shell<T>(string name, AnimationCurve curve) where T : Shell
@@ -408,7 +406,7 @@ namespace Example
                 effect = Add<SplitEffect>(go, ("UserEffect", Particle(id + " User", go.transform)), ("TargetEffect", Particle(id + " Target", go.transform)));
             else if (id == ObjectEffect.Tsunami) effect = Add<TsunamiEffects>(go, ("ParticleSystem", Particles("Wave", go.transform)), ("Speed", 20f));
             else effect = Add<ParticleEffect>(go, ("ParticleSystem", Particles(id.ToString(), go.transform)));
-            Set(effect, "audioTag", Tag(id.ToString()));
+            Builder.Set(effect, ("audioTag", Tag(id.ToString())));
             Defaults(go);
             return effect;
         }
@@ -431,7 +429,7 @@ namespace Example
         static void Frame()
         {
             var go = new GameObject("Frame Gold Select", typeof(RectTransform));
-            Add<UnityEngine.UI.Image>(go).sprite = Placeholders.Sprite("Frame Gold Select");
+            Add<UnityEngine.UI.Image>(go).sprite = Builder.Art("Frame Gold Select");
             Engine.RegisterAsset("Frame Gold Select", go);
         }
 

@@ -20,6 +20,7 @@ using Assets._Scripts.Game.Ui;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Example.Builder;
 using static Example.Scenery;
 using GameController = Assets._Scripts.Game.GameController;
 using Random = UnityEngine.Random;
@@ -47,11 +48,13 @@ namespace Example
         {
             MainCamera();
             Add<EventSystem>(Obj("EventSystem"));
+            // The texts when the battle is played on its own; after the menu, Localizer already holds them.
+            Add<CSVReader>(Obj("Localization"), ("csvFile_en", Resources.Load<TextAsset>("Localization_En")), ("csvFile_ru", Resources.Load<TextAsset>("Localization_Ru")));
             var ground = Obj("Ground");
             ground.layer = LayerMask.NameToLayer("Ground");
             Add<BoxCollider>(ground, ("m_Center", new Vector3(64, -0.5f, 70)), ("m_Size", new Vector3(400, 1, 400)));
 
-            var ui = Ui("UI", null);
+            var ui = Node("UI", null);
             var game = Obj("Game");
             var controller = Add<GameController>(game, ("UnitsDatabases", UnitDatabases.All), ("GameUIControllerObject", ui), ("_Interface", ui.transform));
 
@@ -64,7 +67,7 @@ namespace Example
             {
                 var settings = Add<Settings>(net);
                 services = Add<OfflineServices>(net);
-                Set(settings, "_netServices", services);
+                Set(settings, ("_netServices", services));
             }
             else services = Add<NetServices>(net);
             var economic = Add<Economic>(net, ("CommandCoins", new[] { 300f, 300f }), ("CommandBattlePoints", new[] { 0f, 0f }),
@@ -79,12 +82,12 @@ namespace Example
             Add<BuildPlace>(net, ("BuildingNames", BattleAssets.Buildings.Values.SelectMany(b => b).ToList()), ("PoolCount", 40),
                 ("Prefab", BattleAssets.BuildMarker));
             var cameraMove = Add<CameraMove>(net, ("minPos", MinPos), ("maxPos", MaxPos), ("CenterCameraHeigh", 4f), ("CameraBack", 4f));
-            Set(services, "Prefabs", BattleAssets.Units);
+            Set(services, ("Prefabs", BattleAssets.Units));
 
             var skills = Obj("PlayerSkills", game.transform);
-            Set(services, "PlayerSkills", Add<PlayerSkills>(skills,
+            Set(services, ("PlayerSkills", Add<PlayerSkills>(skills,
                 ("PlauerAttack", Add<PlayerAttack>(skills)), ("PlayerArmor", Add<PlayerArmor>(skills)), ("PlayerAttack2", Add<PlayerAttack2>(skills)),
-                ("PlayerArmor2", Add<PlayerArmor2>(skills)), ("PlayerHeal", Add<PlayerHeal>(skills))));
+                ("PlayerArmor2", Add<PlayerArmor2>(skills)), ("PlayerHeal", Add<PlayerHeal>(skills)))));
 
             Add<GridBuilder>(Obj("Grid", game.transform), ("DatAsset", Resources.Load<TextAsset>("BattleGrid")));
             Add<EffectPool>(Obj("EffectPool", game.transform), ("Prefabs", BattleAssets.Effects), ("localPoolEffects", BattleAssets.LocalEffects));
@@ -120,11 +123,11 @@ namespace Example
         static object Place(float x, float z, byte command)
         {
             var setting = Activator.CreateInstance(typeof(BuildingPlacer).GetNestedType("Setting", System.Reflection.BindingFlags.NonPublic), true);
-            Set(setting, "x", x);
-            Set(setting, "z", z);
-            Set(setting, "xHalfSize", 10f);
-            Set(setting, "zHalfSize", 10f);
-            Set(setting, "commandId", command);
+            Set(setting, ("x", x));
+            Set(setting, ("z", z));
+            Set(setting, ("xHalfSize", 10f));
+            Set(setting, ("zHalfSize", 10f));
+            Set(setting, ("commandId", command));
             return setting;
         }
 
@@ -156,51 +159,51 @@ namespace Example
         {
             var gameUi = Add<GameUiController>(ui.gameObject);
 
-            var header = Ui("Header", ui);
+            var header = Node("Header", ui);
             var playerName = Label("Player Name", header.transform);
             var opponentName = Label("Opponent Name", header.transform);
-            var info = Ui("Opponent Info", header.transform);
+            var info = Node("Opponent Info", header.transform);
             ((RectTransform)info.transform).anchoredPosition = new Vector2(0, -125);
-            Press("Opponent Button", header.transform, gameUi.OpponentInfoClick);
-            Set(gameUi, "HederPanel", new HederPanel
+            Press("Opponent Button", header.transform, gameUi, "OpponentInfoClick");
+            Set(gameUi, ("HederPanel", new HederPanel
             {
                 PlayerName = Label("Name", header.transform), OpponentName = Label("Name", info.transform),
                 PlayerBanner = Picture("Player Banner", header.transform), OpponentBanner = Picture("Opponent Banner", info.transform),
                 OpponrntInfo = (RectTransform)info.transform,
                 OpponentLevel = Label("Level", info.transform), OpponentWins = Label("Wins", info.transform), OpponrntBattleRate = Label("Rate", info.transform),
-            });
+            }));
 
-            var coins = Ui("Coins", ui);
+            var coins = Node("Coins", ui);
             Add<CoinVisualize>(coins, ("CoinCountText", coins.AddComponent<Text>()));
-            var points = Ui("Battle Points", ui);
+            var points = Node("Battle Points", ui);
             Add<BattlePointVisualize>(points, ("BattlePointText", points.AddComponent<Text>()));
             // The clock hides while the build panel is open; the timer counting behind it keeps running.
-            var timer = Ui("Timer", ui);
-            var clock = Ui("Clock", timer.transform);
+            var timer = Node("Timer", ui);
+            var clock = Node("Clock", timer.transform);
             Add<TimerVisualize>(timer, ("timer_txt", clock.AddComponent<Text>()));
 
-            Press("Build Button", ui, gameUi.ViewBuildGrid);
-            Press("Settings Button", ui, gameUi.SettingsBtn_Click);
-            var spells = Ui("Spells", ui).transform;
-            Press("Bomb Button", spells, gameUi.BobmButtonClick);
-            var smallBomb = Spell(spells, "Small bomb Button", gameUi.SmallBobmButtonClick, 20);
-            var attack = Spell(spells, "Attack Button", gameUi.AttackButtonClick, 30);
-            var armor = Spell(spells, "Armor Button", gameUi.ArmourButtonClick, 30);
-            var hill = Spell(spells, "Hill Button", gameUi.HillButtonClick, 25);
+            Press("Build Button", ui, gameUi, "ViewBuildGrid");
+            Press("Settings Button", ui, gameUi, "SettingsBtn_Click");
+            var spells = Node("Spells", ui).transform;
+            Press("Bomb Button", spells, gameUi, "BobmButtonClick");
+            var smallBomb = Spell(spells, "Small bomb Button", gameUi, "SmallBobmButtonClick", 20);
+            var attack = Spell(spells, "Attack Button", gameUi, "AttackButtonClick", 30);
+            var armor = Spell(spells, "Armor Button", gameUi, "ArmourButtonClick", 30);
+            var hill = Spell(spells, "Hill Button", gameUi, "HillButtonClick", 25);
 
             var build = BuildPanel(ui, gameUi);
             var charInfo = CharInfo(ui);
-            var actionText = Ui("Action Text", ui);
+            var actionText = Node("Action Text", ui);
             var textImage = actionText.AddComponent<Image>();
-            var texts = new[] { "Defence Up", "Battle Start", "Damage", "Attack Up", "Heal" }.Select(Placeholders.Sprite).ToArray();
+            var texts = new[] { "Defence Up", "Battle Start", "Damage", "Attack Up", "Heal" }.Select(Art).ToArray();
             var actionPanel = Add<PlayerActionTextPanel>(actionText, ("_textImage", textImage), ("_texts", texts));
             var settings = SettingsOf(ui);
-            var connect = Ui("Connect Panel", ui, false);
+            var connect = Node("Connect Panel", ui, false);
             var connectPanel = Add<ConnectEmptyPanel>(connect, ("label", Label("Message", connect.transform)));
 
             Animator Result(string name, bool active)
             {
-                var go = Ui(name, ui, active);
+                var go = Node(name, ui, active);
                 Picture(name + " Image", go.transform, name);
                 return go.AddComponent<Animator>();
             }
@@ -208,14 +211,14 @@ namespace Example
             var win = Result("Win Panel", false);
             var lose = Result("Lose Panel", false);
 
-            var tutorial = Ui("Tutorial", ui).transform;
+            var tutorial = Node("Tutorial", ui).transform;
             var hints = new[] { "Hint Pick Card", "Hint Ranged Tab", "Hint Buy", "Hint Build Button" }
                 .Select(n => new TutorialObject { editor_key = n, tutorial_object = Picture(n, tutorial, n).gameObject }).ToList();
             foreach (var hint in hints) hint.tutorial_object.SetActive(false);
 
             SetAll(gameUi,
                 ("_cameraMove", cameraMove), ("Economic", economic),
-                ("listColorsFramesUnit", new[] { "Green", "Blue", "Purple", "Orange", "Red" }.Select(c => Placeholders.Sprite("Frame " + c)).ToList()),
+                ("listColorsFramesUnit", new[] { "Green", "Blue", "Purple", "Orange", "Red" }.Select(c => Art("Frame " + c)).ToList()),
                 ("mc_ConnectEmptyPanel", connectPanel), ("mc_BuildPanelController", build), ("CharInfoPanel", charInfo),
                 ("Preloader", preloader), ("WinPanel", win), ("LoosePanel", lose),
                 ("SettingsPanel", settings), ("ActionTextPanel", actionPanel), ("TimerObject", clock),
@@ -225,13 +228,13 @@ namespace Example
 
         static void SetAll(object target, params (string field, object value)[] fields)
         {
-            foreach (var (field, value) in fields) Set(target, field, value);
+            Set(target, fields);
         }
 
         // A spell button: its name is what GameUiController checks when the button is pressed again.
-        static UserSkil Spell(Transform parent, string name, UnityEngine.Events.UnityAction onClick, float rollback)
+        static UserSkil Spell(Transform parent, string name, GameUiController gameUi, string onClick, float rollback)
         {
-            var button = Press(name, parent, onClick);
+            var button = Press(name, parent, gameUi, onClick);
             var light = Picture("Light", button.transform, "Selected");
             light.enabled = false;
             return new UserSkil
@@ -245,38 +248,38 @@ namespace Example
         // selected card's info with its buy button. It is off until BuildPlace shows it for a chosen cell.
         static BuildPanelController BuildPanel(Transform ui, GameUiController gameUi)
         {
-            var panel = Ui("Build Panel", ui, false);
+            var panel = Node("Build Panel", ui, false);
             var panelUi = Add<PlayerActionsPanel>(panel);
             var controller = panel.AddComponent<BuildPanelController>();
             var gray = new Material((Shader)null) { name = "Gray" };
 
-            var info = Ui("Info", panel.transform);
+            var info = Node("Info", panel.transform);
             var infoPanel = Add<BuildInfoPanel>(info,
                 ("CoinCostText", Label("Gold", info.transform)), ("BattleCoinCostText", Label("Battle Points", info.transform)),
                 ("Level", Label("Level", info.transform)), ("Descriprion", Label<LocalUIText>("Description", info.transform)),
                 ("Name", Label<LocalUIText>("Name", info.transform)), ("lock_text", Label<LocalUIText>("Lock", info.transform)),
                 ("avatar", Picture("Avatar", info.transform)), ("frame_avatar", Picture("Frame", info.transform)), ("GrayMaterial", gray),
                 ("Skills", new[] { Stat(info.transform, "Health"), Stat(info.transform, "Damage") }));
-            Set(infoPanel, "BuyButton", Press("Buy Button", info.transform, infoPanel.BuildSelectedUnit));
+            var buy = Press("Buy Button", info.transform, infoPanel, "BuildSelectedUnit");
+            buy.targetGraphic = buy.GetComponent<Image>();
+            Set(infoPanel, ("BuyButton", buy));
 
             var cards = Enumerable.Range(1, 3).Select(i =>
             {
-                var go = Ui("Card " + i, panel.transform);
+                var go = Node("Card " + i, panel.transform);
                 var card = go.AddComponent<BuildData>();
-                var bp = Ui("Battle Points", go.transform);
+                var bp = Node("Battle Points", go.transform);
                 SetAll(card, ("GrayMaterial", gray), ("UnitImage", Picture("Unit", go.transform)), ("FrameImage", Picture("Frame", go.transform)),
                     ("CoinImage", Picture("Coin", go.transform, "Coin")), ("LockImage", Picture("Lock", go.transform, "Lock")),
                     ("c_CostText", Label("Gold", go.transform)), ("bp_CostText", Label("Cost", bp.transform)), ("bp_object", bp),
-                    ("DescriptionText", Label("Level", go.transform)), ("mc_buildInfoPanel", infoPanel), ("tube_active", Ui("Selected", go.transform, false)));
-                var button = go.AddComponent<Button>();
-                button.targetGraphic = card.UnitImage;
-                button.onClick.AddListener(card.SelectUnit);
+                    ("DescriptionText", Label("Level", go.transform)), ("mc_buildInfoPanel", infoPanel), ("tube_active", Node("Selected", go.transform, false)));
+                OnClick(go.AddComponent<Button>(), card, "SelectUnit").targetGraphic = card.UnitImage;
                 return card;
             }).ToList();
 
             var tabs = new[] { "Warriors Tab", "Ranged Tab", "Mages Tab" }
-                .Select((name, i) => Press(name, panel.transform, () => controller.SelectTab(i)).gameObject).ToList();
-            Press("Close Button", panel.transform, gameUi.HideRacePanel);
+                .Select((name, i) => Press(name, panel.transform, controller, "SelectTab", i).gameObject).ToList();
+            Press("Close Button", panel.transform, gameUi, "HideRacePanel");
 
             CharacterType Race(UserData.RaceType race)
             {
@@ -293,14 +296,14 @@ namespace Example
 
         static BuildInfoPanel.SkillView Stat(Transform parent, string name)
         {
-            var go = Ui(name, parent);
+            var go = Node(name, parent);
             return new BuildInfoPanel.SkillView { Parent = go, Sprite = Picture("Icon", go.transform, name), Value = Label("Value", go.transform) };
         }
 
         static CharInfoPanel CharInfo(Transform ui)
         {
             // Shown and hidden by fading: it stays active, drawn clear until a unit is tapped.
-            var go = Ui("Char Info", ui);
+            var go = Node("Char Info", ui);
             var t = go.transform;
             string[] attacks = Enum.GetNames(typeof(AttackType)), defences = Enum.GetNames(typeof(DefType));
             var panel = Add<CharInfoPanel>(go,
@@ -308,28 +311,28 @@ namespace Example
                 ("AttakType", Picture("Attack Type", t)), ("DefenceType", Picture("Defence Type", t)),
                 ("unitlevel", Label("Level", t)), ("HpCount", Label("Health", t)), ("AttakForce", Label("Damage", t)), ("Defence", Label("Defence", t)),
                 ("AttackType", Label("Targets", t)), ("AttakForceDelta", Label("Damage Bonus", t)), ("DefenceDelta", Label("Defence Bonus", t)),
-                ("AttakTypes", attacks.Select(a => Placeholders.Sprite("Attack " + a)).ToArray()),
-                ("DefenceTypes", defences.Select(d => Placeholders.Sprite("Defence " + d)).ToArray()));
+                ("AttakTypes", attacks.Select(a => Art("Attack " + a)).ToArray()),
+                ("DefenceTypes", defences.Select(d => Art("Defence " + d)).ToArray()));
             foreach (var graphic in go.GetComponentsInChildren<Graphic>(true)) graphic.color = Color.clear;
             return panel;
         }
 
         static SettingsPanel SettingsOf(Transform ui)
         {
-            var go = Ui("Settings", ui, false);
+            var go = Node("Settings", ui, false);
             var panel = go.AddComponent<SettingsPanel>();
             SettingsSlider Slider(string name)
             {
-                var slider = Ui(name, go.transform);
-                var area = Ui("Area", slider.transform);
+                var slider = Node(name, go.transform);
+                var area = Node("Area", slider.transform);
                 ((RectTransform)area.transform).sizeDelta = new Vector2(300, 40);
-                var pointer = Ui("Pointer", area.transform);
+                var pointer = Node("Pointer", area.transform);
                 ((RectTransform)pointer.transform).sizeDelta = new Vector2(40, 40);
                 return Add<SettingsSlider>(slider, ("Arrea", area.transform), ("Pointer", pointer.transform), ("Percent", Label("Percent", slider.transform)));
             }
             SetAll(panel, ("Music", Slider("Music")), ("Sounds", Slider("Sounds")));
-            Press("Surrender Button", go.transform, panel.OnSurrenderedBtn_Click);
-            Press("Close Button", go.transform, panel.Hide);
+            Press("Surrender Button", go.transform, panel, "OnSurrenderedBtn_Click");
+            Press("Close Button", go.transform, panel, "Hide");
             return panel;
         }
 
@@ -339,7 +342,7 @@ namespace Example
         static void Restart()
         {
             MainCamera();
-            var ui = Ui("UI", null);
+            var ui = Node("UI", null);
             Add<Resrart>(Obj("Restart"), ("Text", Label("Countdown", ui.transform)), ("Delay", 30f));
         }
 

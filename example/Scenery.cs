@@ -1,13 +1,9 @@
-// What a scene or prefab file holds, written in code: objects, components with their serialized fields set by
-// name (private [SerializeField] ones too), UI widgets wired to their handlers, and Unity's defaults for what
-// the inspector leaves empty.
+// What the battle's scenes and prefabs add to Builder: world objects (no RectTransform), components added with
+// their serialized fields, and Unity's defaults for what the inspector leaves empty.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -31,56 +27,13 @@ namespace Example
         }
 
         // Adds the component and sets its fields, as the inspector does: ("name", value) pairs.
-        internal static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
-        {
-            var c = go.AddComponent<T>();
-            foreach (var (field, value) in fields) Set(c, field, value);
-            return c;
-        }
+        internal static T Add<T>(GameObject go, params (string Name, object Value)[] fields) where T : Component =>
+            Builder.Set(go.AddComponent<T>(), fields);
 
-        internal static Component Add(GameObject go, Type type, params (string field, object value)[] fields)
-        {
-            var c = go.AddComponent(type);
-            foreach (var (field, value) in fields) Set(c, field, value);
-            return c;
-        }
-
-        internal static void Set(object target, string name, object value)
-        {
-            var f = Field(target.GetType(), name) ?? throw new ArgumentException(target.GetType().Name + " has no field " + name);
-            f.SetValue(target, Convert(value, f.FieldType));
-        }
-
-        static FieldInfo Field(Type type, string name)
-        {
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            return null;
-        }
-
-        // Numbers as the field's type, object lists as its array or List<> type.
-        static object Convert(object value, Type type)
-        {
-            if (value == null || type.IsInstanceOfType(value)) return value;
-            if (type.IsPrimitive) return System.Convert.ChangeType(value, type);
-            if (value is IEnumerable items && !(value is string))
-            {
-                var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                foreach (var item in items) list.Add(Convert(item, element));
-                if (!type.IsArray) return list;
-                var array = Array.CreateInstance(element, list.Count);
-                list.CopyTo(array, 0);
-                return array;
-            }
-            return value;
-        }
+        internal static T Label<T>(string name, Transform parent) where T : Text => Builder.Add<T>(name, parent);
 
         // Unity's deserialized defaults for every serialized field the builder left null: "" for strings,
-        // empty arrays and lists, new [Serializable] objects and curves.
+        // empty arrays and lists, new [Serializable] objects.
         internal static void Defaults(GameObject root)
         {
             foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true)) Defaults(c, 0);
@@ -110,42 +63,5 @@ namespace Example
         static bool Plain(Type t) => t.IsClass && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
             && !typeof(Delegate).IsAssignableFrom(t) && !t.IsArray && !t.IsGenericType && t != typeof(string)
             && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
-
-        // ---- UI ----
-
-        internal static GameObject Ui(string name, Transform parent, bool active = true)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
-        internal static Text Label(string name, Transform parent, string text = "") => Label<Text>(name, parent, text);
-
-        internal static T Label<T>(string name, Transform parent, string text = "") where T : Text
-        {
-            var label = Ui(name, parent).AddComponent<T>();
-            label.text = text;
-            return label;
-        }
-
-        internal static Image Picture(string name, Transform parent, string sprite = null)
-        {
-            var image = Ui(name, parent).AddComponent<Image>();
-            if (sprite != null) image.sprite = Placeholders.Sprite(sprite);
-            return image;
-        }
-
-        internal static Button Press(string name, Transform parent, UnityAction onClick, bool active = true)
-        {
-            var go = Ui(name, parent, active);
-            var image = go.AddComponent<Image>();
-            image.sprite = Placeholders.Sprite(name);
-            var button = go.AddComponent<Button>();
-            button.targetGraphic = image;
-            button.onClick.AddListener(onClick);
-            return button;
-        }
     }
 }
