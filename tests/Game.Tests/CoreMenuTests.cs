@@ -1,10 +1,5 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityStandIn;
 using Xunit;
 
@@ -16,21 +11,7 @@ namespace Game.Tests
         [Fact]
         public void StartPassesTheVersionCheckAndLoadsTheProfileShopAndQuestsFromTheServer()
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
-            Engine.Reset();
-            CoreMenu.userData = null;
-            CoreMenu.shopData = null;
-            CoreMenu.questData = null;
-            Example.Scenes.Register();
-            SceneManager.LoadScene("MainMenu");
-
-            // The replies come over HTTP, so the frames run in real time until the chain's last one is in.
-            var clock = Stopwatch.StartNew();
-            while (CoreMenu.questData == null && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                Engine.Frame(1f / 30f);
-                Thread.Sleep(5);
-            }
+            Menu.Start();
 
             // A new device gets the start values of the server's catalogue (stubs/GameServer/data.json).
             var player = CoreMenu.userData.playerInfo;
@@ -42,9 +23,62 @@ namespace Game.Tests
             Assert.Equal(new[] { 250, 700, 1500 }, CoreMenu.shopData.golds.Select(g => g.Reward));
             Assert.Equal(6, CoreMenu.questData.GetAllGroupQuest().Count);
             Assert.Equal(2, CoreMenu.questData.GetGroupQuest("UseGold").quests.Count);
-            // Then the first launch opens the map and counts itself.
+            // Then the first launch opens the map, counts itself, and locks the tabs of a player under four wins.
+            Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Map/Selected"));
             Assert.Equal(1, PlayerPrefs.GetInt("Statistic_GameCount"));
+            Assert.Null(Menu.Find("Tabs/Shop"));
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void LaterLaunchesOpenTheBattlePageAndAnOldVersionOnlyOffersTheStore()
+        {
+            Menu.Start("{\"Statistic_GameCount\":3}");
+            Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Battle/Selected"));
+            Assert.Equal(4, PlayerPrefs.GetInt("Statistic_GameCount"));
+
+            Menu.Start(version: "0.9");
+            Assert.Null(CoreMenu.questData);
+            Assert.Contains("Update", AndroidDialogs.Current);
+        }
+
+        [Fact]
+        public void TextsAreRussianOnAUkrainianSystem()
+        {
+            Menu.Start(language: "Ukrainian");
+            Menu.Click("Map/Nature");
+
+            Assert.Contains("Лес", Menu.Seen("Description/Text"));
+        }
+
+        [Fact]
+        public void TabsOpenTheirPagesAndTheHeaderOpensTheShopForAPlayerOfFourWins()
+        {
+            Menu.Start("{\"Statistic_CountOfWins\":4,\"Statistic_GameCount\":3}");
+
+            Menu.Click("Tabs/Event");
+            Assert.Contains("Spend gold", Menu.Seen("Event/Heading"));
+            Menu.Click("Tabs/Barrack");
+            Assert.Equal("[Footman]", Menu.Seen("Units/0/Card/Unit"));
+            Menu.Click("Crystals/Add");
+            Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Shop/Selected"));
+            Assert.Equal("\"100\"", Menu.Seen("Crystals/0/Reward"));
+        }
+
+        [Fact]
+        public void PickingARaceOnTheMapSetsItOnTheServerAndLeadsTheTutorialToTheBattlePage()
+        {
+            Menu.Start();
+            Menu.Click("Map/Naga");
+            Menu.Click("Select");
+
+            Assert.Equal(UserData.RaceType.Naga, CoreMenu.CurrentRace);
+            Assert.Equal("\"Naga\"", Menu.Seen("Battle/Race/Name"));
+            Assert.Equal("[hint_start]", Menu.Seen("Battle/Tutorial"));
+            string reply = null;
+            RequestController.Send(RequestController.Request.PlayerInit, s => reply = s);
+            Menu.Until(() => reply != null);
+            Assert.Contains("\"raceId\":3", reply);
         }
     }
 }
