@@ -354,12 +354,17 @@ public class CoreMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// No "message" check is done here, unlike the other chest callbacks. workWithChest is removed
-    /// from the local chest list after the award is shown.
+    /// A "message" means the server refused, e.g. too few crystals: the chest stays and can be tried
+    /// again. workWithChest is removed from the local chest list after the award is shown.
     /// </summary>
     private void CallBack_ChestOpen(string strJson)
     {
         JSONObject js = JSONObject.Parse(strJson);
+        if (js.ContainsKey("message"))
+        {
+            workWithChest = null;
+            return;
+        }
         userData.playerInfo.UpdatePlayerInfo(js.GetObject("playerInfo"));
         UIManager.myAddress.OpenAwardsChest(js.GetString("name"), js.GetObject("awards").ToString());
 

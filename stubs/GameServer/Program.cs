@@ -8,7 +8,8 @@ using GameServer;
 
 var builder = WebApplication.CreateBuilder(args);
 // Settings: GAME_SERVER_URLS / --urls (default http://127.0.0.1:5080), GAME_SERVER_VERSION / --version
-// (the game's Application.version that the version check answers, default 1.0).
+// (the game's Application.version that the version check answers, default 1.0), GAME_SERVER_DATA / --data
+// (the catalogue, default data.json beside the server).
 builder.Configuration.AddEnvironmentVariables("GAME_SERVER_").AddCommandLine(args);
 if (string.IsNullOrEmpty(builder.Configuration["urls"]))
     builder.WebHost.UseUrls("http://127.0.0.1:5080");
@@ -16,7 +17,7 @@ var version = builder.Configuration["version"] ?? "1.0";
 
 var rsa = RSA.Create();
 rsa.ImportFromPem(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "private.pem")));
-var api = new Api(Catalog.Load(Path.Combine(AppContext.BaseDirectory, "data.json")));
+var api = new Api(Catalog.Load(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json")));
 
 var app = builder.Build();
 app.Run(async context =>
@@ -50,8 +51,8 @@ Dictionary<string, string>? Decrypt(string crypt)
         var text = new MemoryStream();
         for (var i = 0; i < blocks.Length; i += size)
             text.Write(rsa.Decrypt(blocks[i..(i + size)], RSAEncryptionPadding.OaepSHA256));
-        // Values are strings; keys are trimmed, as checkTimeAward sends "hashKey " with a space.
-        return JsonNode.Parse(text.ToArray())!.AsObject().ToDictionary(p => p.Key.Trim(), p => p.Value!.GetValue<string>());
+        // Values are strings.
+        return JsonNode.Parse(text.ToArray())!.AsObject().ToDictionary(p => p.Key, p => p.Value!.GetValue<string>());
     }
     catch (Exception e) when (e is FormatException or CryptographicException or System.Text.Json.JsonException or InvalidOperationException or ArgumentException)
     {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
 
@@ -13,6 +14,7 @@ namespace Game.Tests
     public sealed class GameServerFixture : IDisposable
     {
         readonly Process server;
+        readonly string catalogue;
 
         public GameServerFixture()
         {
@@ -23,9 +25,14 @@ namespace Game.Tests
             // The tests run from tests/Game.Tests/bin/<configuration>/net10.0/; the server is built beside them.
             var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             var dll = Path.Combine(output.FullName, "../../../../../stubs/GameServer/bin", output.Parent.Name, output.Name, "GameServer.dll");
+            // The server's catalogue, but a wooden chest opens in 3 s, so that a test sees one turn ready.
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dll), "data.json")));
+            data["chests"][0]["seconds"] = 3;
+            catalogue = Path.GetTempFileName();
+            File.WriteAllText(catalogue, data.ToJsonString());
             server = Process.Start(new ProcessStartInfo("dotnet")
             {
-                ArgumentList = { Path.GetFullPath(dll), "--urls", $"http://127.0.0.1:{port}" },
+                ArgumentList = { Path.GetFullPath(dll), "--urls", $"http://127.0.0.1:{port}", "--data", catalogue },
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             });
@@ -44,6 +51,7 @@ namespace Game.Tests
             server.Kill(true);
             server.WaitForExit();
             server.Dispose();
+            File.Delete(catalogue);
         }
     }
 

@@ -530,8 +530,8 @@ namespace MainMenu.AdditionsToUser
                 {
                     RequestController.Send(
                                RequestController.Request.checkTimeAward,
-                               null,
-                               new Parametr[] { new Parametr() { Key = "hashKey ", Value = this.hashKey } });
+                               CheckTimeAward,
+                               new Parametr[] { new Parametr() { Key = "hashKey", Value = this.hashKey } });
                 }
 
                 // Up to 60 seconds shows seconds only. Above that, leftover seconds are dropped:
@@ -553,6 +553,15 @@ namespace MainMenu.AdditionsToUser
 
                 return time;
             }
+        }
+
+        // The server's answer tells whether the wait is over; a ready chest opens from its slot.
+        void CheckTimeAward(string strJson)
+        {
+            JSONObject js = JSONObject.Parse(strJson);
+            if (status != "wait" || !js.ContainsKey("chestInfo")) return;
+            status = js.GetObject("chestInfo").GetString("status");
+            UIManager.myAddress.UpdatePage();
         }
 
         /// <summary>
