@@ -68,10 +68,9 @@ public class UICoreUnitProperties : MonoBehaviour
 
         var nextLvl = new NextLevel(colorType, lvl);
         var coeffOverload = GameSettings.GetUnitUpgradeCoeff( nextLvl.GetColor, nextLvl.GetLevel);
-        // The next-level coefficient is applied to damage that is already scaled, not to the base
-        // stat as HP does. This makes the shown gain differ from the HP formula.
-        var minDamNextLvl = NetServices.CalculateCoeffDamage(curMinDamage, coeffOverload);
-        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curMaxDamage, coeffOverload);
+        // The next-level coefficient is applied to the base damage, as for HP.
+        var minDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.minDamage, coeffOverload);
+        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, coeffOverload);
 
         // The gain is the sum of the min and max increases. For example, +3 on min and +5 on max
         // shows as +8.
