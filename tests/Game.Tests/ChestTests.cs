@@ -1,3 +1,4 @@
+using MainMenu.AdditionsToQuest;
 using Xunit;
 
 namespace Game.Tests
@@ -9,7 +10,7 @@ namespace Game.Tests
         const string FourWins = "{\"Statistic_CountOfWins\":4,\"Statistic_GameCount\":3}";
 
         [Fact]
-        public void AnUnlockedChestCountsDownTurnsReadyInSessionAndOpensWithItsRewards()
+        public void AnUnlockedChestCountsDownTurnsReadyInSessionAndOpensWithItsRewardsForTheQuest()
         {
             Menu.Start(FourWins);
             Menu.Click("ChestSlots/0");
@@ -24,6 +25,8 @@ namespace Game.Tests
             Assert.Equal("\"Wooden chest\"", Menu.Seen("ChestOpening/Name"));
             Assert.Empty(CoreMenu.userData.chestInfo);
             Assert.InRange(CoreMenu.userData.playerInfo.golds, 320, 340);
+            // The opening counts for the wooden-chest quest.
+            Menu.Until(() => CoreMenu.questData.GetGroupQuest("OpenWoodChest").quests[0].Status == QuestStatus.Ready);
         }
 
         [Fact]
