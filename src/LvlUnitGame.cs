@@ -29,11 +29,11 @@ public static class LvlUnitGame
     public static UserData.ColorType ConvertLvlToColor(int publicLevel)
     {
 
-        // Returns the first colour whose running total exceeds the level, e.g. 7 gives Blue.
-        // Levels of 33 or more fall back to White.
+        // Returns the first colour whose running total reaches the level, e.g. 7 gives Green.
+        // Levels above 33 fall back to White.
         for (int i=0; i< maxLevelInColor.Length; i++)
         {
-            if (maxLevelInColor[i] > publicLevel)
+            if (maxLevelInColor[i] >= publicLevel)
                 return (UserData.ColorType)i;
         }
 
@@ -43,8 +43,8 @@ public static class LvlUnitGame
     //Convert value to level
     public static int ConvertLvlToLvl(int publicLevel)
     {
-        // e.g. publicLevel 5: colour Green, max 7, 5 - 7 <= 0, so it returns 5.
-        int max =maxLevelInColor[(int)LvlUnitGame.ConvertLvlToColor(publicLevel)];
+        // The levels of the colours below are taken off, e.g. publicLevel 5: colour Green, 5 - 3 = 2.
+        int max =ConvertLevel(LvlUnitGame.ConvertLvlToColor(publicLevel), 0);
         int lvl = publicLevel - max;
         if (lvl <= 0)
             lvl = publicLevel;
