@@ -289,6 +289,11 @@ public class CoreMenu : MonoBehaviour
         {
             userData.UpdateRaceInfo(js.GetObject("raceInfo"));
         }
+        // The battle's end goes to the battle quests; as for the wins above, a reward with a chest is a win.
+        // Nothing in the battle counts the player's buildings, so the Builder quests get 0.
+        GameSettings battle = Assets._Scripts.All.CrossSettings.BattleSettings;
+        if (battle != null)
+            QuestData.EndOfBattles(battle.Player.Race, battle.Opponent.Race, Assets._Scripts.Game.AnalitycsBattle.Instance.BattleTime, (byte)(js.ContainsKey("chestInfo") ? 1 : 2), 0);
         // "-" is passed as the chest name when no chest was awarded.
         UIManager.myAddress.OpenWindow("EndTheFight", (int)js.GetNumber("rank"), (int)js.GetNumber("golds"), nameChest,limitChest);
     }

@@ -21,7 +21,7 @@ namespace Game.Tests
             Assert.Equal("Wood new", string.Join(",", CoreMenu.userData.chestInfo.Select(c => c.chestName + " " + c.status)));
             Assert.Equal(new[] { "Wood", "Silver", "Gold" }, CoreMenu.shopData.chests.Select(c => c.Name));
             Assert.Equal(new[] { 250, 700, 1500 }, CoreMenu.shopData.golds.Select(g => g.Reward));
-            Assert.Equal(6, CoreMenu.questData.GetAllGroupQuest().Count);
+            Assert.Equal(7, CoreMenu.questData.GetAllGroupQuest().Count);
             Assert.Equal(2, CoreMenu.questData.GetGroupQuest("UseGold").quests.Count);
             // Then the first launch opens the map, counts itself, and locks the tabs of a player under four wins.
             Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Map/Selected"));

@@ -21,6 +21,8 @@ namespace Assets._Scripts.Game
         private int _battleTime;
         private string _botQuality;
 
+        public int BattleTime { get { return _battleTime; } }
+
         public void SetBattleTime(int seconds)
         {
             _battleTime = seconds;
