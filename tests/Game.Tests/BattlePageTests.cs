@@ -24,6 +24,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASearchStoppedBeforeTheServerAnswersStartsNoBattle()
+        {
+            Menu.Start("{\"Statistic_CountOfWins\":2,\"Statistic_GameCount\":3}");
+            Menu.Click("Search", 0f);
+            Menu.Click("Search", 2f);
+
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
+        }
+
+        [Fact]
         public void FromFiveWinsASearchQueuesUntilTheServerPairsItWithAnotherPlayer()
         {
             Menu.Start("{\"Statistic_CountOfWins\":6,\"Statistic_GameCount\":3}");
