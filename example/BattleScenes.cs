@@ -84,10 +84,13 @@ namespace Example
             var cameraMove = Add<CameraMove>(net, ("minPos", MinPos), ("maxPos", MaxPos), ("CenterCameraHeigh", 4f), ("CameraBack", 4f));
             Set(services, ("Prefabs", BattleAssets.Units));
 
-            var skills = Obj("PlayerSkills", game.transform);
+            // The player's spells stand apart from Game, whose broadcast Init would convert their percentages a second
+            // time: PlayerSkills inits them itself when the game starts. The attack and armour buffs last ten seconds.
+            var skills = Obj("PlayerSkills");
+            var buff = ("duration", (object)10f);
             Set(services, ("PlayerSkills", Add<PlayerSkills>(skills,
-                ("PlauerAttack", Add<PlayerAttack>(skills)), ("PlayerArmor", Add<PlayerArmor>(skills)), ("PlayerAttack2", Add<PlayerAttack2>(skills)),
-                ("PlayerArmor2", Add<PlayerArmor2>(skills)), ("PlayerHeal", Add<PlayerHeal>(skills)))));
+                ("PlauerAttack", Add<PlayerAttack>(skills, buff)), ("PlayerArmor", Add<PlayerArmor>(skills, buff)), ("PlayerAttack2", Add<PlayerAttack2>(skills, buff)),
+                ("PlayerArmor2", Add<PlayerArmor2>(skills, buff)), ("PlayerHeal", Add<PlayerHeal>(skills)))));
 
             Add<GridBuilder>(Obj("Grid", game.transform), ("DatAsset", Resources.Load<TextAsset>("BattleGrid")));
             Add<EffectPool>(Obj("EffectPool", game.transform), ("Prefabs", BattleAssets.Effects), ("localPoolEffects", BattleAssets.LocalEffects));
@@ -101,6 +104,7 @@ namespace Example
 
             Screen(ui.transform, economic, cameraMove);
             Defaults(game);
+            Defaults(skills);
             Defaults(ui);
         }
 

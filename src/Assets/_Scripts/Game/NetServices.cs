@@ -316,6 +316,9 @@ namespace Assets._Scripts.Game
 
             if (!IsMainPlayer)
                 return;
+            PlayerSkills.AttackData.Attack = 0;
+            PlayerSkills.AttackData.Parametrs = new AttackParametr[0];
+            PlayerSkills.AttackData.AttackType = AttackType.Spells;
 
             pos = pos.Mask(1, 0, 1);
 

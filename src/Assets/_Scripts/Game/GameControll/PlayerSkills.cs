@@ -46,6 +46,8 @@ namespace Assets._Scripts.Game.GameControll
 				TargetSystem = GetComponent<TargetSystem>(),
 				Skills = new IPassiveSkill[]{}
 			};
+			// The spells take their base strength, as a spawned unit's skills take its upgrade's.
+			SendMessage("ScaleStats", 0f, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -318,6 +318,10 @@ namespace Assets._Scripts.Game.Ui {
 			if (Instance == null)
 				return;
 
+			// Each spell's cooldown counts up toward its RollbackTime; a cast sets it back to 0.
+			foreach (var skill in new[] { smallBomb, attack, armor, hill })
+				skill.Time += Time.deltaTime;
+
 			// While a skill is selected, taps only cast or cancel it, and the panel and unit-pick
 			// logic below is skipped.
 			if (smallBomb.IsSelect || attack.IsSelect || armor.IsSelect || hill.IsSelect) {

@@ -18,8 +18,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
 
         public override void ScaleStats(float coef)
         {
-            // HealForce stays zero until ScaleStats runs, so a heal before scaling restores
-            // nothing.
+            // PlayerSkills sends ScaleStats on Init, so HealForce is set before the first heal.
             HealForce = NetServices.CalculateCoeffDamage(healForce, coef);
         }
 
