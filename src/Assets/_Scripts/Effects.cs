@@ -94,6 +94,7 @@ namespace Assets._Scripts
         PlayerHeal,
         PoisonSplesh,
         MeleeAttack,
+        VampiricAura,
         /// <summary>
         /// None sits last, so its numeric value changes whenever a member is added before it. Never
         /// rely on it as a fixed number.

@@ -264,6 +264,8 @@ namespace Assets._Scripts.Game.GamePlayer
 
 		public void Init()
 		{
+			// Skills narrow what this unit may target through Matching (Banish), as on a melee unit.
+			Matching = new SelectPredicate(this);
 			var ct = GetComponent<Target>();
 			Current = (IDynamicTarget)ct;
 			Registration (Current);

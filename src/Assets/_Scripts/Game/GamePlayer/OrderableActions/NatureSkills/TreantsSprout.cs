@@ -80,11 +80,11 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 count--;
             }
 
-            // When no neighbour was free nothing is summoned, no cooldown is set and the skill
-            // stays non-continuous.
+            // When no neighbour was free nothing is summoned and the skill stays non-continuous; it
+            // tries again a second later, so the unit fights on meanwhile.
             if (count == summonCount)
             {
-                _lastUseTime++;
+                _cooldownTime = Time.time + 1;
                 return;
             }
 

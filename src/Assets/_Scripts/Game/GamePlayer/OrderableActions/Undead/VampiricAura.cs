@@ -136,7 +136,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Undead
 
         }
 
-        public override ObjectEffect Effect { get { return ObjectEffect.NaturesAura; } }
+        public override ObjectEffect Effect { get { return ObjectEffect.VampiricAura; } }
         public override void Activate()
         {
             _isAnimate = true;
