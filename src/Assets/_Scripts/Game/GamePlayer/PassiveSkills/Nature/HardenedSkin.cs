@@ -19,8 +19,8 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Nature
 
         public bool Invoke(AttackType attackType, AttackParametr[] attackParametrs,AttackData attackData, DefendData defendData,float force, out float modify)
         {
-            // Applies the raw inspector value on every hit, regardless of chance or attack type.
-            modify = damageReduce;
+            // Applies the value scaled by the unit's upgrade on every hit, regardless of chance or attack type.
+            modify = DamageReduce;
             Activate();
             return true;
         }

@@ -32,12 +32,13 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Nature
 
 		/// <summary>
 		/// The slow takes a fraction of the base speed (speed) from the current Speed, clamped to
-		/// 0..base, and then deals the first tick of damage.
+		/// 0..base (attack speed to 0..1.6 × base, as ObjectStats stores it), and then deals the
+		/// first tick of damage.
 		/// </summary>
 		public override void StartEffectTarget (ObjectData user, ObjectData target)
 		{
 			target.Stats.Speed = Mathf.Clamp(target.Stats.Speed - (target.Stats.speed * Percent), 0, target.Stats.speed);
-			target.Stats.AttakSpeed = Mathf.Clamp(target.Stats.AttakSpeed - (target.Stats.attakSpeed * Percent), 0, target.Stats.attakSpeed);
+			target.Stats.AttakSpeed = Mathf.Clamp(target.Stats.AttakSpeed - (target.Stats.attakSpeed * Percent), 0, target.Stats.attakSpeed * 1.6f);
 			target.Target.Hp -= MergeAttack.GetDamage(DPS, AttackType, Parametrs, target.Target.DefendData, AttackData);
 		}
 
@@ -47,12 +48,13 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Nature
 		}
 
 		/// <summary>
-		/// Adds back the same fraction of base speed, clamped so the value never exceeds base.
+		/// Adds back the same fraction of base speed, clamped so the value never exceeds base (1.6 ×
+		/// base for attack speed).
 		/// </summary>
 		public override void EndEffectTarget (ObjectData user, ObjectData target)
 		{
 			target.Stats.Speed = Mathf.Clamp(target.Stats.Speed + (target.Stats.speed * Percent), 0, target.Stats.speed);
-			target.Stats.AttakSpeed = Mathf.Clamp(target.Stats.AttakSpeed + (target.Stats.attakSpeed * Percent), 0, target.Stats.attakSpeed);
+			target.Stats.AttakSpeed = Mathf.Clamp(target.Stats.AttakSpeed + (target.Stats.attakSpeed * Percent), 0, target.Stats.attakSpeed * 1.6f);
 		}
 
         public override ObjectEffect Effect

@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets._Scripts;
+using Assets._Scripts.All;
+using Assets._Scripts.Game;
+using Assets._Scripts.Game.GamePlayer;
+using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.HexPathfinding;
+using Assets._Scripts.Game.OfflineMod;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityStandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Scene 1 as the example builds it, without its bot, so that a test alone places the units that fight.
+    // One battle serves the tests of a class; each clears the field of units before it places its own.
+    public class Battle
+    {
+        public Battle()
+        {
+            Engine.Reset();
+            CrossSettings.BattleSettings = null;
+            Example.ResourceFiles.Register();
+            Example.UnitDatabases.Load();
+            Example.BattleAssets.Register();
+            var battle = typeof(Example.BattleScenes).GetMethod("Battle", BindingFlags.NonPublic | BindingFlags.Static);
+            Engine.RegisterScene(1, "Battle", () =>
+            {
+                battle.Invoke(null, new object[] { true });
+                Object.FindObjectOfType<GameBot>().gameObject.SetActive(false);
+            });
+            SceneManager.LoadScene(1);
+            Engine.Run(2f);
+        }
+
+        public static void ClearField()
+        {
+            foreach (var unit in Object.FindObjectsOfType<Target>().Where(t => !t.IsBuilding && t.Hp > 0)) unit.Hp = 0;
+            Engine.Run(3f);
+            Engine.Errors.Clear();
+        }
+
+        public static GameObject Spawn(string key, byte team, float x, float z) => Spawn(key, team, GridBuilder.Instance.Grid.GetNode(new Vector3(x, 0, z)));
+
+        public static GameObject Spawn(string key, byte team, PathNode node) => NetServices.Instance.GetFreeObject(key, team, node.Index, Quaternion.identity);
+
+        // Runs frames until the effect is raised on the unit, for at most the given seconds.
+        public static bool RunUntilRaised(GameObject unit, ObjectEffect effect, float seconds)
+        {
+            var raised = false;
+            unit.GetComponent<EffectController>().AddTargetEffect += e => raised |= e == effect;
+            for (var t = 0f; t < seconds && !raised; t += 1f / 30f) Engine.Frame(1f / 30f);
+            return raised;
+        }
+    }
+
+    public class SkillsTests : IClassFixture<Battle>
+    {
+        public SkillsTests() => Battle.ClearField();
+
+        [Fact]
+        public void ADryadsSlowPoisonSlowsItsTargetTicksDamageEachSecondAndEndsRestoringItsSpeeds()
+        {
+            var harpooner = Battle.Spawn("Harpooner", 0, 82, 92);
+            var stats = harpooner.GetComponent<ObjectStats>();
+            var target = harpooner.GetComponent<Target>();
+            var dryad = Battle.Spawn("Dryad", 1, 78, 97);
+
+            Assert.True(Battle.RunUntilRaised(harpooner, ObjectEffect.SlowPoison, 15f));
+            dryad.GetComponent<Target>().Hp = 0;
+            // 30 % of the base attack speed off (it is kept at 1.6 times its base); the dryad's web may hold it.
+            Assert.Equal(stats.attakSpeed * 1.3f, stats.AttakSpeed, 3);
+            // It ticks on the next frame, then once a second.
+            Engine.Frame(1f / 30f);
+            var hp = target.Hp;
+            Engine.Run(1.05f);
+            Assert.Equal(hp - 5f, target.Hp, 3);
+
+            Engine.Run(4f);
+            Assert.Equal(stats.speed, stats.Speed);
+            Assert.Equal(stats.attakSpeed * 1.6f, stats.AttakSpeed, 3);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ATreantWithNoFreeHexToSproutOnFightsOn()
+        {
+            var node = GridBuilder.Instance.Grid.GetNode(new Vector3(85, 0, 95));
+            Battle.Spawn("Treant", 1, node);
+            // Myrmidons stand on every neighbouring hex, as units that have stepped onto them hold them.
+            var myrmidons = node.Neighbors.Select(n =>
+            {
+                var target = Battle.Spawn("Myrmidon", 0, n).GetComponent<Target>();
+                n.Set(target);
+                return target;
+            }).ToList();
+
+            Engine.Run(2f);
+            var hp = myrmidons.Sum(m => m.Hp);
+            Engine.Run(6f);
+
+            Assert.True(myrmidons.Sum(m => m.Hp) < hp);
+        }
+
+        [Fact]
+        public void BanishOnAnArtilleryUnitStopsItAndWearsOff()
+        {
+            var catapult = Battle.Spawn("Catapult", 0, 84, 92);
+            var stats = catapult.GetComponent<ObjectStats>();
+            Battle.Spawn("Druid", 1, 80, 96);
+
+            Assert.True(Battle.RunUntilRaised(catapult, ObjectEffect.Banish, 15f));
+            Assert.Equal(0, stats.Speed);
+            Assert.Empty(Engine.Errors);
+            Engine.Run(4.1f);
+            Assert.Equal(stats.speed, stats.Speed);
+        }
+
+        [Fact]
+        public void AKnightsVampiricAuraRaisesItsOwnEffectOnMeleeAllies()
+        {
+            // A knight fights once it nears its target, the enemy castle.
+            var footman = Battle.Spawn("Footman", 0, 57, 108.5f);
+            Battle.Spawn("Knight", 0, 58, 108);
+            var raised = new List<ObjectEffect>();
+            footman.GetComponent<EffectController>().AddTargetEffect += raised.Add;
+
+            Assert.True(Battle.RunUntilRaised(footman, ObjectEffect.VampiricAura, 15f));
+            Assert.DoesNotContain(ObjectEffect.NaturesAura, raised);
+        }
+
+        [Fact]
+        public void HardenedSkinCutsEachHitByItsValueScaledToTheTreantsLevel()
+        {
+            // Level 3 scales a unit's skills by 15 %: the skin's 25 becomes 28.75.
+            CrossSettings.BattleSettings.Opponent.Units["Treant"].level = 3;
+            var treant = Battle.Spawn("Treant", 1, 60, 80).GetComponent<Target>();
+            var spell = new AttackData { Attack = 40, AttackType = AttackType.Spells, Parametrs = new AttackParametr[0], Skills = new IPassiveSkill[0] };
+
+            Assert.Equal(40 - 28.75f, MergeAttack.GetDamage(40, AttackType.Spells, new AttackParametr[0], treant.DefendData, spell), 3);
+            CrossSettings.BattleSettings.Opponent.Units["Treant"].level = 1;
+        }
+    }
+}
