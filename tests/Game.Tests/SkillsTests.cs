@@ -8,6 +8,7 @@ using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.GamePlayer.FightSystem;
 using Assets._Scripts.Game.HexPathfinding;
 using Assets._Scripts.Game.OfflineMod;
+using Assets._Scripts.Game.Ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityStandIn;
@@ -16,7 +17,10 @@ using Xunit;
 namespace Game.Tests
 {
     // Scene 1 as the example builds it, without its bot, so that a test alone places the units that fight.
-    // One battle serves the tests of a class; each clears the field of units before it places its own.
+    // One battle serves the skill and spell tests; each clears the field of units before it places its own.
+    [CollectionDefinition(nameof(Battle))]
+    public class BattleCollection : ICollectionFixture<Battle> { }
+
     public class Battle
     {
         public Battle()
@@ -57,7 +61,8 @@ namespace Game.Tests
         }
     }
 
-    public class SkillsTests : IClassFixture<Battle>
+    [Collection(nameof(Battle))]
+    public class SkillsTests
     {
         public SkillsTests() => Battle.ClearField();
 
@@ -142,6 +147,87 @@ namespace Game.Tests
 
             Assert.Equal(40 - 28.75f, MergeAttack.GetDamage(40, AttackType.Spells, new AttackParametr[0], treant.DefendData, spell), 3);
             CrossSettings.BattleSettings.Opponent.Units["Treant"].level = 1;
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    [Collection(nameof(Battle))]
+    public class SpellsTests
+    {
+        public SpellsTests() => Battle.ClearField();
+
+        static GameObject Button(string name) => Object.FindObjectOfType<GameUiController>().transform.Find("Spells/" + name).gameObject;
+
+        static void Click(GameObject button)
+        {
+            Engine.Pointer(button, PointerEvent.Down);
+            Engine.Pointer(button, PointerEvent.Up);
+            Engine.Pointer(button, PointerEvent.Click);
+            Engine.Frame(1f / 30f);
+        }
+
+        static void Tap(float x, float z)
+        {
+            var screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z));
+            Engine.SetMouse(screen, true);
+            Engine.Frame(1f / 30f);
+            Engine.SetMouse(screen, false);
+            Engine.Frame(1f / 30f);
+        }
+
+        [Fact]
+        public void ASpellComesOffCooldownIsAimedByATapAndCoolsDownAgain()
+        {
+            var bomb = Button("Small bomb Button");
+            var light = bomb.transform.Find("Light").GetComponent<UnityEngine.UI.Image>();
+            var time = bomb.transform.Find("Time").GetComponent<UnityEngine.UI.Text>();
+            // The cooldown counts from the battle's start; the button shows the seconds left, rounded, until it is ready.
+            for (var t = 0f; t < 20f && time.text != ""; t += 0.1f) Engine.Frame(0.1f);
+            Engine.Run(0.5f, 0.1f);
+            var enemies = new[] { Battle.Spawn("Dryad", 1, 108, 78), Battle.Spawn("Dryad", 1, 109, 79) }.Select(d => d.GetComponent<Target>()).ToArray();
+            var friend = Battle.Spawn("Myrmidon", 0, 109, 78).GetComponent<Target>();
+            Click(bomb);
+            Assert.True(light.enabled);
+            var hp = enemies.Select(e => e.Hp).ToArray();
+            Tap(108.5f, 78.5f);
+
+            // The small bomb takes 150 from the enemies where it falls and spares the player's own.
+            Assert.Equal(hp.Select(h => h - 150), enemies.Select(e => e.Hp));
+            Assert.Equal(friend.MaxHp, friend.Hp);
+            Assert.False(light.enabled);
+            Assert.Equal("20", time.text);
+            Click(bomb);
+            Assert.False(light.enabled);
+
+            Engine.Run(20f, 0.1f);
+            Click(bomb);
+            Assert.True(light.enabled);
+            Click(bomb);
+            Assert.False(light.enabled);
+        }
+
+        [Fact]
+        public void TheHealAfterABombHealsByItsStrengthAndTheBuffsEndAfterTheirTime()
+        {
+            var myrmidon = Battle.Spawn("Myrmidon", 0, 90, 90);
+            var target = myrmidon.GetComponent<Target>();
+            var stats = myrmidon.GetComponent<ObjectStats>();
+            var at = myrmidon.transform.position;
+            target.Hp = 100;
+
+            NetServices.Instance.SmallBomb(new Vector3(60, 0, 120));
+            NetServices.Instance.Hill(at);
+            Assert.Equal(300, target.Hp);
+
+            NetServices.Instance.Attack(at);
+            NetServices.Instance.Armor(at);
+            Assert.Equal(stats.maxDamage * 1.3f, stats.MaxDamage, 3);
+            Assert.Equal(stats.defence + 5, stats.Defence);
+            Engine.Run(10.1f);
+            Assert.Equal(stats.maxDamage, stats.MaxDamage, 3);
+            Assert.Equal(stats.defence, stats.Defence);
         }
     }
 }
