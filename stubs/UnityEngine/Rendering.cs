@@ -22,6 +22,7 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
+        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out var value) ? value : 0f;
         public void SetColor(int nameID, Color value) => colors[nameID] = value;
     }
 
