@@ -94,7 +94,7 @@ namespace Example
             Add<GridBuilder>(Obj("Grid", game.transform), ("DatAsset", Resources.Load<TextAsset>("BattleGrid")));
             Add<EffectPool>(Obj("EffectPool", game.transform), ("Prefabs", BattleAssets.Effects), ("localPoolEffects", BattleAssets.LocalEffects));
             var music = Obj("AudioPlayer", game.transform);
-            Add<AudioPlayer>(music, ("audioSettings", new[] { BattleAssets.Audio }), ("musicAudioSources", new[] { Add<AudioSource>(music, ("m_Loop", true)) }));
+            Add<AudioPlayer>(music, ("audioSettings", new[] { BattleAssets.Audio }), ("musicAudioSources", new[] { Add<AudioSource>(music, ("m_Loop", true), ("m_Clip", Placeholders.Clip("Battle Music"))) }));
             var bars = Obj("HpBarsSettings", game.transform);
             Add<HpBarsSettings>(bars, ("Show", Pop(bars, "Show", 0f, 1f)), ("Hide", Pop(bars, "Hide", 1f, 0f)));
             Add<DamageIncreaseScheduler>(Obj("DamageIncreaseScheduler", game.transform), ("TimespanBuffs", new[] { Buff(120, 0.2f), Buff(240, 0.5f), Buff(360, 1f) }));

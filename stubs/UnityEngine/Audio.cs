@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's audio types: an AudioSource keeps its clip, volume and playing state
-// (playing until the clip's length is over, unless it loops); nothing is heard.
+// (playing until the clip's length is over, unless it loops; a clip set in the scene plays on awake); nothing is heard.
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -17,6 +17,7 @@ namespace UnityEngine
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f;
         [SerializeField] bool m_Loop;
+        [SerializeField] bool m_PlayOnAwake = true;
         bool playing;
         float startedAt, offset;
 
@@ -31,6 +32,8 @@ namespace UnityEngine
             get => playing && m_Clip != null && m_Clip.length > 0 ? (offset + Time.time - startedAt) % m_Clip.length : offset;
             set { offset = value; startedAt = Time.time; }
         }
+
+        void OnEnable() { if (m_PlayOnAwake && m_Clip != null) Play(); }
 
         public void Play()
         {

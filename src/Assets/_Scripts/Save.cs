@@ -52,18 +52,18 @@ namespace Assets._Scripts
         public float Sound
         {
             get { return sound; }
-            set { sound = value; if(OnSoundSwithChange != null) OnSoundSwithChange.Invoke(value); }
+            set { sound = value; if(OnSoundSwithChange != null) OnSoundSwithChange.Invoke(value); SaveProgress(); }
         }
         public float Music
         {
             get { return music; }
-            set { music = value; if(OnMusicSwithChange != null) OnMusicSwithChange.Invoke(value); }
+            set { music = value; if(OnMusicSwithChange != null) OnMusicSwithChange.Invoke(value); SaveProgress(); }
         }
 
         public int Coin
         {
             get { return coin; }
-            // Coin and Level save to disk on every change; Pts, Exp, LastLevel and IsVibro do not.
+            // Sound, Music, Coin and Level save to disk on every change; Pts, Exp, LastLevel and IsVibro do not.
             set { coin = value; if (OnCoinCountChange != null) OnCoinCountChange.Invoke(coin); SaveProgress(); }
         }
 

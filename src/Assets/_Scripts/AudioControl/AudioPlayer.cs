@@ -36,7 +36,8 @@ namespace Assets._Scripts.AudioControl
         private readonly AudioSorter _audioSorter = new AudioSorter();
 
         private float[] _musicDefaultVolume;
-        private float _musicVolume;
+        // Music starts at full volume: the music sources play at their own volume until it is set.
+        private float _musicVolume = 1;
         private float _soundsVolume;
      
         private int _criticalCount;
@@ -179,6 +180,21 @@ namespace Assets._Scripts.AudioControl
             _musicDefaultVolume = new float[musicAudioSources.Length];
             for (int i = 0; i < musicAudioSources.Length; i++)
                 _musicDefaultVolume[i] = musicAudioSources[i].volume;
+
+            // The volumes follow the saved settings, and the settings panel's changes to them.
+            SoundsVolume = Save.Instance.Sound;
+            MusicVolume = Save.Instance.Music;
+            Save.Instance.OnSoundSwithChange += OnSoundChange;
+            Save.Instance.OnMusicSwithChange += OnMusicChange;
+        }
+
+        private void OnSoundChange(float value) { SoundsVolume = value; }
+        private void OnMusicChange(float value) { MusicVolume = value; }
+
+        private void OnDestroy()
+        {
+            Save.Instance.OnSoundSwithChange -= OnSoundChange;
+            Save.Instance.OnMusicSwithChange -= OnMusicChange;
         }
 
         private float _nextClearTime;
@@ -320,14 +336,14 @@ namespace Assets._Scripts.AudioControl
         
         /// <summary>
         /// For example, with max distance 40 (1600 squared) and the listener 20 away: 400/1600 =
-        /// 0.25, scaled by the clip's startVolume.
+        /// 0.25, scaled by the clip's startVolume and the sounds volume.
         /// </summary>
         private float CalculateVolume(PlayAudio playAudio)
         {
             var magnitute = (_audioListener.position - playAudio.Posotion).sqrMagnitude;
             if (magnitute >= _maxPlaySqrDistance)
                 return 0;
-            return 1 * _volumeCurve.Evaluate(magnitute/_maxPlaySqrDistance) * playAudio.audioData.startVolume;
+            return SoundsVolume * _volumeCurve.Evaluate(magnitute/_maxPlaySqrDistance) * playAudio.audioData.startVolume;
         }
 
         /// <summary>
