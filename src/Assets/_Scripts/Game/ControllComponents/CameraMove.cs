@@ -25,7 +25,7 @@ namespace Assets._Scripts.Game.ControllComponents
         private float _scaleDist;
         private Vector3 _privInput;
 
-        private int _touchId;
+        private int _touchId = NO_TOUCH;
 
         public void Init()
         {
