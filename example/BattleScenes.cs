@@ -102,6 +102,8 @@ namespace Example
             if (offline) BotOf(Obj("Bot", game.transform));
 
             Screen(ui.transform, economic, cameraMove);
+            // NetServices.Restart has no caller in code: the settings' button sends everyone to "ForRestart".
+            Press("Restart Button", ui.transform.Find("Settings"), services, "Restart");
             Defaults(game);
             Defaults(ui);
         }

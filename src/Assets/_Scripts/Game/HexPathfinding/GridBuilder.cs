@@ -97,7 +97,11 @@ namespace Assets._Scripts.Game.HexPathfinding
         public Grid BuildGrid(Rect rect, float hexCircumcircleRadius)
         {
             var hex = new Hex { R = hexCircumcircleRadius };
-            return _grid = new Grid(rect, hex, true);
+            _grid = new Grid(rect, hex, true);
+            // A built grid's nodes get their neighbours as a loaded one's do (DeserializeGrid).
+            foreach (var node in _grid.PathNodes)
+                node.Neighbors = _grid.GetNodes(node.Index, 1);
+            return _grid;
         }
 
         public void PlaceObject(Collider collider)
