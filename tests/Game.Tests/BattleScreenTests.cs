@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets._Scripts;
+using Assets._Scripts.All;
+using Assets._Scripts.Game;
+using Assets._Scripts.Game.HexPathfinding;
+using Assets._Scripts.Game.Ui;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using Program = Example.Program;
+
+namespace Game.Tests
+{
+    // The battle screen (camera, unit info, tutorial hints), its sounds and the restart path, in scene 1 as the
+    // example builds it, played through the example's typed commands.
+    public class BattleScreenTests
+    {
+        static string Battle(string dataPath = null)
+        {
+            dataPath = dataPath ?? Directory.CreateTempSubdirectory().FullName;
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+            Engine.Reset();
+            CrossSettings.BattleSettings = null;
+            Example.Scenes.Register();
+            SceneManager.LoadScene(1);
+            Engine.Run(2f);
+            return dataPath;
+        }
+
+        static void Type(string command, params object[] args) =>
+            Program.Commands[command].Run(args.Select(a => Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
+
+        // A tap on a world point: the mouse pressed there for a frame, then released.
+        static void Tap(float x, float z)
+        {
+            var screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
+            Engine.SetMouse(screen, true);
+            Engine.Frame(1f / 30f);
+            Engine.SetMouse(screen, false);
+            Engine.Frame(1f / 30f);
+        }
+
+        static void Click(string path) => Engine.Click(Program.Find(path));
+
+        static string TextOf(string path) => Program.Find(path).GetComponent<Text>().text;
+
+        static AudioSource Playing(string clip) => UnityEngine.Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.isPlaying && s.clip.name == clip);
+
+        [Fact]
+        public void ADragPansTheCameraTheBuildButtonEasesItHomeAndATapShowsAUnitsInfo()
+        {
+            Battle();
+            var camera = Camera.main.transform;
+
+            // While the camera eases home it is locked: a finger that landed then doesn't pan it.
+            Click("Build Button");
+            Type("drag", 1000, 360, 200, 360);
+            Engine.Run(2f);
+            Assert.Equal(90f, camera.position.z, 0);
+
+            Type("drag", 1000, 360, 200, 360);
+            Engine.Run(1f);
+            Assert.True(camera.position.z > 110f, "camera at " + camera.position);
+            Click("Build Button");
+            Engine.Run(1.5f);
+            Assert.InRange(camera.position.z, 90f, 92f);
+
+            Tap(104, 80.5f);
+            Engine.Run(0.5f);
+            Assert.Equal("1500 / 1500", TextOf("UI/Char Info/Health"));
+            Assert.Equal("Ground  Air", TextOf("UI/Char Info/Targets"));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void OnceTheBuildPanelClosesTheHintPointsBackAtTheBuildButton()
+        {
+            Battle();
+            Click("Build Button");
+            Engine.Run(1.5f);
+            Tap(111.5f, 73.5f);
+            Engine.Run(0.5f);
+            Assert.True(Program.Find("Tutorial/Hint Pick Card").activeSelf);
+            Click("Card 1");
+            Click("Buy Button");
+            Click("Build Panel/Close Button");
+            Engine.Run(0.5f);
+
+            // as each coin update from 280 on rechecks the hints
+            GameUiController.Instance.CheckTutorialObjects(-1);
+            var hints = GameUiController.Instance.listTutorialObjects.Where(h => h.tutorial_object.activeSelf).Select(h => h.editor_key);
+            Assert.Equal(new[] { "Hint Build Button" }, hints);
+        }
+
+        [Fact]
+        public void SoundsPlayNearTheListenerAtTheSettingsVolumesWhichAreSaved()
+        {
+            Save.Instance.Sound = Save.Instance.Music = 1f;
+            var dataPath = Battle();
+            Assert.Equal(1f, Playing("Battle Music").volume);
+            NetServices.Instance.SmallBomb(new Vector3(120, 0, 85));
+            Assert.NotNull(Playing("SmallBomb"));
+            Engine.Run(1f);
+
+            Click("Settings Button");
+            Type("drag", "Sounds/Area", 1, 0.5, 0, 0.5);
+            Type("drag", "Music/Area", 1, 0.5, 0, 0.5);
+            Click("Settings/Close Button");
+            NetServices.Instance.SmallBomb(new Vector3(120, 0, 85));
+            Assert.Null(Playing("SmallBomb"));
+            Assert.Equal(0f, Playing("Battle Music").volume);
+            Assert.Contains("\"sound\":0.0,\"music\":0.0", File.ReadAllText(System.IO.Path.Combine(dataPath, "SaveData")));
+
+            // The next battle starts at the saved volumes.
+            Battle(dataPath);
+            Assert.Equal(0f, Playing("Battle Music").volume);
+            Save.Instance.Sound = Save.Instance.Music = 1f;
+        }
+
+        [Fact]
+        public void RestartCountsDownInForRestartThenTheTestSceneWalksTheAgentOverItsBuiltGrid()
+        {
+            Battle();
+            Click("Settings Button");
+            Click("Settings/Restart Button");
+            Engine.Run(1.5f);
+            Assert.Equal("ForRestart", SceneManager.GetActiveScene().name);
+            Assert.Equal("28", TextOf("UI/Countdown"));
+
+            Engine.Run(30f, 0.5f);
+            Assert.Equal("Test", SceneManager.GetActiveScene().name);
+            var agent = Program.Find("Agent").transform;
+            var goal = new Vector3(30.5f, 0, 138.6f);
+            var before = Vector3.Distance(agent.position, goal);
+            // 3 units a second (the test grid holds some 10,000 cells, each a collider the mouse's ray checks)
+            Engine.Run(0.5f, 0.1f);
+            Assert.InRange(before - Vector3.Distance(agent.position, goal), 1f, 1.7f);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ABuiltGridsCellsHaveTheirSixNeighboursOneStepAway()
+        {
+            var grid = new GridBuilder().BuildGrid(new Rect(Vector2.zero, Vector2.one * 20), 1f);
+            foreach (var node in new[] { grid.GetNode(5, 5), grid.GetNode(6, 5) })
+            {
+                Assert.Equal(6, node.Neighbors.Length);
+                Assert.All(node.Neighbors, n => Assert.Equal(Mathf.Sqrt(3f), Vector3.Distance(n.Position, node.Position), 3));
+            }
+            // off the grid: the corner cell has two neighbours
+            Assert.Equal(2, grid.GetNode(0, 0).Neighbors.Count(n => n != null));
+        }
+    }
+}
