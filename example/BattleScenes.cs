@@ -340,6 +340,8 @@ namespace Example
             }
             SetAll(panel, ("Music", Slider("Music")), ("Sounds", Slider("Sounds")));
             Press("Surrender Button", go.transform, panel, "OnSurrenderedBtn_Click");
+            // LightFinish has no caller in code: the settings' button ends the battle as the player's win.
+            Press("Finish Button", go.transform, panel, "LightFinish");
             Press("Close Button", go.transform, panel, "Hide");
             return panel;
         }

@@ -18,8 +18,6 @@ namespace Example
         {
             Program.Commands["units"] = ("units [team|name]   (the units and buildings in play: team, health, position, hex, action, effects)", List);
             Program.Commands["cells"] = ("cells   (the free cells of the open build grid: name and position to tap)", Cells);
-            // The settings panel's LightFinish, which no button of the scene calls: it ends the battle as the player's win.
-            Program.Commands["finish"] = ("finish   (the settings panel's LightFinish: the battle ends won)", a => Assets._Scripts.Game.Ui.GameUiController.Instance.SettingsPanel.LightFinish());
         }
 
         // BuildPlace raises a marker, tagged BuildGrid and named "x z", over each free cell of the player's grid.
