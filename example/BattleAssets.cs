@@ -166,7 +166,8 @@ namespace Example
             Add<StaticTarget>(go, ("HpBar", HpBar(go, 2.5f)), ("defType", DefType.Fortired));
             Add<EffectController>(go);
             Add<Timer>(go);
-            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", 1));
+            // Its own cell only: the build cells lie 2.5 apart, so wider footprints would wall in the cells its units spawn on.
+            Add<UnitGrid>(go, ("Offsets", new Vector3[0]));
             Add<BasicPlayerController>(go);
             Stages(go);
             Add<DeathAction>(go, ("orger", 1), ("EndTime", 1f), ("GroundLevel", 0f));
@@ -193,7 +194,9 @@ namespace Example
             Add<MeleeWarriorTarget>(go);
             Add<EffectController>(go);
             Add<Timer>(go);
-            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", castle ? 2 : 1));
+            // Its cell and the ring around it, which leaves free the cells that HexMoveObject sends units through on
+            // their way out of a base: (74,45), (74,46), (32,67), (32,68).
+            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", 1));
             Add<BasicPlayerController>(go);
             Stages(go);
             Add<DeathAction>(go, ("orger", 1), ("EndTime", 1f), ("GroundLevel", 0f));

@@ -1,0 +1,127 @@
+using System.IO;
+using System.Linq;
+using Assets._Scripts.All;
+using Assets._Scripts.Game;
+using Assets._Scripts.Game.GamePlayer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The battle against the bot (scene 1, or the tutorial, 5) played on its own, as the example builds it.
+    public class BattleCoreTests
+    {
+        internal static void Play(int scene, float seconds)
+        {
+            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
+            Engine.Reset();
+            CrossSettings.BattleSettings = null;
+            CrossSettings.RoomName = null;
+            Example.Scenes.Register();
+            SceneManager.LoadScene(scene);
+            Engine.Run(seconds);
+        }
+
+        internal static Target[] InPlay(byte team) => Object.FindObjectsOfType<Target>()
+            .Where(t => t.CommandId == team && t.IsRegistaratedTarget && t.Hex != null && t.transform.position.y < 50f).ToArray();
+
+        internal static string Names(byte team) => string.Join(",", InPlay(team).Select(t => NetServices.NameToKey(t.name)).OrderBy(n => n));
+
+        internal static string Text(string path) => Example.Program.Find(path).GetComponent<Text>().text;
+
+        [Fact]
+        public void PlayedOnItsOwnTheBattleStartsOfflineWithBothBasesAndTheEconomy()
+        {
+            Play(1, 1f);
+
+            Assert.Equal(UserData.RaceType.Naga, CrossSettings.BattleSettings.Player.Race);
+            Assert.Equal(UserData.RaceType.Nature, CrossSettings.BattleSettings.Opponent.Race);
+            Assert.True(PhotonNetwork.offlineMode);
+            Assert.Equal(1, PhotonNetwork.room.PlayerCount);
+            Assert.Equal("Amphibian_Tower,Amphibian_Tower,Castle_AMPHIBIAN", Names(0));
+            Assert.Equal("Castle_NATURALS,Nature_Tower,Nature_Tower", Names(1));
+            // the towers stand on the cells that BuildPlace names, the castles on their build grid's centre
+            Assert.Equal(new[] { (69, 46), (72, 50) }, InPlay(0).Where(t => t.name.Contains("Tower")).Select(t => (t.Hex.Index.W, t.Hex.Index.L)).OrderBy(i => i));
+
+            // After 5 s the economy adds 8 gold a second to each side.
+            Assert.Equal("300", Text("UI/Coins"));
+            Engine.Run(7f);
+            Assert.InRange(float.Parse(Text("UI/Coins")), 300 + 8, 300 + 8 * 3);
+            Assert.Empty(Engine.Errors);
+        }
+        [Fact]
+        public void TheEconomyPaysGoldAndBattlePointsOverTimeAndForKills()
+        {
+            Play(1, 1f);
+            var economic = Object.FindObjectOfType<Economic>();
+            // 8 gold a second after 5 s; a battle point every 15 s.
+            Engine.Run(20f);
+            Assert.Equal(1, economic.CommandBattlePoints[0]);
+            Assert.InRange(economic.CommandCoins[0], 300 + 8 * 13, 300 + 8 * 16);
+            Assert.Equal(economic.CommandCoins[0].ToString(), Text("UI/Coins"));
+
+            // A tower brings its killers 150, a unit a sixtieth of its building's price (a Treant Grove's 100, so 1).
+            var coins = economic.CommandCoins[0];
+            var tower = InPlay(1).First(t => t.name.Contains("Tower"));
+            tower.Hp = 600;
+            Engine.Frame(0.1f);
+            tower.Hp = 0;
+            var treant = NetServices.Instance.GetFreeObject("Treant", 1, new Assets._Scripts.Game.HexPathfinding.Index(40, 60), Quaternion.identity).GetComponent<Target>();
+            treant.Hp = 0;
+            Engine.Run(5f);
+            Assert.DoesNotContain(tower, InPlay(1));
+            Assert.DoesNotContain(treant, InPlay(1));
+            // (the economy's own 8 a second aside)
+            Assert.Equal((150 + 100 / 60) % 8, (economic.CommandCoins[0] - coins) % 8);
+        }
+
+        [Fact]
+        public void ABuildingIsPlacedOnAFreeCellForItsPriceAndSpawnsItsUnitsButNotWhenGoldIsShort()
+        {
+            Play(1, 1f);
+            Engine.Click(Example.Program.Find("UI/Build Button"));
+            Engine.Run(1.5f);
+            var cell = Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("BuildGrid") && c.name == "-2 0").transform.position;
+            var screen = Camera.main.WorldToScreenPoint(cell - new Vector3(0, 3.5f, 0));
+            Engine.SetMouse(screen, true);
+            Engine.Frame(0.1f);
+            Engine.SetMouse(screen, false);
+            Engine.Run(0.3f);
+            Engine.Click(Example.Program.Find("Build Panel/Card 1"));
+            Assert.Equal("Myrmidon", Text("Build Panel/Info/Name"));
+            Engine.Click(Example.Program.Find("Info/Buy Button"));
+            Engine.Run(0.6f);
+
+            Assert.Equal("200", Text("UI/Coins"));
+            var pool = InPlay(0).Single(t => t.name.Contains("Spawning Pool"));
+            Assert.Equal((cell.x, cell.z), (pool.transform.position.x, pool.transform.position.z));
+            // two Myrmidons half a second apart, two more each 100 / 14 = 7 s, which the building's progress counts down
+            Assert.Equal(2, InPlay(0).Count(t => t.name.Contains("Myrmidon")));
+            Engine.Run(3.4f);
+            Assert.Equal("3s.", pool.GetComponentsInChildren<TextMesh>()[0].text);
+            Engine.Run(4f);
+            Assert.Equal(4, InPlay(0).Count(t => t.name.Contains("Myrmidon")));
+
+            // With 50 gold the Spawning Pool's buy button stays off, and a press builds nothing.
+            Object.FindObjectOfType<Economic>().ChangeCommandCoins(0, 50);
+            Engine.Click(Example.Program.Find("UI/Build Button"));
+            Engine.Run(1.5f);
+            screen = Camera.main.WorldToScreenPoint(Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("BuildGrid") && c.transform.position.y < 50).transform.position - new Vector3(0, 3.5f, 0));
+            Engine.SetMouse(screen, true);
+            Engine.Frame(0.1f);
+            Engine.SetMouse(screen, false);
+            Engine.Run(0.3f);
+            Engine.Click(Example.Program.Find("Build Panel/Card 1"));
+            var buy = Example.Program.Find("Info/Buy Button");
+            Assert.False(buy.GetComponent<Button>().interactable);
+            Engine.Click(buy);
+            Engine.Frame(0.1f);
+            Assert.Single(InPlay(0), t => t.name.Contains("Spawning Pool"));
+            Assert.InRange(float.Parse(Text("UI/Coins")), 50, 99);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+}
