@@ -101,7 +101,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
 			for (int i = 0; i < offset.Length; i++) 
 			{
-				var index = node.PathNodesOffsets[offset[i]];
+				var index = node.Index + node.PathNodesOffsets[offset[i]];
 				bool isMathed = false;
 				for (int j = 0; j < count; j++) 
 				{
@@ -264,6 +264,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
 		public void Init()
 		{
+			Matching = new SelectPredicate(this);
 			var ct = GetComponent<Target>();
 			Current = (IDynamicTarget)ct;
 			Registration (Current);

@@ -133,11 +133,11 @@ namespace Assets._Scripts.Game.HexPathfinding
             {
                 _pathNodes = value;
                 // Rebuilds the steps from the assigned nodes, taking the distance between [0,0]
-                // and [0,1] as 2r. This needs at least two rows and writes r back into
-                // HexSettings.
-                _widthStepSize = (_pathNodes[0, 0].Position - _pathNodes[0, 1].Position).magnitude;
-                HexSettings.r = _widthStepSize / 2;
-                _lengthStepSize = HexSettings.R * 1.5f;
+                // and [0,1], the length step, as 2r. This needs at least two rows and writes r
+                // back into HexSettings.
+                _lengthStepSize = (_pathNodes[0, 0].Position - _pathNodes[0, 1].Position).magnitude;
+                HexSettings.r = _lengthStepSize / 2;
+                _widthStepSize = HexSettings.R * 1.5f;
             }
         }
 

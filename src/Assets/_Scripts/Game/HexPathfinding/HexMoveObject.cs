@@ -241,7 +241,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
                 for (int i = 0, j = 0; i < _goal.Length && j < _overlaped.Length; j++)
                 {
-                    if (_overlaped[j].IsLock || !_overlaped[j].IsEmpty(Target, MoveLevel))
+                    if (_overlaped[j] == null || _overlaped[j].IsLock || !_overlaped[j].IsEmpty(Target, MoveLevel))
                         continue;
 
                     _goal[i++] = _overlaped[j];
@@ -287,7 +287,8 @@ namespace Assets._Scripts.Game.HexPathfinding
                     return target;
                 }
 
-                if (node.IsLock)
+                // Cells off the grid's edge are null.
+                if (node == null || node.IsLock)
                 {
                     continue;
                 }
@@ -311,9 +312,10 @@ namespace Assets._Scripts.Game.HexPathfinding
 
                     if (bMoveLevel && Target.DefendData.Stats.IsGroundAttacker || !bMoveLevel && Target.DefendData.Stats.IsAirAttacker)
                     {
-                        if (TargetSystem.TargetObject.IsBuilding && notEmptyNode.IsBuilding
+                        // A unit left without a target only goes round the enemy.
+                        if (TargetSystem.TargetObject != null && (TargetSystem.TargetObject.IsBuilding && notEmptyNode.IsBuilding
                         || TargetSystem.TargetObject.IsBuilding && !notEmptyNode.IsBuilding
-                        ||notEmptyNode == (Target) TargetSystem.TargetObject)
+                        ||notEmptyNode == (Target) TargetSystem.TargetObject))
                         {
                             return node;
                         }

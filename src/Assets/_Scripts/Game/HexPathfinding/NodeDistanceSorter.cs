@@ -36,7 +36,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
             if (temp == null)
             {
-                return -1;
+                return temp2 == null ? 0 : -1;
             }
 
             if (temp2 == null)

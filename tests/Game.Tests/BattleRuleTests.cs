@@ -1,0 +1,65 @@
+using System.Linq;
+using Assets._Scripts.Game;
+using Assets._Scripts.Game.GamePlayer;
+using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.GamePlayer.OrderableActions;
+using Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills;
+using Assets._Scripts.Game.HexPathfinding;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+using static Game.Tests.BattleCoreTests;
+
+namespace Game.Tests
+{
+    // The grid, path finding and targeting rules the battle's units rest on.
+    public class BattleRuleTests
+    {
+        static Target Spawn(string key, byte team, int w, int l) =>
+            NetServices.Instance.GetFreeObject(key, team, new Index(w, l), Quaternion.identity).GetComponent<Target>();
+
+        [Fact]
+        public void TheLoadedGridPutsEachIndexWhereItsNodeStands()
+        {
+            Play(1, 0.1f);
+            var grid = GridBuilder.Instance.Grid;
+            foreach (var (w, l) in new[] { (0, 1), (45, 40), (46, 40), (90, 80) })
+                Assert.True((grid.GetIndexPosition(w, l) - grid.GetNode(w, l).Position).magnitude < 0.001f, w + " " + l);
+        }
+
+        [Fact]
+        public void AUnitWalledInAtTheGridsEdgeFindsItsWayRound()
+        {
+            Play(1, 1f);
+            // Only the cell behind it, away from its target, is left open; two of its neighbours are off the grid.
+            var start = GridBuilder.Instance.Grid.GetNode(0, 40);
+            var castle = InPlay(0).First(t => t.name.Contains("Castle"));
+            foreach (var node in start.Neighbors.Where(n => n != null && !(n.Index.W == 0 && n.Index.L == 39))) node.Set(castle);
+
+            var unit = Spawn("Myrmidon", 0, 0, 40);
+            Engine.Run(3f);
+
+            Assert.True(unit.Hex.Index.W >= 2, unit.Hex.Index.ToString());
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AnArtilleryUnitFindsEnemiesRoundItsCellAndCanBeBanished()
+        {
+            Play(1, 1f);
+            var catapult = Spawn("Catapult", 0, 45, 40);
+            var grove = Spawn("Treant Grove", 1, 46, 40);
+            var found = new Target[4];
+            var offsets = new[] { new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1), new Vector3(-1, 0, 0), new Vector3(0, -1, 0), new Vector3(0, 0, -1) };
+            Assert.Equal(1, catapult.GetComponent<TargetSystem>().GetEnamyesInArea(catapult.Hex.Index, 2f, offsets, found));
+            Assert.Same(grove, found[0]);
+
+            var druid = Spawn("Druid", 1, 46, 41);
+            var banish = druid.GetComponent<Banish>();
+            MergeAttack.SetSkillDamage(banish.AttackData, catapult.DefendData, banish);
+            Engine.Frame(0.1f);
+            Assert.Equal(0, catapult.DefendData.Stats.Speed);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+}
