@@ -1,8 +1,11 @@
 using System.IO;
 using System.Linq;
+using Assets._Scripts;
 using Assets._Scripts.All;
 using Assets._Scripts.Game;
 using Assets._Scripts.Game.GamePlayer;
+using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.HexPathfinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -121,6 +124,35 @@ namespace Game.Tests
             Engine.Frame(0.1f);
             Assert.Single(InPlay(0), t => t.name.Contains("Spawning Pool"));
             Assert.InRange(float.Parse(Text("UI/Coins")), 50, 99);
+            Assert.Empty(Engine.Errors);
+        }
+        [Fact]
+        public void UnitsWalkToTheirEnemyAndFightUntilTheDeadGoBackToThePoolAsABuildingFalls()
+        {
+            Play(1, 0.6f);
+            // the bot kept from building for this fight
+            Object.FindObjectOfType<Economic>().ChangeCommandCoins(1, 0);
+            var myrmidon = NetServices.Instance.GetFreeObject("Myrmidon", 0, new Index(60, 48), Quaternion.identity).GetComponent<Target>();
+            var dryad = NetServices.Instance.GetFreeObject("Dryad", 1, new Index(60, 52), Quaternion.identity);
+            Engine.Run(8f);
+            // The Myrmidon walks up to the Dryad, whose arrows hit it meanwhile.
+            Assert.True(myrmidon.Hex.Index.L > 48);
+            Assert.InRange(myrmidon.Hp, 1, 439);
+            Engine.Run(12f);
+            Assert.True(myrmidon.Hp > 0);
+            Assert.True(dryad.transform.position.y > 50);
+            Assert.Same(dryad, NetServices.Instance.GetFreeObject("Dryad", 1, new Index(40, 60), Quaternion.identity));
+
+            // A building shows its damaged model below half its health, and leaves its ruin when it falls.
+            var bastion = NetServices.Instance.GetFreeObject("Coral Bastion", 1, new Index(70, 30), Quaternion.identity).GetComponent<Target>();
+            var blow = new AttackData { Attack = 500, AttackType = AttackType.Siege, Parametrs = new AttackParametr[0], Skills = new IPassiveSkill[0] };
+            MergeAttack.SetDamage(blow, bastion.DefendData);
+            Engine.Frame(0.1f);
+            Assert.True(bastion.transform.Find("Damaged Model").gameObject.activeSelf);
+            MergeAttack.SetDamage(blow, bastion.DefendData);
+            Engine.Run(1.5f);
+            Assert.True(bastion.transform.position.y > 50);
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Ruin" && t.parent == null && t.gameObject.activeSelf);
             Assert.Empty(Engine.Errors);
         }
     }
