@@ -97,7 +97,7 @@ namespace Example
                     ("SpeedToStartAnimation", stats.speed), ("audioTag", Tag("Step")));
             if (stats.maxDamage > 0) Attack(go, data);
             if (data.linkedKey != "")
-                Add<ObjectUpgrader>(go, ("Levels", new[] { Upgrade(40, 3, 0), Upgrade(60, 4, 1), Upgrade(80, 6, 1) }));
+                Add<ObjectUpgrader>(go, ("Levels", new[] { Upgrade(40, 3, 0), Upgrade(60, 4, 1), Upgrade(80, 6, 1) }), ("UpgradeButton", UpgradeButton(go)));
             Add<Animator>(go);
             Add<ObjectMoveSync>(go);
             Add<ObjectAnimatorSync>(go);
@@ -137,6 +137,14 @@ namespace Example
                 Add<RangedAttackActionWithEmitEffect>(go, fields.ToArray());
             }
             else Add<RangedAttackAction>(go, fields.ToArray());
+        }
+
+        // The world button over the unit's head that upgrades its type (a tap on it: `tap x z 2.5`, 2.5 above the ground).
+        static UpgradeButton UpgradeButton(GameObject owner)
+        {
+            var go = Obj("Upgrade Button", owner.transform, new Vector3(0, 2.1f, 0));
+            Add<BoxCollider>(go, ("m_Size", new Vector3(1, 0.5f, 1)));
+            return Add<UpgradeButton>(go);
         }
 
         static UnitUpgrade Upgrade(float hp, float damage, float defence) => new UnitUpgrade

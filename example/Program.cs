@@ -85,7 +85,7 @@ namespace Example
             Commands["wait"] = ("wait <seconds>   (game time)", a => waitUntil = Time.time + float.Parse(a[0], CultureInfo.InvariantCulture));
             Commands["show"] = ("show [path]   (the active objects, their texts, values and images)", a => Show(a.Length > 0 ? string.Join(" ", a) : null));
             Commands["click"] = ("click <path>   (a UI element, by its path or the end of it)", a => Click(string.Join(" ", a)));
-            Commands["tap"] = ("tap <x> <z>   (a point of the world, through the main camera)", a => Tap(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture)));
+            Commands["tap"] = ("tap <x> <z> [y]   (a point of the world, through the main camera; y 0 is the ground)", a => Tap(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture), a.Length > 2 ? float.Parse(a[2], CultureInfo.InvariantCulture) : 0f));
             Commands["answer"] = ("answer   (the open native dialog's button)", a => Console.WriteLine(AndroidDialogs.Answer() ? "answered" : "no dialog is open"));
             Commands["menu"] = ("menu <path> : <item>   (a component's [ContextMenu] item, as the editor runs it)", a => ContextMenu(string.Join(" ", a)));
         }
@@ -113,10 +113,10 @@ namespace Example
         }
 
         // Presses and releases the mouse over a world point, one frame each, as a tap does.
-        static void Tap(float x, float z)
+        static void Tap(float x, float z, float y)
         {
             var camera = Camera.main ?? throw new InvalidOperationException("no main camera");
-            var screen = camera.WorldToScreenPoint(new Vector3(x, 0f, z));
+            var screen = camera.WorldToScreenPoint(new Vector3(x, y, z));
             Engine.SetMouse(screen, true);
             Engine.Frame(Step);
             Engine.SetMouse(screen, false);

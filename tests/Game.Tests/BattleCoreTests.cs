@@ -155,5 +155,25 @@ namespace Game.Tests
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Ruin" && t.parent == null && t.gameObject.activeSelf);
             Assert.Empty(Engine.Errors);
         }
+        [Fact]
+        public void TheUpgradeButtonOverAUnitUpgradesEveryUnitOfItsTypeOnItsSide()
+        {
+            Play(1, 1f);
+            var first = NetServices.Instance.GetFreeObject("Myrmidon", 0, new Index(70, 40), Quaternion.identity).GetComponent<ObjectUpgrader>();
+            var second = NetServices.Instance.GetFreeObject("Myrmidon", 0, new Index(72, 36), Quaternion.identity).GetComponent<ObjectStats>();
+            var enemy = NetServices.Instance.GetFreeObject("Myrmidon", 1, new Index(40, 60), Quaternion.identity).GetComponent<ObjectStats>();
+
+            var screen = Camera.main.WorldToScreenPoint(first.UpgradeButton.transform.position);
+            Engine.SetMouse(screen, true);
+            Engine.Frame(0.05f);
+            Engine.SetMouse(screen, false);
+            Engine.Frame(0.05f);
+
+            // the first of its levels: 40 more health, 3 more damage
+            Assert.Equal((440 + 40, 19 + 3), (first.GetComponent<ObjectStats>().Hp, first.GetComponent<ObjectStats>().MinDamage));
+            Assert.Equal((440 + 40, 19 + 3), (second.Hp, second.MinDamage));
+            Assert.Equal(19, enemy.MinDamage);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

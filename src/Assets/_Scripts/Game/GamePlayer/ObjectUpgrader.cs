@@ -66,6 +66,9 @@ namespace Assets._Scripts.Game.GamePlayer {
                     if(_upgradeLevel >= Levels.Length) {
                         return;
                     }
+                    // The whole unit type of the player's team is upgraded, by its index in
+                    // NetServices.Prefabs.
+                    NetServices.Instance.UpgradeUnit(System.Array.FindIndex(NetServices.Instance.Prefabs, p => p.name == NetServices.NameToKey(name)));
                 };
             }
             
