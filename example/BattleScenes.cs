@@ -1,7 +1,7 @@
 // The battle scenes as the scene files would hold them: 1 (against the bot, offline), 2 (online, over Photon),
-// and the restart path's "ForRestart" and "Test". The game's controller, network service, economy, build
-// place, camera, effect pool, audio and bot sit under "Game"; the screen ("UI") holds the HUD, the spell and
-// build buttons, the build panel with its cards, the unit info, the settings and the result panels.
+// the restart path's "ForRestart" and "Test", and 5, the tutorial (TutorialBot.cs). The game's controller, network
+// service, economy, build place, camera, effect pool, audio and bot sit under "Game"; the screen ("UI") holds the
+// HUD, the spell and build buttons, the build panel with its cards, the unit info, the settings and the result panels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,14 +37,16 @@ namespace Example
         internal static void Register()
         {
             BattleAssets.Register();
+            TutorialBot.Register();
             UnitsCommand.Add();
             UnityStandIn.Engine.RegisterScene(1, "Battle", () => Battle(true));
             UnityStandIn.Engine.RegisterScene(2, "Online Battle", () => Battle(false));
             UnityStandIn.Engine.RegisterScene(3, "ForRestart", Restart);
             UnityStandIn.Engine.RegisterScene(4, "Test", TestScene);
+            UnityStandIn.Engine.RegisterScene(5, "Tutorial", () => Battle(true, true));
         }
 
-        static void Battle(bool offline)
+        static void Battle(bool offline, bool tutorial = false)
         {
             MainCamera();
             Add<EventSystem>(Obj("EventSystem"));
@@ -97,7 +99,8 @@ namespace Example
             Add<HpBarsSettings>(bars, ("Show", Pop(bars, "Show", 0f, 1f)), ("Hide", Pop(bars, "Hide", 1f, 0f)));
             Add<DamageIncreaseScheduler>(Obj("DamageIncreaseScheduler", game.transform), ("TimespanBuffs", new[] { Buff(120, 0.2f), Buff(240, 0.5f), Buff(360, 1f) }));
             Add<GameStatusSenderToServer>(Obj("GameStatusSender", game.transform));
-            if (offline) BotOf(Obj("Bot", game.transform));
+            if (tutorial) TutorialBot.Add(Obj("Bot", game.transform));
+            else if (offline) BotOf(Obj("Bot", game.transform));
 
             Screen(ui.transform, economic, cameraMove);
             Defaults(game);

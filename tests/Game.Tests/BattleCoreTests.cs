@@ -17,12 +17,14 @@ namespace Game.Tests
     // The battle against the bot (scene 1, or the tutorial, 5) played on its own, as the example builds it.
     public class BattleCoreTests
     {
-        internal static void Play(int scene, float seconds)
+        internal static void Play(int scene, float seconds, int wins = 0, int winRate = 0)
         {
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
             Engine.Reset();
             CrossSettings.BattleSettings = null;
             CrossSettings.RoomName = null;
+            PlayerPrefs.SetInt("Statistic_CountOfWins", wins);
+            PlayerPrefs.SetInt("WinRate", winRate);
             Example.Scenes.Register();
             SceneManager.LoadScene(scene);
             Engine.Run(seconds);
@@ -173,6 +175,46 @@ namespace Game.Tests
             Assert.Equal((440 + 40, 19 + 3), (first.GetComponent<ObjectStats>().Hp, first.GetComponent<ObjectStats>().MinDamage));
             Assert.Equal((440 + 40, 19 + 3), (second.Hp, second.MinDamage));
             Assert.Equal(19, enemy.MinDamage);
+            Assert.Empty(Engine.Errors);
+        }
+        [Fact]
+        public void TheBotAnswersThePlayersBuildingAndBuildsFromItsCoins()
+        {
+            Play(1, 1.5f);
+            var economic = Object.FindObjectOfType<Economic>();
+            var bot = CrossSettings.BattleSettings.Opponent.Units;
+            Target[] Built() => InPlay(1).Where(t => t.IsBuilding && bot[NetServices.NameToKey(t.name)].UnitData.linkedKey != "").ToArray();
+            int Price(Target building) => bot[NetServices.NameToKey(building.name)].UnitData.gold;
+
+            // The player's Myrmidons are answered at once by ranged units: a Dryad Glade or a Spider Lair.
+            NetServices.Instance.GetFreeObject("Spawning Pool", 0, new Index(74, 42), Quaternion.identity);
+            var answer = Assert.Single(Built());
+            Assert.Contains(NetServices.NameToKey(answer.name), new[] { "Dryad Glade", "Spider Lair" });
+            Assert.Equal(300 - Price(answer), economic.CommandCoins[1]);
+
+            economic.ChangeCommandCoins(1, 400);
+            var next = Built().Single(t => t != answer);
+            Assert.Equal(400 - Price(next), economic.CommandCoins[1]);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AnUltraEasyBotBuildsWhatCostsNoBattlePoints()
+        {
+            // six wins and a win rate of -3 make the bot UltraEasy
+            Play(1, 1.5f, 6, -3);
+            Object.FindObjectOfType<Economic>().ChangeCommandCoins(1, 1000);
+            Assert.Contains(InPlay(1), t => t.IsBuilding && CrossSettings.BattleSettings.Opponent.Units[NetServices.NameToKey(t.name)].UnitData.linkedKey != "");
+        }
+
+        [Fact]
+        public void TheTutorialBotRaisesItsBuildingsOnItsSchedule()
+        {
+            // played on its own: the player Naga, so StudyBot follows its Naga schedule of Nature buildings
+            Play(5, 9.5f);
+            Assert.Equal("Castle_NATURALS,Nature_Tower,Nature_Tower", Names(1));
+            Engine.Run(1f);
+            Assert.Equal("Castle_NATURALS,Nature_Tower,Nature_Tower,Treant Grove", Names(1).Replace(",Treant,Treant", ""));
             Assert.Empty(Engine.Errors);
         }
     }

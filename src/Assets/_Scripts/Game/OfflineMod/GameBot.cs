@@ -527,6 +527,7 @@ namespace Assets._Scripts.Game.OfflineMod
                 {
                     return false;
                 }
+                return true;
             } else
             {
                 return true;
