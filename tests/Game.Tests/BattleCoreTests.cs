@@ -5,6 +5,7 @@ using Assets._Scripts.All;
 using Assets._Scripts.Game;
 using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills;
 using Assets._Scripts.Game.HexPathfinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,14 +18,21 @@ namespace Game.Tests
     // The battle against the bot (scene 1, or the tutorial, 5) played on its own, as the example builds it.
     public class BattleCoreTests
     {
-        internal static void Play(int scene, float seconds, int wins = 0, int winRate = 0)
+        // wins and win rate as PlayerPrefs hold them; by default none, as for a new player (an AbsoluteEasy bot)
+        internal static void Play(int scene, float seconds, int? wins = null, int winRate = 0)
         {
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
             Engine.Reset();
             CrossSettings.BattleSettings = null;
             CrossSettings.RoomName = null;
-            PlayerPrefs.SetInt("Statistic_CountOfWins", wins);
-            PlayerPrefs.SetInt("WinRate", winRate);
+            // what a scene unload clears in Unity
+            TargetSystem.Targets.Clear();
+            RessurectionActions.RessurectionList.Clear();
+            if (wins != null)
+            {
+                PlayerPrefs.SetInt("Statistic_CountOfWins", wins.Value);
+                PlayerPrefs.SetInt("WinRate", winRate);
+            }
             Example.Scenes.Register();
             SceneManager.LoadScene(scene);
             Engine.Run(seconds);
@@ -68,19 +76,19 @@ namespace Game.Tests
             Assert.InRange(economic.CommandCoins[0], 300 + 8 * 13, 300 + 8 * 16);
             Assert.Equal(economic.CommandCoins[0].ToString(), Text("UI/Coins"));
 
-            // A tower brings its killers 150, a unit a sixtieth of its building's price (a Treant Grove's 100, so 1).
+            // A tower brings its killers 150, a unit a sixtieth of its building's price (a Dryad Glade's 140, so 2).
             var coins = economic.CommandCoins[0];
             var tower = InPlay(1).First(t => t.name.Contains("Tower"));
             tower.Hp = 600;
             Engine.Frame(0.1f);
             tower.Hp = 0;
-            var treant = NetServices.Instance.GetFreeObject("Treant", 1, new Assets._Scripts.Game.HexPathfinding.Index(40, 60), Quaternion.identity).GetComponent<Target>();
-            treant.Hp = 0;
+            var dryad = NetServices.Instance.GetFreeObject("Dryad", 1, new Index(70, 44), Quaternion.identity).GetComponent<Target>();
+            dryad.Hp = 0;
             Engine.Run(5f);
             Assert.DoesNotContain(tower, InPlay(1));
-            Assert.DoesNotContain(treant, InPlay(1));
+            Assert.DoesNotContain(dryad, InPlay(1));
             // (the economy's own 8 a second aside)
-            Assert.Equal((150 + 100 / 60) % 8, (economic.CommandCoins[0] - coins) % 8);
+            Assert.Equal((150 + 140 / 60) % 8, (economic.CommandCoins[0] - coins) % 8);
         }
 
         [Fact]
@@ -132,18 +140,18 @@ namespace Game.Tests
         public void UnitsWalkToTheirEnemyAndFightUntilTheDeadGoBackToThePoolAsABuildingFalls()
         {
             Play(1, 0.6f);
-            // the bot kept from building for this fight
+            // the bot kept from building for this fight; its units, like any new player's bot's, have a fifth of their health
             Object.FindObjectOfType<Economic>().ChangeCommandCoins(1, 0);
             var myrmidon = NetServices.Instance.GetFreeObject("Myrmidon", 0, new Index(60, 48), Quaternion.identity).GetComponent<Target>();
-            var dryad = NetServices.Instance.GetFreeObject("Dryad", 1, new Index(60, 52), Quaternion.identity);
+            var harpooner = NetServices.Instance.GetFreeObject("Harpooner", 1, new Index(60, 52), Quaternion.identity);
             Engine.Run(8f);
-            // The Myrmidon walks up to the Dryad, whose arrows hit it meanwhile.
+            // The Myrmidon walks up to the Harpooner, whose harpoons hit it meanwhile.
             Assert.True(myrmidon.Hex.Index.L > 48);
             Assert.InRange(myrmidon.Hp, 1, 439);
-            Engine.Run(12f);
+            for (var second = 0; second < 30 && harpooner.transform.position.y < 50; second++) Engine.Run(1f);
             Assert.True(myrmidon.Hp > 0);
-            Assert.True(dryad.transform.position.y > 50);
-            Assert.Same(dryad, NetServices.Instance.GetFreeObject("Dryad", 1, new Index(40, 60), Quaternion.identity));
+            Assert.True(harpooner.transform.position.y > 50);
+            Assert.Same(harpooner, NetServices.Instance.GetFreeObject("Harpooner", 1, new Index(40, 60), Quaternion.identity));
 
             // A building shows its damaged model below half its health, and leaves its ruin when it falls.
             var bastion = NetServices.Instance.GetFreeObject("Coral Bastion", 1, new Index(70, 30), Quaternion.identity).GetComponent<Target>();
