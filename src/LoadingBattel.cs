@@ -97,8 +97,16 @@ public class LoadingBattel : MonoBehaviour
 		nextProgress = progress;
 	}
 
+	/// <summary>
+	/// Like SetProgress, does nothing when no menu made the overlay (a battle scene played on its
+	/// own).
+	/// </summary>
 	public static void GoToMenu()
 	{
+		if (myAddress == null)
+		{
+			return;
+		}
 		myAddress.Show(false);
 		myAddress.SetProgres(1f);
 	}

@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Assets._Scripts.All;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityStandIn;
+using Object = UnityEngine.Object;
+using Xunit;
+using static Game.Tests.BattleCoreTests;
+
+namespace Game.Tests
+{
+    [Collection(nameof(GameServerFixture))]
+    public class BattleEndTests
+    {
+        static string Reply(RequestController.Request request, params Parametr[] parameters)
+        {
+            string reply = null;
+            RequestController.Send(request, r => reply = r, parameters);
+            var clock = Stopwatch.StartNew();
+            while (reply == null && clock.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                Engine.Frame(1f / 30f);
+                Thread.Sleep(5);
+            }
+            return reply;
+        }
+
+        [Fact]
+        public void DestroyingTheEnemyCastleWinsSendsTheResultKeepsTheRoomAndGoesBackToTheMenu()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
+            Engine.Reset();
+            CrossSettings.BattleSettings = null;
+            // the menu comes back as an empty scene here
+            Engine.RegisterScene(0, "MainMenu", () => new GameObject("Menu"));
+            // RequestController's coroutine host, made once per process, went with the reset
+            var helper = new GameObject("Helper_RequestController");
+            Object.DontDestroyOnLoad(helper);
+            RequestController.Helper = (MonoBehaviour)helper.AddComponent(typeof(RequestController).GetNestedType("Help", System.Reflection.BindingFlags.NonPublic));
+            Example.Scenes.Register();
+            // As the menu does: the device is known to the server, which opens a room for a bot battle.
+            Reply(RequestController.Request.PlayerInit);
+            CrossSettings.RoomName = Boomlagoon.JSON.JSONObject.Parse(Reply(RequestController.Request.ConnectBot)).GetString("roomKey");
+            SceneManager.LoadScene(1);
+            Engine.Run(1f);
+            Assert.Equal(CrossSettings.RoomName, PlayerPrefs.GetString("HashRoomKey"));
+
+            var castle = InPlay(1).Single(t => t.name.Contains("Castle"));
+            castle.Hp = 1000;
+            Engine.Frame(0.1f);
+            castle.Hp = 0;
+            Engine.Run(4.5f);
+            Assert.True(Example.Program.Find("UI/Win Panel").activeSelf);
+            Engine.Run(3.5f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+
+            // The server has the win: the reward, asked for by the kept room key, brings a chest.
+            var reward = Boomlagoon.JSON.JSONObject.Parse(Reply(RequestController.Request.GetChest, new Parametr { Key = "roomKey", Value = PlayerPrefs.GetString("HashRoomKey") }));
+            Assert.True(reward.ContainsKey("chestInfo"), reward.ToString());
+            Assert.Empty(Engine.Errors);
+        }
+    }
+}
