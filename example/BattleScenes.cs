@@ -39,14 +39,19 @@ namespace Example
             BattleAssets.Register();
             TutorialBot.Register();
             UnitsCommand.Add();
+            DragCommand.Add();
+            ScreenCommands.Add();
             UnityStandIn.Engine.RegisterScene(1, "Battle", () => Battle(true));
             UnityStandIn.Engine.RegisterScene(2, "Online Battle", () => Battle(false));
             UnityStandIn.Engine.RegisterScene(3, "ForRestart", Restart);
             UnityStandIn.Engine.RegisterScene(4, "Test", TestScene);
-            UnityStandIn.Engine.RegisterScene(5, "Tutorial", () => Battle(true, true));
+            UnityStandIn.Engine.RegisterScene(5, "Tutorial", () => { tutorial = true; Battle(true); tutorial = false; });
         }
 
-        static void Battle(bool offline, bool tutorial = false)
+        // Set while the tutorial is built: StudyBot plays in GameBot's place.
+        static bool tutorial;
+
+        static void Battle(bool offline)
         {
             MainCamera();
             Add<EventSystem>(Obj("EventSystem"));
@@ -86,15 +91,18 @@ namespace Example
             var cameraMove = Add<CameraMove>(net, ("minPos", MinPos), ("maxPos", MaxPos), ("CenterCameraHeigh", 4f), ("CameraBack", 4f));
             Set(services, ("Prefabs", BattleAssets.Units));
 
-            var skills = Obj("PlayerSkills", game.transform);
+            // The player's spells stand apart from Game, whose broadcast Init would convert their percentages a second
+            // time: PlayerSkills inits them itself when the game starts. The attack and armour buffs last ten seconds.
+            var skills = Obj("PlayerSkills");
+            var buff = ("duration", (object)10f);
             Set(services, ("PlayerSkills", Add<PlayerSkills>(skills,
-                ("PlauerAttack", Add<PlayerAttack>(skills)), ("PlayerArmor", Add<PlayerArmor>(skills)), ("PlayerAttack2", Add<PlayerAttack2>(skills)),
-                ("PlayerArmor2", Add<PlayerArmor2>(skills)), ("PlayerHeal", Add<PlayerHeal>(skills)))));
+                ("PlauerAttack", Add<PlayerAttack>(skills, buff)), ("PlayerArmor", Add<PlayerArmor>(skills, buff)), ("PlayerAttack2", Add<PlayerAttack2>(skills, buff)),
+                ("PlayerArmor2", Add<PlayerArmor2>(skills, buff)), ("PlayerHeal", Add<PlayerHeal>(skills)))));
 
             Add<GridBuilder>(Obj("Grid", game.transform), ("DatAsset", Resources.Load<TextAsset>("BattleGrid")));
             Add<EffectPool>(Obj("EffectPool", game.transform), ("Prefabs", BattleAssets.Effects), ("localPoolEffects", BattleAssets.LocalEffects));
             var music = Obj("AudioPlayer", game.transform);
-            Add<AudioPlayer>(music, ("audioSettings", new[] { BattleAssets.Audio }), ("musicAudioSources", new[] { Add<AudioSource>(music, ("m_Loop", true)) }));
+            Add<AudioPlayer>(music, ("audioSettings", new[] { BattleAssets.Audio }), ("musicAudioSources", new[] { Add<AudioSource>(music, ("m_Loop", true), ("m_Clip", Placeholders.Clip("Battle Music"))) }));
             var bars = Obj("HpBarsSettings", game.transform);
             Add<HpBarsSettings>(bars, ("Show", Pop(bars, "Show", 0f, 1f)), ("Hide", Pop(bars, "Hide", 1f, 0f)));
             Add<DamageIncreaseScheduler>(Obj("DamageIncreaseScheduler", game.transform), ("TimespanBuffs", new[] { Buff(120, 0.2f), Buff(240, 0.5f), Buff(360, 1f) }));
@@ -103,7 +111,10 @@ namespace Example
             else if (offline) BotOf(Obj("Bot", game.transform));
 
             Screen(ui.transform, economic, cameraMove);
+            // NetServices.Restart has no caller in code: the settings' button sends everyone to "ForRestart".
+            Press("Restart Button", ui.transform.Find("Settings"), services, "Restart");
             Defaults(game);
+            Defaults(skills);
             Defaults(ui);
         }
 

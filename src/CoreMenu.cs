@@ -289,6 +289,11 @@ public class CoreMenu : MonoBehaviour
         {
             userData.UpdateRaceInfo(js.GetObject("raceInfo"));
         }
+        // The battle's end goes to the battle quests; as for the wins above, a reward with a chest is a win.
+        // Nothing in the battle counts the player's buildings, so the Builder quests get 0.
+        GameSettings battle = Assets._Scripts.All.CrossSettings.BattleSettings;
+        if (battle != null)
+            QuestData.EndOfBattles(battle.Player.Race, battle.Opponent.Race, Assets._Scripts.Game.AnalitycsBattle.Instance.BattleTime, (byte)(js.ContainsKey("chestInfo") ? 1 : 2), 0);
         // "-" is passed as the chest name when no chest was awarded.
         UIManager.myAddress.OpenWindow("EndTheFight", (int)js.GetNumber("rank"), (int)js.GetNumber("golds"), nameChest,limitChest);
     }
@@ -354,12 +359,17 @@ public class CoreMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// No "message" check is done here, unlike the other chest callbacks. workWithChest is removed
-    /// from the local chest list after the award is shown.
+    /// A "message" means the server refused, e.g. too few crystals: the chest stays and can be tried
+    /// again. workWithChest is removed from the local chest list after the award is shown.
     /// </summary>
     private void CallBack_ChestOpen(string strJson)
     {
         JSONObject js = JSONObject.Parse(strJson);
+        if (js.ContainsKey("message"))
+        {
+            workWithChest = null;
+            return;
+        }
         userData.playerInfo.UpdatePlayerInfo(js.GetObject("playerInfo"));
         UIManager.myAddress.OpenAwardsChest(js.GetString("name"), js.GetObject("awards").ToString());
 
