@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Assets._Scripts.All;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,12 +18,7 @@ namespace Game.Tests
         {
             string reply = null;
             RequestController.Send(request, r => reply = r, parameters);
-            var clock = Stopwatch.StartNew();
-            while (reply == null && clock.Elapsed < TimeSpan.FromSeconds(10))
-            {
-                Engine.Frame(1f / 30f);
-                Thread.Sleep(5);
-            }
+            Menu.Until(() => reply != null);
             return reply;
         }
 
