@@ -97,7 +97,7 @@ namespace Example
                     ("SpeedToStartAnimation", stats.speed), ("audioTag", Tag("Step")));
             if (stats.maxDamage > 0) Attack(go, data);
             if (data.linkedKey != "")
-                Add<ObjectUpgrader>(go, ("Levels", new[] { Upgrade(40, 3, 0), Upgrade(60, 4, 1), Upgrade(80, 6, 1) }));
+                Add<ObjectUpgrader>(go, ("Levels", new[] { Upgrade(40, 3, 0), Upgrade(60, 4, 1), Upgrade(80, 6, 1) }), ("UpgradeButton", UpgradeButton(go)));
             Add<Animator>(go);
             Add<ObjectMoveSync>(go);
             Add<ObjectAnimatorSync>(go);
@@ -139,6 +139,14 @@ namespace Example
             else Add<RangedAttackAction>(go, fields.ToArray());
         }
 
+        // The world button over the unit's head that upgrades its type (a tap on it: `tap x z 2.5`, 2.5 above the ground).
+        static UpgradeButton UpgradeButton(GameObject owner)
+        {
+            var go = Obj("Upgrade Button", owner.transform, new Vector3(0, 2.1f, 0));
+            Add<BoxCollider>(go, ("m_Size", new Vector3(1, 0.5f, 1)));
+            return Add<UpgradeButton>(go);
+        }
+
         static UnitUpgrade Upgrade(float hp, float damage, float defence) => new UnitUpgrade
         {
             Cost = 50,
@@ -166,7 +174,8 @@ namespace Example
             Add<StaticTarget>(go, ("HpBar", HpBar(go, 2.5f)), ("defType", DefType.Fortired));
             Add<EffectController>(go);
             Add<Timer>(go);
-            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", 1));
+            // Its own cell only: the build cells lie 2.5 apart, so wider footprints would wall in the cells its units spawn on.
+            Add<UnitGrid>(go, ("Offsets", new Vector3[0]));
             Add<BasicPlayerController>(go);
             Stages(go);
             Add<DeathAction>(go, ("orger", 1), ("EndTime", 1f), ("GroundLevel", 0f));
@@ -193,7 +202,9 @@ namespace Example
             Add<MeleeWarriorTarget>(go);
             Add<EffectController>(go);
             Add<Timer>(go);
-            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", castle ? 2 : 1));
+            // Its cell and the ring around it, which leaves free the cells that HexMoveObject sends units through on
+            // their way out of a base: (74,45), (74,46), (32,67), (32,68).
+            Add<UnitGrid>(go, ("IsRadial", true), ("Radius", 1));
             Add<BasicPlayerController>(go);
             Stages(go);
             Add<DeathAction>(go, ("orger", 1), ("EndTime", 1f), ("GroundLevel", 0f));
