@@ -61,7 +61,8 @@ namespace Example
             // The network service comes first, so it is Instance before the others' Init; the RPCs it relays
             // by SendMessage reach the BuildingPlacer on its object.
             var net = Obj("NetServices", game.transform);
-            var view = Add<PhotonView>(net);
+            // A scene view: PUN numbers these below 1000, the same in every player's copy of the scene.
+            var view = Add<PhotonView>(net, ("viewID", 1));
             NetServices services;
             if (offline)
             {

@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN classic's PhotonNetwork: the game's entry to the network. The network side
-// sits behind IPhotonPeer: offline mode (OfflinePeer) is all there is here; an online transport is
-// meant to implement IPhotonPeer too and be made the Peer by ConnectUsingSettings.
+// sits behind IPhotonPeer: offline mode (OfflinePeer), or online mode (OnlinePeer, made the Peer by
+// ConnectUsingSettings), which talks to the Photon cloud's stand-in, stubs/PhotonRelay.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -8,12 +8,14 @@ using Object = UnityEngine.Object;
 
 public static class PhotonNetwork
 {
-    /// <summary>The network side in use: an OfflinePeer in offline mode, null when disconnected.</summary>
+    /// <summary>The network side in use: an OfflinePeer in offline mode, an OnlinePeer online, null when disconnected.</summary>
     internal static IPhotonPeer Peer;
 
+    /// <summary>This program's player; the room numbers it (1 offline).</summary>
     internal static readonly PhotonPlayer LocalPlayer = new PhotonPlayer(1);
 
-    private static int _lastViewId = 1000;
+    /// <summary>ViewIDs handed out by this player: player n gives n * 1000 + 1, + 2... as PUN does.</summary>
+    internal static int LastViewId;
 
     /// <summary>
     /// Switched on, the network side is a local one and every PunBehaviour gets OnConnectedToMaster;
@@ -38,11 +40,20 @@ public static class PhotonNetwork
     public static PhotonPlayer[] otherPlayers =>
         room == null ? new PhotonPlayer[0] : room.Players.Where(p => p != LocalPlayer).ToArray();
 
-    /// <summary>Online mode: not in this stand-in (there is no Photon cloud here), so it fails.</summary>
+    /// <summary>
+    /// Online mode: connects to the relay at PHOTON_RELAY_ADDRESS (default 127.0.0.1:5055) and raises
+    /// OnConnectedToMaster once there, or OnDisconnectedFromPhoton if it can't be reached.
+    /// </summary>
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        Debug.LogError("PhotonNetwork: online mode is not available here; use offline mode");
-        return false;
+        if (Peer != null)
+        {
+            Debug.LogWarning("PhotonNetwork.ConnectUsingSettings: already connected");
+            return false;
+        }
+        Peer = new OnlinePeer();
+        Peer.Connect(gameVersion);
+        return true;
     }
 
     /// <summary>Leaves the room and the network side; callbacks not yet delivered are dropped.</summary>
@@ -52,6 +63,7 @@ public static class PhotonNetwork
         Peer.Disconnect();
         Peer = null;
         room = null;
+        LocalPlayer.ID = 1;
         Callbacks.Clear();
     }
 
@@ -63,34 +75,59 @@ public static class PhotonNetwork
     public static bool JoinRoom(string roomName) => Peer != null && Peer.JoinRoom(roomName);
 
     /// <summary>
-    /// Loads the prefab of that name from Resources and instantiates it; its PhotonViews get fresh
-    /// viewIDs and the local player as owner.
+    /// Loads the prefab of that name from Resources and instantiates it here and for the other players;
+    /// its PhotonViews get fresh viewIDs and the local player as owner.
     /// </summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
-        var prefab = Resources.Load<GameObject>(prefabName);
-        if (prefab == null)
-        {
-            Debug.LogError("PhotonNetwork.Instantiate: no prefab " + prefabName + " in Resources");
-            return null;
-        }
-        var instance = Object.Instantiate(prefab, position, rotation);
-        foreach (var view in instance.GetComponentsInChildren<PhotonView>(true))
-        {
-            view.viewID = ++_lastViewId;
-            view.Owner = LocalPlayer;
-        }
+        var prefab = Prefab(prefabName);
+        if (prefab == null) return null;
+        var viewIds = prefab.GetComponentsInChildren<PhotonView>(true).Select(_ => LocalPlayer.ID * 1000 + ++LastViewId).ToArray();
+        var instance = Spawn(prefab, position, rotation, viewIds, LocalPlayer);
+        Peer?.Instantiate(prefabName, position, rotation, viewIds);
         return instance;
     }
 
-    public static void Destroy(GameObject targetGo) => Object.Destroy(targetGo);
+    internal static GameObject Prefab(string prefabName)
+    {
+        var prefab = Resources.Load<GameObject>(prefabName);
+        if (prefab == null) Debug.LogError("PhotonNetwork.Instantiate: no prefab " + prefabName + " in Resources");
+        return prefab;
+    }
+
+    /// <summary>
+    /// Copies the prefab with these viewIDs. As PUN does, the prefab's views hold them while it is copied,
+    /// so that the copy's Awake already sees its own.
+    /// </summary>
+    internal static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, int[] viewIds, PhotonPlayer owner)
+    {
+        var views = prefab.GetComponentsInChildren<PhotonView>(true);
+        for (var i = 0; i < views.Length; i++) views[i].viewID = viewIds[i];
+        var instance = Object.Instantiate(prefab, position, rotation);
+        foreach (var view in views) view.viewID = 0;
+        foreach (var view in instance.GetComponentsInChildren<PhotonView>(true)) view.Owner = owner;
+        return instance;
+    }
+
+    /// <summary>Destroys the object here and for the other players.</summary>
+    public static void Destroy(GameObject targetGo)
+    {
+        var view = targetGo.GetComponent<PhotonView>();
+        if (view != null) Peer?.Destroy(view);
+        Object.Destroy(targetGo);
+    }
 
     /// <summary>
     /// Raises a callback on every PunBehaviour of the scene as PUN does: on the frame loop, never
     /// inside the call that caused it.
     /// </summary>
-    internal static void Raise(Action<Photon.PunBehaviour> callback) =>
-        Callbacks.Post(() => { foreach (var b in Object.FindObjectsOfType<Photon.PunBehaviour>()) callback(b); });
+    internal static void Raise(Action<Photon.PunBehaviour> callback) => Callbacks.Post(() => RaiseNow(callback));
+
+    /// <summary>Raises a callback on every PunBehaviour at once: for a network side already on the frame loop.</summary>
+    internal static void RaiseNow(Action<Photon.PunBehaviour> callback)
+    {
+        foreach (var b in Object.FindObjectsOfType<Photon.PunBehaviour>()) callback(b);
+    }
 
     private static FrameCallbacks Callbacks => FrameCallbacks.Of("PhotonMono");
 }
@@ -113,6 +150,15 @@ internal interface IPhotonPeer
 
     /// <summary>Runs the RPC on the view of each targeted player.</summary>
     void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters);
+
+    /// <summary>Has the other players make the same instance, with the same viewIDs.</summary>
+    void Instantiate(string prefabName, Vector3 position, Quaternion rotation, int[] viewIds);
+
+    /// <summary>Has the other players destroy the view's object.</summary>
+    void Destroy(PhotonView view);
+
+    /// <summary>Tells the other players the view's new owner.</summary>
+    void TransferOwnership(PhotonView view);
 }
 
 /// <summary>
@@ -153,4 +199,11 @@ internal class OfflinePeer : IPhotonPeer
     {
         if (target != PhotonTargets.Others) view.ExecuteRpc(methodName, parameters);
     }
+
+    // There are no other players to tell.
+    public void Instantiate(string prefabName, Vector3 position, Quaternion rotation, int[] viewIds) { }
+
+    public void Destroy(PhotonView view) { }
+
+    public void TransferOwnership(PhotonView view) { }
 }

@@ -46,7 +46,7 @@ public enum PhotonTargets { All, Others, MasterClient }
 /// <summary>A player in the room, known by the number the room gave it.</summary>
 public class PhotonPlayer
 {
-    internal readonly int ID;
+    internal int ID;
 
     internal PhotonPlayer(int id) { ID = id; }
 }
@@ -54,6 +54,9 @@ public class PhotonPlayer
 public class Room
 {
     internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
+
+    /// <summary>The player who runs the scene's objects: the room's creator.</summary>
+    internal PhotonPlayer MasterClient;
 
     public int PlayerCount => Players.Count;
 }

@@ -16,7 +16,11 @@ public class PhotonView : MonoBehaviour
     public bool isOwnerActive =>
         PhotonNetwork.room != null && PhotonNetwork.room.Players.Contains(Owner ?? PhotonNetwork.LocalPlayer);
 
-    public void TransferOwnership(PhotonPlayer newOwner) => Owner = newOwner;
+    public void TransferOwnership(PhotonPlayer newOwner)
+    {
+        Owner = newOwner;
+        PhotonNetwork.Peer?.TransferOwnership(this);
+    }
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
