@@ -1,5 +1,6 @@
 // The battlefield as a player reads it: `units` lists every unit, building, castle and tower in play with its
-// team, health, position, hex and what it is doing (`show` would print hundreds of objects).
+// team, health, position, hex and what it is doing (`show` would print hundreds of objects). On the online
+// battle's second player, who runs none of them, a unit has no hex and no action: its state comes over the network.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -31,7 +32,7 @@ namespace Example
         {
             var filter = string.Join(" ", args);
             var inPlay = Object.FindObjectsOfType<Target>()
-                .Where(t => !(t is TempTarget) && t.IsRegistaratedTarget && t.Hex != null && t.transform.position.y < 50f)
+                .Where(t => !(t is TempTarget) && t.IsRegistaratedTarget && t.transform.position.y < 50f)
                 .Where(t => filter == "" || t.CommandId.ToString() == filter || t.name.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)
                 .OrderBy(t => t.CommandId).ThenBy(t => !t.IsBuilding).ThenBy(t => t.name).ToArray();
             var text = new StringBuilder();
@@ -39,8 +40,8 @@ namespace Example
             {
                 var p = t.transform.position;
                 var action = t.GetComponent<BasicPlayerController>()?.ActionName;
-                text.AppendFormat(CultureInfo.InvariantCulture, "team {0}  {1,-22} hp {2,5:0}/{3,-5:0} at {4,6:0.0} {5,6:0.0}  hex {6},{7}{8}\n",
-                    t.CommandId, t.name.Replace("(Clone)", ""), t.Hp, t.MaxHp, p.x, p.z, t.Hex.Index.W, t.Hex.Index.L,
+                text.AppendFormat(CultureInfo.InvariantCulture, "team {0}  {1,-22} hp {2,5:0}/{3,-5:0} at {4,6:0.0} {5,6:0.0}{6}{7}\n",
+                    t.CommandId, t.name.Replace("(Clone)", ""), t.Hp, t.MaxHp, p.x, p.z, t.Hex == null ? "" : $"  hex {t.Hex.Index.W},{t.Hex.Index.L}",
                     string.IsNullOrEmpty(action) ? "" : "  " + action);
             }
             text.AppendFormat("{0} in play: team 0 {1}, team 1 {2}\n", inPlay.Length, inPlay.Count(t => t.CommandId == 0), inPlay.Count(t => t.CommandId == 1));
