@@ -16,34 +16,47 @@ namespace Game.Tests
 
         public GameServerFixture()
         {
+            var port = FreePort();
+            server = Start("GameServer", port, "--urls", $"http://127.0.0.1:{port}");
+            Environment.SetEnvironmentVariable("http_proxy", $"http://127.0.0.1:{port}");
+        }
+
+        public void Dispose() => Stop(server);
+
+        internal static int FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            // The tests run from tests/Game.Tests/bin/<configuration>/net10.0/; the server is built beside them.
+            return port;
+        }
+
+        // Starts the stand-in stubs/<name> and waits until it listens on the port.
+        internal static Process Start(string name, int port, params string[] args)
+        {
+            // The tests run from tests/Game.Tests/bin/<configuration>/net10.0/; the stand-ins are built beside them.
             var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var dll = Path.Combine(output.FullName, "../../../../../stubs/GameServer/bin", output.Parent.Name, output.Name, "GameServer.dll");
-            server = Process.Start(new ProcessStartInfo("dotnet")
-            {
-                ArgumentList = { Path.GetFullPath(dll), "--urls", $"http://127.0.0.1:{port}" },
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            });
-            server.BeginOutputReadLine();
-            server.BeginErrorReadLine();
+            var dll = Path.Combine(output.FullName, $"../../../../../stubs/{name}/bin", output.Parent.Name, output.Name, name + ".dll");
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            info.ArgumentList.Add(Path.GetFullPath(dll));
+            foreach (var arg in args) info.ArgumentList.Add(arg);
+            var process = Process.Start(info);
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             for (var tries = 0; ; tries++)
             {
                 try { using (new TcpClient("127.0.0.1", port)) break; }
-                catch (SocketException) when (tries < 300 && !server.HasExited) { Thread.Sleep(100); }
+                catch (SocketException) when (tries < 300 && !process.HasExited) { Thread.Sleep(100); }
             }
-            Environment.SetEnvironmentVariable("http_proxy", $"http://127.0.0.1:{port}");
+            return process;
         }
 
-        public void Dispose()
+        internal static void Stop(Process process)
         {
-            server.Kill(true);
-            server.WaitForExit();
-            server.Dispose();
+            process.Kill(true);
+            process.WaitForExit();
+            process.Dispose();
         }
     }
 
