@@ -1,6 +1,7 @@
 // The battlefield as a player reads it: `units` lists every unit, building, castle and tower in play with its
 // team, health, position, hex and what it is doing (`show` would print hundreds of objects). On the online
-// battle's second player, who runs none of them, a unit has no hex and no action: its state comes over the network.
+// battle's second player, who runs none of them, a unit has no hex and no action: its state comes over the network;
+// the view number is the same on both players.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -28,21 +29,23 @@ namespace Example
             Console.WriteLine(cells.Length == 0 ? "no build grid is open (click Build Button)" : cells.Length + " free cells");
         }
 
+        static int View(Target t) => t.GetComponent<PhotonView>()?.viewID ?? 0;
+
         static void List(string[] args)
         {
             var filter = string.Join(" ", args);
             var inPlay = Object.FindObjectsOfType<Target>()
                 .Where(t => !(t is TempTarget) && t.IsRegistaratedTarget && t.transform.position.y < 50f)
                 .Where(t => filter == "" || t.CommandId.ToString() == filter || t.name.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)
-                .OrderBy(t => t.CommandId).ThenBy(t => !t.IsBuilding).ThenBy(t => t.name).ToArray();
+                .OrderBy(t => t.CommandId).ThenBy(t => !t.IsBuilding).ThenBy(t => t.name).ThenBy(View).ToArray();
             var text = new StringBuilder();
             foreach (var t in inPlay)
             {
                 var p = t.transform.position;
                 var action = t.GetComponent<BasicPlayerController>()?.ActionName;
-                text.AppendFormat(CultureInfo.InvariantCulture, "team {0}  {1,-22} hp {2,5:0}/{3,-5:0} at {4,6:0.0} {5,6:0.0}{6}{7}\n",
+                text.AppendFormat(CultureInfo.InvariantCulture, "team {0}  {1,-22} view {8,-5} hp {2,5:0}/{3,-5:0} at {4,6:0.0} {5,6:0.0}{6}{7}\n",
                     t.CommandId, t.name.Replace("(Clone)", ""), t.Hp, t.MaxHp, p.x, p.z, t.Hex == null ? "" : $"  hex {t.Hex.Index.W},{t.Hex.Index.L}",
-                    string.IsNullOrEmpty(action) ? "" : "  " + action);
+                    string.IsNullOrEmpty(action) ? "" : "  " + action, View(t));
             }
             text.AppendFormat("{0} in play: team 0 {1}, team 1 {2}\n", inPlay.Length, inPlay.Count(t => t.CommandId == 0), inPlay.Count(t => t.CommandId == 1));
             Console.Write(text.ToString());
