@@ -38,6 +38,7 @@ namespace Example
         {
             BattleAssets.Register();
             UnitsCommand.Add();
+            EffectsCommand.Add();
             UnityStandIn.Engine.RegisterScene(1, "Battle", () => Battle(true));
             UnityStandIn.Engine.RegisterScene(2, "Online Battle", () => Battle(false));
             UnityStandIn.Engine.RegisterScene(3, "ForRestart", Restart);
