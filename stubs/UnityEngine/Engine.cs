@@ -58,6 +58,7 @@ namespace UnityStandIn
             Time.time = Time.realtimeSinceStartup = 0f;
             Time.frameCount = 0; Time.timeScale = 1f; Time.deltaTime = Time.unscaledDeltaTime = 0.02f;
             Input.Clear();
+            UnityEngine.Random.InitState(0);
             PlayerPrefs.cache = null;
             Version = "1.0";
             QuitRequested = quitSent = pressOnUi = false;

@@ -83,10 +83,12 @@ namespace Game.Tests
             Engine.Frame(0.1f);
             tower.Hp = 0;
             var dryad = NetServices.Instance.GetFreeObject("Dryad", 1, new Index(70, 44), Quaternion.identity).GetComponent<Target>();
+            var pooled = false;
+            NetServices.Instance.OnReturnObject += o => pooled |= o == dryad.gameObject;
             dryad.Hp = 0;
             Engine.Run(5f);
             Assert.DoesNotContain(tower, InPlay(1));
-            Assert.DoesNotContain(dryad, InPlay(1));
+            Assert.True(pooled);
             // (the economy's own 8 a second aside)
             Assert.Equal((150 + 140 / 60) % 8, (economic.CommandCoins[0] - coins) % 8);
         }

@@ -73,9 +73,11 @@ namespace Game.Tests
             catch (ArgumentException) { return null; }
         }
 
-        // Taps the UI object at path, then lets the reply to what it sent come in.
+        // Taps the UI object at path once it shows (a page fills in when the server's reply comes), then lets the
+        // reply to what it sent come in.
         internal static void Click(string path, float wait = 0.5f)
         {
+            Until(() => Find(path) != null);
             Engine.Click(Example.Program.Find(path));
             Wait(wait);
         }
