@@ -43,6 +43,9 @@ namespace UnityStandIn
         // Application.version, as the player settings would give it.
         public static string Version { get; set; } = "1.0";
 
+        // The WWW requests sent and not answered yet.
+        public static int RequestsInFlight => WWW.inFlight;
+
         // Set by Application.Quit; Run stops when it is set.
         public static bool QuitRequested { get; internal set; }
 

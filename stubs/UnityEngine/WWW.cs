@@ -9,6 +9,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        internal static int inFlight;
         volatile bool done;
         byte[] body = new byte[0];
         string failure;
@@ -17,6 +18,7 @@ namespace UnityEngine
 
         async void Get(string url)
         {
+            System.Threading.Interlocked.Increment(ref inFlight);
             try
             {
                 using (var reply = await client.GetAsync(url).ConfigureAwait(false))
@@ -26,7 +28,7 @@ namespace UnityEngine
                 }
             }
             catch (Exception e) { failure = e.GetBaseException().Message; }
-            finally { done = true; }
+            finally { done = true; System.Threading.Interlocked.Decrement(ref inFlight); }
         }
 
         public bool isDone => done;

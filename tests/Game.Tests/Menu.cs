@@ -74,12 +74,15 @@ namespace Game.Tests
         }
 
         // Taps the UI object at path once it shows (a page fills in when the server's reply comes), then lets the
-        // reply to what it sent come in.
+        // reply to what it sent come in and its callback run (wait 0: tap again before the reply).
         internal static void Click(string path, float wait = 0.5f)
         {
             Until(() => Find(path) != null);
             Engine.Click(Example.Program.Find(path));
+            if (wait <= 0) return;
             Wait(wait);
+            Until(() => Engine.RequestsInFlight == 0);
+            Wait(0.1f);
         }
 
         // What a player sees of the object at path (its texts, images, button state); "" when it is not shown.

@@ -46,6 +46,8 @@ namespace Game.Tests
             var golds = CoreMenu.userData.playerInfo.golds;
             Engine.Click(Example.Program.Find("Quest_0/Claim"));
             Menu.Click("Quest_0/Claim");
+            Menu.Until(() => Menu.Find("Quest_0/Received") != null);
+            Menu.Wait(1);
 
             Assert.Equal(golds + 100, CoreMenu.userData.playerInfo.golds);
             Assert.Equal(QuestStatus.Received, CoreMenu.questData.GetGroupQuest("UseCrystal").quests[0].Status);
