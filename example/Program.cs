@@ -113,7 +113,7 @@ namespace Example
         }
 
         // Presses and releases the mouse over a world point, one frame each, as a tap does.
-        static void Tap(float x, float z, float y)
+        internal static void Tap(float x, float z, float y = 0f)
         {
             var camera = Camera.main ?? throw new InvalidOperationException("no main camera");
             var screen = camera.WorldToScreenPoint(new Vector3(x, y, z));

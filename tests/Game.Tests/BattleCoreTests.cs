@@ -100,10 +100,7 @@ namespace Game.Tests
             Engine.Click(Example.Program.Find("UI/Build Button"));
             Engine.Run(1.5f);
             var cell = Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("BuildGrid") && c.name == "-2 0").transform.position;
-            var screen = Camera.main.WorldToScreenPoint(cell - new Vector3(0, 3.5f, 0));
-            Engine.SetMouse(screen, true);
-            Engine.Frame(0.1f);
-            Engine.SetMouse(screen, false);
+            Example.Program.Tap(cell.x, cell.z, cell.y - 3.5f);
             Engine.Run(0.3f);
             Engine.Click(Example.Program.Find("Build Panel/Card 1"));
             Assert.Equal("Myrmidon", Text("Build Panel/Info/Name"));
@@ -124,10 +121,8 @@ namespace Game.Tests
             Object.FindObjectOfType<Economic>().ChangeCommandCoins(0, 50);
             Engine.Click(Example.Program.Find("UI/Build Button"));
             Engine.Run(1.5f);
-            screen = Camera.main.WorldToScreenPoint(Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("BuildGrid") && c.transform.position.y < 50).transform.position - new Vector3(0, 3.5f, 0));
-            Engine.SetMouse(screen, true);
-            Engine.Frame(0.1f);
-            Engine.SetMouse(screen, false);
+            cell = Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("BuildGrid") && c.transform.position.y < 50).transform.position;
+            Example.Program.Tap(cell.x, cell.z, cell.y - 3.5f);
             Engine.Run(0.3f);
             Engine.Click(Example.Program.Find("Build Panel/Card 1"));
             var buy = Example.Program.Find("Info/Buy Button");
@@ -175,11 +170,8 @@ namespace Game.Tests
             var second = NetServices.Instance.GetFreeObject("Myrmidon", 0, new Index(72, 36), Quaternion.identity).GetComponent<ObjectStats>();
             var enemy = NetServices.Instance.GetFreeObject("Myrmidon", 1, new Index(40, 60), Quaternion.identity).GetComponent<ObjectStats>();
 
-            var screen = Camera.main.WorldToScreenPoint(first.UpgradeButton.transform.position);
-            Engine.SetMouse(screen, true);
-            Engine.Frame(0.05f);
-            Engine.SetMouse(screen, false);
-            Engine.Frame(0.05f);
+            var button = first.UpgradeButton.transform.position;
+            Example.Program.Tap(button.x, button.z, button.y);
 
             // the first of its levels: 40 more health, 3 more damage
             Assert.Equal((440 + 40, 19 + 3), (first.GetComponent<ObjectStats>().Hp, first.GetComponent<ObjectStats>().MinDamage));

@@ -30,10 +30,7 @@ namespace Game.Tests
             CrossSettings.BattleSettings = null;
             // the menu comes back as an empty scene here
             Engine.RegisterScene(0, "MainMenu", () => new GameObject("Menu"));
-            // RequestController's coroutine host, made once per process, went with the reset
-            var helper = new GameObject("Helper_RequestController");
-            Object.DontDestroyOnLoad(helper);
-            RequestController.Helper = (MonoBehaviour)helper.AddComponent(typeof(RequestController).GetNestedType("Help", System.Reflection.BindingFlags.NonPublic));
+            Menu.RenewRequestHelper();
             Example.Scenes.Register();
             // As the menu does: the device is known to the server, which opens a room for a bot battle.
             Reply(RequestController.Request.PlayerInit);

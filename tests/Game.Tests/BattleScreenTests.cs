@@ -34,16 +34,6 @@ namespace Game.Tests
         static void Type(string command, params object[] args) =>
             Program.Commands[command].Run(args.Select(a => Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
 
-        // A tap on a world point: the mouse pressed there for a frame, then released.
-        static void Tap(float x, float z)
-        {
-            var screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
-            Engine.SetMouse(screen, true);
-            Engine.Frame(1f / 30f);
-            Engine.SetMouse(screen, false);
-            Engine.Frame(1f / 30f);
-        }
-
         static void Click(string path) => Engine.Click(Program.Find(path));
 
         static string TextOf(string path) => Program.Find(path).GetComponent<Text>().text;
@@ -69,7 +59,7 @@ namespace Game.Tests
             Engine.Run(1.5f);
             Assert.InRange(camera.position.z, 90f, 92f);
 
-            Tap(104, 80.5f);
+            Example.Program.Tap(104, 80.5f);
             Engine.Run(0.5f);
             Assert.Equal("1500 / 1500", TextOf("UI/Char Info/Health"));
             Assert.Equal("Ground  Air", TextOf("UI/Char Info/Targets"));
@@ -82,7 +72,7 @@ namespace Game.Tests
             Battle();
             Click("Build Button");
             Engine.Run(1.5f);
-            Tap(111.5f, 73.5f);
+            Example.Program.Tap(111.5f, 73.5f);
             Engine.Run(0.5f);
             Assert.True(Program.Find("Tutorial/Hint Pick Card").activeSelf);
             Click("Card 1");

@@ -28,19 +28,25 @@ namespace Game.Tests
             Engine.Reset();
             Engine.Version = version;
             // A new process: the menu's first load runs the whole loading chain again, Localizer reads the system
-            // language again, and RequestController has the helper object that its static constructor makes
-            // (Reset destroyed it).
+            // language again, and RequestController has its helper object again.
             typeof(CoreMenu).GetField("isLoadingGame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
             typeof(Localizer).GetField("dicLocalizer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var helper = new GameObject("Helper_RequestController");
-            Object.DontDestroyOnLoad(helper);
-            RequestController.Helper = (MonoBehaviour)helper.AddComponent(typeof(RequestController).GetNestedType("Help", BindingFlags.NonPublic));
+            RenewRequestHelper();
             CoreMenu.questData = null;
             Example.Scenes.Register();
             SceneManager.LoadScene(0);
             Until(() => CoreMenu.questData != null || AndroidDialogs.Count > 0);
             // The first page's objects start on the next frames.
             Wait(0.2f);
+        }
+
+        // RequestController's coroutine host, which its static constructor makes once per process (Engine.Reset
+        // destroyed it).
+        internal static void RenewRequestHelper()
+        {
+            var helper = new GameObject("Helper_RequestController");
+            Object.DontDestroyOnLoad(helper);
+            RequestController.Helper = (MonoBehaviour)helper.AddComponent(typeof(RequestController).GetNestedType("Help", BindingFlags.NonPublic));
         }
 
         // Runs frames of 1/30 s in real time until done holds; fails after 20 s.

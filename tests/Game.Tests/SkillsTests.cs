@@ -168,15 +168,6 @@ namespace Game.Tests
             Engine.Frame(1f / 30f);
         }
 
-        static void Tap(float x, float z)
-        {
-            var screen = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z));
-            Engine.SetMouse(screen, true);
-            Engine.Frame(1f / 30f);
-            Engine.SetMouse(screen, false);
-            Engine.Frame(1f / 30f);
-        }
-
         [Fact]
         public void ASpellComesOffCooldownIsAimedByATapAndCoolsDownAgain()
         {
@@ -191,7 +182,7 @@ namespace Game.Tests
             Click(bomb);
             Assert.True(light.enabled);
             var hp = enemies.Select(e => e.Hp).ToArray();
-            Tap(108.5f, 78.5f);
+            Example.Program.Tap(108.5f, 78.5f);
 
             // The small bomb takes 150 from the enemies where it falls and spares the player's own.
             Assert.Equal(hp.Select(h => h - 150), enemies.Select(e => e.Hp));

@@ -320,8 +320,10 @@ namespace Assets._Scripts.Game.Ui {
 				return;
 
 			// Each spell's cooldown counts up toward its RollbackTime; a cast sets it back to 0.
-			foreach (var skill in new[] { smallBomb, attack, armor, hill })
-				skill.Time += Time.deltaTime;
+			smallBomb.Time += Time.deltaTime;
+			attack.Time += Time.deltaTime;
+			armor.Time += Time.deltaTime;
+			hill.Time += Time.deltaTime;
 
 			// While a skill is selected, taps only cast or cancel it, and the panel and unit-pick
 			// logic below is skipped.
