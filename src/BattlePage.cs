@@ -142,7 +142,7 @@ public class BattlePage : BasicPage
 	{
         curStatus = BPStatus.Peace;
 		panelStatusSearch.SetActive(false);
-		// Stops the polling Timer; the server is not told, and a late reply is ignored.
+		// Stops the polling Timer; the server is not told, and a late reply can still arrive.
 		StopAllCoroutines();
 		
 		buttonSearch.SetStatus (curStatus);
@@ -150,7 +150,6 @@ public class BattlePage : BasicPage
 
 	public void QueueAddResponse(string strJson)
 	{
-		if (curStatus != BPStatus.Search) return;
 		var js = Boomlagoon.JSON.JSONObject.Parse(strJson);
 		turnKey = js.GetString("turnKey");
 		StartCoroutine(Timer());
@@ -240,7 +239,6 @@ public class BattlePage : BasicPage
 
 	private void ConnectBot(string strJson)
 	{
-		if (curStatus != BPStatus.Search) return;
 		var js = Boomlagoon.JSON.JSONObject.Parse (strJson);
 		// A bot match keeps isServer at the value set by ResetResponseData, so the player is the
 		// main side.

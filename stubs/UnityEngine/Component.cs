@@ -61,8 +61,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine) => Engine.coroutines.ForEach(c => { if (c.owner == this && c.root == routine) c.Stop(); });
-        public void StopAllCoroutines() => Engine.coroutines.ForEach(c => { if (c.owner == this) c.Stop(); });
+        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this && c.root == routine) c.Stop(); }
+        public void StopAllCoroutines() { foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this) c.Stop(); }
 
         // Calls the named method (any access level) after time game seconds, then every repeatRate seconds.
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + Math.Max(0f, time), -1f));

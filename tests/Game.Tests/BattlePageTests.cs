@@ -24,14 +24,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASearchStoppedBeforeTheServerAnswersStartsNoBattle()
+        public void FromFiveWinsAStopWhileQueuedEndsThePollingAndLeavingThePageWhileQueuedOpensTheOther()
         {
-            Menu.Start("{\"Statistic_CountOfWins\":2,\"Statistic_GameCount\":3}");
-            Menu.Click("Search", 0f);
-            Menu.Click("Search", 2f);
+            Menu.Start("{\"Statistic_CountOfWins\":5,\"Statistic_GameCount\":3}");
+            Menu.Click("Search");
+            Menu.Click("Search");
 
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
+            var (pollsSeen, end) = (0, Time.time + 3f);
+            Menu.Until(() => { pollsSeen += Engine.RequestsInFlight; return Time.time > end; });
+            Assert.Equal(0, pollsSeen);
+
+            Menu.Click("Search");
+            Menu.Click("Tabs/Map");
+            Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Map/Selected"));
+            Assert.Equal("", Menu.Seen("Battle/Search"));
         }
 
         [Fact]
