@@ -26,7 +26,7 @@ namespace Example
             Set(new GameObject("Localization").AddComponent<CSVReader>(),
                 ("csvFile_en", Resources.Load<TextAsset>("Localization_En")), ("csvFile_ru", Resources.Load<TextAsset>("Localization_Ru")));
 
-            var preloader = Add<PreloaderGame>("Preloader", null);
+            var preloader = Add<PreloaderGame>("Preloader", null, false);
             Set(preloader, ("lebelProgress", Label("Progress", preloader.transform)), ("imageProgress", Picture("Bar", preloader.transform, "bar")),
                 ("lebelVersion", Label("Version", preloader.transform)));
             Core(preloader);

@@ -75,6 +75,7 @@ namespace Game.Tests
             Menu.Until(() => Menu.Find("EndTheFight/Ok") != null);
 
             Assert.Equal("\"Wooden chest\"", Menu.Seen("EndTheFight/Chest/Name"));
+            Assert.Equal("", Menu.Seen("Preloader/Progress"));
             Assert.Equal("\"<color=#97ED28FF>+25</color>\"", Menu.Seen("EndTheFight/Rating"));
             Assert.Equal(2, PlayerPrefs.GetInt("Statistic_CountOfWins"));
             Assert.Equal(2, CoreMenu.userData.chestInfo.Count);
