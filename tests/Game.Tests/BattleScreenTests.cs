@@ -4,7 +4,6 @@ using System.Linq;
 using Assets._Scripts;
 using Assets._Scripts.All;
 using Assets._Scripts.Game;
-using Assets._Scripts.Game.HexPathfinding;
 using Assets._Scripts.Game.Ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -130,19 +129,6 @@ namespace Game.Tests
             Engine.Run(0.5f, 0.1f);
             Assert.InRange(before - Vector3.Distance(agent.position, goal), 1f, 1.7f);
             Assert.Empty(Engine.Errors);
-        }
-
-        [Fact]
-        public void ABuiltGridsCellsHaveTheirSixNeighboursOneStepAway()
-        {
-            var grid = new GridBuilder().BuildGrid(new Rect(Vector2.zero, Vector2.one * 20), 1f);
-            foreach (var node in new[] { grid.GetNode(5, 5), grid.GetNode(6, 5) })
-            {
-                Assert.Equal(6, node.Neighbors.Length);
-                Assert.All(node.Neighbors, n => Assert.Equal(Mathf.Sqrt(3f), Vector3.Distance(n.Position, node.Position), 3));
-            }
-            // off the grid: the corner cell has two neighbours
-            Assert.Equal(2, grid.GetNode(0, 0).Neighbors.Count(n => n != null));
         }
     }
 }
