@@ -404,8 +404,8 @@ class Api
     };
 
     /// <summary>
-    /// Takes the price and gives the product: a bought chest opens at once. Crystals are paid in the
-    /// store, which the game reports with its purchase counter; a counter already seen is refused.
+    /// Takes the price and gives the product: a bought chest opens at once. Crystals are credited only
+    /// for a payment the store has confirmed, and the store here confirms none.
     /// </summary>
     JsonNode ShopBuy(Device d, Dictionary<string, string> p)
     {
@@ -425,13 +425,8 @@ class Api
                 d.Crystals -= gold.PriceCrystals;
                 d.Golds += gold.RewardGolds;
                 return new JsonObject { ["playerInfo"] = PlayerInfo(d) };
-            case "crystals" when catalog.Crystals.FirstOrDefault(c => c.Id == id) is { } crystals:
-                var counter = int.Parse(p["counter"]);
-                if (counter <= d.Counter)
-                    return Message("This purchase is already credited");
-                d.Counter = counter;
-                d.Crystals += crystals.RewardCrystals;
-                return new JsonObject { ["playerInfo"] = PlayerInfo(d) };
+            case "crystals":
+                return Message("The store has confirmed no payment");
             default:
                 return Message("No such product");
         }

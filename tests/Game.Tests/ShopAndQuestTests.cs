@@ -10,7 +10,7 @@ namespace Game.Tests
         const string FourWins = "{\"Statistic_CountOfWins\":4,\"Statistic_GameCount\":3}";
 
         [Fact]
-        public void TheShopSellsAChestAndGoldForCrystalsAndRefusesWhatTheBalanceCannotPay()
+        public void TheShopSellsAChestAndGoldForCrystalsAndRefusesWhatTheBalanceCannotPayOrTheStoreDidNotConfirm()
         {
             Menu.Start(FourWins);
             Menu.Click("Tabs/Shop");
@@ -25,6 +25,13 @@ namespace Game.Tests
 
             Menu.Click("Gold/2");
             Assert.Equal("[buy_off] (button)", Menu.Seen("ShopPopup/Gold/Buy"));
+            Menu.Click("ShopPopup/Gold/Buy");
+            Assert.Equal(60, CoreMenu.userData.playerInfo.crystals);
+
+            // Billing leaves a crystal pack unpaid and pending; the gold popup's Buy then sends it, and the server
+            // credits nothing.
+            Menu.Click("Gold/0");
+            Menu.Click("Crystals/0");
             Menu.Click("ShopPopup/Gold/Buy");
             Assert.Equal(60, CoreMenu.userData.playerInfo.crystals);
         }
