@@ -318,7 +318,7 @@ namespace Example
 
         static CharInfoPanel CharInfo(Transform ui)
         {
-            // Shown and hidden by fading: it stays active, drawn clear until a unit is tapped.
+            // Shown and hidden by fading, drawn clear until a unit is tapped; a hide leaves it inactive.
             var go = Node("Char Info", ui);
             var t = go.transform;
             string[] attacks = Enum.GetNames(typeof(AttackType)), defences = Enum.GetNames(typeof(DefType));

@@ -192,10 +192,11 @@ namespace UnityStandIn
         }
 
         // Raises one pointer event on the first object from target upwards with an enabled handler for it,
-        // as the EventSystem does; false if none took it.
+        // as the EventSystem does; false if none took it. As Unity's raycaster, it skips a target whose own
+        // Graphic has raycastTarget off.
         public static bool Pointer(GameObject target, PointerEvent kind, Vector2 position = default)
         {
-            if (!target || !target.activeInHierarchy) return false;
+            if (!target || !target.activeInHierarchy || target.GetComponent<UnityEngine.UI.Graphic>() is { raycastTarget: false }) return false;
             var data = new PointerEventData(EventSystem.current) { position = position };
             if (kind == PointerEvent.Down && EventSystem.current != null)
             {

@@ -108,6 +108,8 @@ namespace Game.Tests
             Engine.Run(0.6f);
 
             Assert.Equal("200", Text("UI/Coins"));
+            // The panel closes with the buy, and nothing of it is left to press.
+            Assert.Throws<System.ArgumentException>(() => Example.Program.Find("Build Panel/Card 1"));
             var pool = InPlay(0).Single(t => t.name.Contains("Spawning Pool"));
             Assert.Equal((cell.x, cell.z), (pool.transform.position.x, pool.transform.position.z));
             // two Myrmidons half a second apart, two more each 100 / 14 = 7 s, which the building's progress counts down

@@ -8,8 +8,8 @@ namespace Assets._Scripts.All
 {
     /// <summary>
     /// A UI panel shown and hidden by fading all its graphics in about a tenth of a second. A
-    /// hidden panel stays active with alpha 0 and its graphics ignore raycasts. Init must run
-    /// before the first Show or Hide.
+    /// hidden panel's graphics ignore raycasts, and the panel is inactive once its fade ends. Init
+    /// must run before the first Show or Hide.
     /// </summary>
     public abstract class UiPanel : MonoBehaviour, IPanel
     {
@@ -44,7 +44,10 @@ namespace Assets._Scripts.All
         public virtual void Hide()
         {
             SetRaycastTarget(false, AllGraphic);
-            Fade(0);
+            if (gameObject.activeInHierarchy)
+            {
+                Fade(0);
+            }
         }
 
         protected void SetAlpha(float alpha, Graphic[] graphics)
@@ -92,6 +95,10 @@ namespace Assets._Scripts.All
             if (complete != null)
             {
                 complete();
+            }
+            if (alpha <= 0)
+            {
+                gameObject.SetActive(false);
             }
         }
     }

@@ -179,8 +179,7 @@ namespace Assets._Scripts.Game.Ui {
 				PlayerPrefs.SetInt("tutorial_open_grid", PlayerPrefs.GetInt("tutorial_open_grid", 0) + 1);
 			}
 
-			// A hidden panel stays active, so the open list tells whether the build panel is shown.
-			if (_id == -1 && !_openPanels.Contains(mc_BuildPanelController.Panel)) {
+			if (_id == -1 && !mc_BuildPanelController.gameObject.activeSelf) {
 				// The grid hint stays until the grid has been opened 8 times; with build step 2
 				// reached as well, the tutorial ends for this session.
 				if (PlayerPrefs.GetInt("tutorial_open_grid", 0) < 8 && !isTutorialComplete)
