@@ -387,7 +387,7 @@ class Api
 
     JsonObject ShopInfo(Device d) => new()
     {
-        ["counter"] = d.Counter,
+        ["counter"] = 0, // the count of credited crystal purchases: none is credited
         ["chests"] = new JsonArray(catalog.Chests.Select((c, i) => new JsonObject
         {
             ["id"] = c.Id, ["position"] = i + 1, ["name"] = c.Name, ["golds"] = c.PriceGolds,

@@ -27,7 +27,7 @@ class Device(string id)
 {
     public string Id = id;
     public string Name = "Player " + id[..Math.Min(4, id.Length)];
-    public int Golds, Crystals, Talismans, Experience, RaceId, Counter, Wins;
+    public int Golds, Crystals, Talismans, Experience, RaceId, Wins;
     public Dictionary<int, int> Ranks = new();
     public Dictionary<int, UnitState> Units = new();
     public List<Chest> Chests = new();
