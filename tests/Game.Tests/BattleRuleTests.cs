@@ -44,6 +44,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AUnitOnADetourStepsFromCellToNeighbouringCell()
+        {
+            Play(1, 1f);
+            // Walled in but for the cell behind it, the unit searches a detour of several steps.
+            var start = GridBuilder.Instance.Grid.GetNode(10, 40);
+            var castle = InPlay(0).First(t => t.name.Contains("Castle"));
+            foreach (var node in start.Neighbors.Where(n => !(n.Index.W == 10 && n.Index.L == 39))) node.Set(castle);
+
+            var unit = Spawn("Myrmidon", 0, 10, 40);
+            var cell = unit.Hex;
+            for (var frame = 0; frame < 90; frame++)
+            {
+                Engine.Frame(1f / 30f);
+                Assert.True(unit.Hex == cell || cell.Neighbors.Contains(unit.Hex), cell.Index + " to " + unit.Hex.Index);
+                cell = unit.Hex;
+            }
+            Assert.True(Index.Distance(unit.Hex.Index, start.Index) >= 2, unit.Hex.Index.ToString());
+        }
+
+        [Fact]
         public void AnArtilleryUnitFindsEnemiesRoundItsCellAndCanBeBanished()
         {
             Play(1, 1f);

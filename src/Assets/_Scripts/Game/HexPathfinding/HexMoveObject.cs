@@ -238,6 +238,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                 }
 
                 NodeDistanceSorter.Sort(_overlaped, target.Index);
+                Array.Clear(_goal, 0, _goal.Length);
 
                 for (int i = 0, j = 0; i < _goal.Length && j < _overlaped.Length; j++)
                 {
@@ -329,12 +330,13 @@ namespace Assets._Scripts.Game.HexPathfinding
                     return node;
                 }
 
-                // The result is pushed on the way back up, so the Path stack pops the first step
-                // first.
+                // The result is pushed on the way back up, and the first step last, so the Path
+                // stack pops the first step first.
                 node = PathFind(node, target, code, i > MaxStepBack ? stepBackCount + 1 : stepBackCount);
                 if (node != null)
                 {
                     _path.AddNode(node);
+                    if (code == 1) _path.AddNode(current.Neighbors[i]);
                     return current.Neighbors[i];
                 }
             }
