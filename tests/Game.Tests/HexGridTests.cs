@@ -22,6 +22,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALoadedHexKnowsThePointsInsideIt()
+        {
+            var hex = UnityEngine.JsonUtility.FromJson<Hex>(UnityEngine.JsonUtility.ToJson(new Hex { R = 1f }));
+            Assert.True(hex.PointInHex(UnityEngine.Vector2.zero, new UnityEngine.Vector2(0.5f, 0f)));
+            Assert.True(hex.PointInHex(UnityEngine.Vector2.zero, new UnityEngine.Vector2(0f, 0.95f)));
+            Assert.False(hex.PointInHex(UnityEngine.Vector2.zero, new UnityEngine.Vector2(0.95f, 0f)));
+        }
+
+        [Fact]
+        public void TheRadialLookupFindsTheCellUnderAPoint()
+        {
+            var grid = new Grid(new UnityEngine.Rect(0, 0, 20, 20), new Hex { R = 1f }, true);
+            var finding = new RadialPositionFinding(grid, new[] { new Index(5, 5) });
+            // two rows out: the far end of the reference point's own column
+            Assert.Equal("W 5 L 7", finding.GetIndex(grid.GetNode(5, 7).Position).ToString());
+            // the first cell probed in that row is locked, its mirror is not
+            grid.GetNode(6, 4).IsLock = true;
+            Assert.Equal("W 4 L 4", finding.GetIndex(grid.GetNode(4, 4).Position).ToString());
+        }
+
+        [Fact]
         public void IndexDistancesAreChebyshevAndOctile()
         {
             var from = new Index(1, 2);

@@ -18,9 +18,12 @@ namespace Assets._Scripts.Game.HexPathfinding
         [SerializeField]
         private float _t;
 
+        [SerializeField]
         private float _sqrRadiusInscribedCircle;
+        [SerializeField]
         private float _sqrRadiusCircumscribedCircle;
 
+        [SerializeField]
         private Vector2[] _vertexes;
 
         // small size of hex

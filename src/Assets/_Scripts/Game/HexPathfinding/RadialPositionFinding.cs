@@ -91,11 +91,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                     continue;
                 }
                 tempNode = _grid.GetNode(closed + new Index(i, ch));
-                if (tempNode == null || tempNode.IsLock)
-                {
-                    continue;
-                }
-                tempDist = DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
+                tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
                 {
@@ -103,19 +99,9 @@ namespace Assets._Scripts.Game.HexPathfinding
                     closestPoint = tempNode.Index;
                 }
 
-
-                if (i == 0)
-                {
-                    continue;
-                }
-
-                
+                // On row 0 the mirrored cell is the same cell, probed again to no effect.
                 tempNode = _grid.GetNode(closed + new Index(-i, ch));
-                if (tempNode == null || tempNode.IsLock)
-                {
-                    continue;
-                }
-                tempDist = DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
+                tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
                 {
@@ -130,11 +116,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                 }
 
                 tempNode = _grid.GetNode(closed + new Index(i, ch));
-                if (tempNode == null || tempNode.IsLock)
-                {
-                    continue;
-                }
-                tempDist = DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
+                tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
                 {
@@ -150,11 +132,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
 
                 tempNode = _grid.GetNode(closed + new Index(-i, ch));
-                if (tempNode == null || tempNode.IsLock)
-                {
-                    continue;
-                }
-                tempDist = DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
+                tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
                 {
@@ -172,12 +150,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                         }
 
                         tempNode = _grid.GetNode(closed + new Index(i, ch));
-
-                        if (tempNode == null || tempNode.IsLock)
-                        {
-                            continue;
-                        }
-                        tempDist = DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
+                        tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                         if (tempDist < closestDist)
                         {
