@@ -37,7 +37,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
             if (temp == null)
             {
-                return -1;
+                return temp2 == null ? 0 : -1;
             }
 
             if (temp2 == null)
@@ -59,7 +59,7 @@ namespace Assets._Scripts.Game.HexPathfinding
             }
 
             var center = _sorter._center;
-            var c = new Vector2(Mathf.Abs(center.Position.x - _priv.Position.x), Mathf.Abs(center.Position.z - _priv.Position.z));
+            var c = new Vector2(center.Position.x - _priv.Position.x, center.Position.z - _priv.Position.z);
             // If priv and center are the same cell there is no direction, and ties stay equal.
             if (c == Vector2.zero)
             {
@@ -68,17 +68,15 @@ namespace Assets._Scripts.Game.HexPathfinding
 
             
 
-            var a = new Vector2(Mathf.Abs(temp.Position.x - center.Position.x), Mathf.Abs(temp.Position.z - center.Position.z));
-            var b = new Vector2(Mathf.Abs(temp2.Position.x - center.Position.x), Mathf.Abs(temp2.Position.z - center.Position.z));
+            var a = new Vector2(temp.Position.x - center.Position.x, temp.Position.z - center.Position.z);
+            var b = new Vector2(temp2.Position.x - center.Position.x, temp2.Position.z - center.Position.z);
             
             if ((a - c).sqrMagnitude < (b - c).sqrMagnitude)
             {
                 return -1;
             }
             
-            // Never returns 0 for distinct tied nodes, so the order is not a strict comparer for
-            // Array.Sort.
-            return 1;
+            return (a - c).sqrMagnitude > (b - c).sqrMagnitude ? 1 : 0;
         }
     }
 }
