@@ -179,6 +179,11 @@ namespace Game.Tests
             Engine.Run(0.5f, 0.1f);
             var enemies = new[] { Battle.Spawn("Dryad", 1, 108, 78), Battle.Spawn("Dryad", 1, 109, 79) }.Select(d => d.GetComponent<Target>()).ToArray();
             var friend = Battle.Spawn("Myrmidon", 0, 109, 78).GetComponent<Target>();
+            // A tap beyond the ground ray's 55 units only cancels the spell, which stays ready.
+            Click(bomb);
+            Example.Program.Tap(60, 130);
+            Assert.False(light.enabled);
+            Assert.Equal("", time.text);
             Click(bomb);
             Assert.True(light.enabled);
             var hp = enemies.Select(e => e.Hp).ToArray();

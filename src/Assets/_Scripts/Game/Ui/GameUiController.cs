@@ -356,29 +356,29 @@ namespace Assets._Scripts.Game.Ui {
 					} else {
 						Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 						RaycastHit hit;
-						// The ground ray reaches at most 55 units. On a miss, hit.point stays the
-						// zero vector and the skill is still sent there.
-						Physics.Raycast(ray, out hit, 55, _groundLayerMask);
+						// The ground ray reaches at most 55 units. On a miss no skill is cast and
+						// the tap only cancels the selection.
+						var onGround = Physics.Raycast(ray, out hit, 55, _groundLayerMask);
 
-						if (smallBomb.IsSelect) {
+						if (onGround && smallBomb.IsSelect) {
 							print("isSmallBombActivate");
 							NetServices.Instance.SmallBomb(hit.point);
 							smallBomb.Time = 0;
 						}
 
-						if (attack.IsSelect) {
+						if (onGround && attack.IsSelect) {
 							print("_isAttackActivate");
 							NetServices.Instance.Attack(hit.point);
 							attack.Time = 0;
 						}
 
-						if (armor.IsSelect) {
+						if (onGround && armor.IsSelect) {
 							print("_isArmorActivate");
 							NetServices.Instance.Armor(hit.point);
 							armor.Time = 0;
 						}
 
-						if (hill.IsSelect) {
+						if (onGround && hill.IsSelect) {
 							print("_isHillActivate");
 							NetServices.Instance.Hill(hit.point);
 							hill.Time = 0;
