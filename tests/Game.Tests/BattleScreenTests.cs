@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using Assets._Scripts;
 using Assets._Scripts.All;
+using Assets._Scripts.All.Buttons;
+using Assets._Scripts.AudioControl;
 using Assets._Scripts.Game;
+using Assets._Scripts.Game.GamePlayer;
 using Assets._Scripts.Game.Ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -108,6 +111,81 @@ namespace Game.Tests
             Battle(dataPath);
             Assert.Equal(0f, Playing("Battle Music").volume);
             Save.Instance.Sound = Save.Instance.Music = 1f;
+        }
+
+        [Fact]
+        public void ASoundStartsAtTheSoundsVolumeAndStopsOutOfHearing()
+        {
+            Save.Instance.Sound = 0.5f;
+            Battle();
+            var emitter = new GameObject("Emitter").transform;
+            emitter.position = Camera.main.transform.position;
+            AudioPlayer.Instance.PlayOnObject(emitter, "SmallBomb");
+            var volume = Playing("SmallBomb").volume;
+            Engine.Frame(0.05f);
+            Assert.InRange(volume, 0.01f, 0.5f);
+            Assert.Equal(Playing("SmallBomb").volume, volume);
+
+            emitter.position += new Vector3(100, 0, 0);
+            Engine.Frame(0.05f);
+            Assert.Null(Playing("SmallBomb"));
+            Save.Instance.Sound = 1f;
+        }
+
+        [Fact]
+        public void ABarShowsHealthLostInItsFirstSecondAndAWeakUnitsBarIsOneSegment()
+        {
+            Battle();
+            // a Forest Spider has 150 health
+            var unit = NetServices.Instance.GetFreeObject("Forest Spider", 1, new Assets._Scripts.Game.HexPathfinding.Index(60, 60), Quaternion.identity).GetComponent<Target>();
+            Engine.Frame(0.1f);
+            unit.Hp = unit.MaxHp / 2;
+            Engine.Run(1.5f);
+            var material = unit.GetComponentsInChildren<HpBarQuad>()[0].GetComponent<Renderer>().material;
+            Assert.Equal(0.5f, material.GetFloat(Shader.PropertyToID("_Progress")), 3);
+            Assert.Equal(1f, material.GetFloat(Shader.PropertyToID("_Separator")));
+        }
+
+        [Fact]
+        public void AScaleButtonShrinksUnderThePointerAndReturnsToItsSize()
+        {
+            Engine.Reset();
+            GameObject button = null;
+            Engine.Build(() =>
+            {
+                button = new GameObject("Button");
+                button.transform.localScale = new Vector3(2, 2, 1);
+                button.AddComponent<ScaleButton>().ClickedEvent = new Button.ButtonClickedEvent();
+            });
+            Engine.Frame(0.05f);
+            button.SendMessage("OnMouseOver");
+            Engine.Run(3f);
+            Assert.Equal(1.8f, button.transform.localScale.x, 1);
+            button.SendMessage("OnMouseExit");
+            Engine.Run(3f);
+            Assert.Equal(2f, button.transform.localScale.x, 1);
+        }
+
+        [Fact]
+        public void AMoveFlippedAtRandomMirrorsItsCurve()
+        {
+            Engine.Reset();
+            ActionControllerDependency mover = null;
+            Engine.Build(() =>
+            {
+                mover = new GameObject("Mover").AddComponent<ActionControllerDependency>();
+                mover.isMoveFlag = mover.isRandomDirectionX = mover.isTimeScaleAddiction = true;
+                // 0 at both ends, rising between them by its first key's tangent
+                mover.moveCurvesX = new[] { new AnimationCurve(new Keyframe(0, 0, 0, 4), new Keyframe(1, 0)) };
+                mover.moveCurvesY = mover.moveCurvesZ = new[] { new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0)) };
+            });
+            var moved = Enumerable.Range(0, 8).Select(i => new GameObject("Moved " + i).transform).ToArray();
+            foreach (var t in moved) mover.Play(t, null, new ActionControllerDependency.Dependencies { endPosition = Vector3.one });
+            Engine.Run(0.5f, 0.1f);
+            var xs = moved.Select(t => t.localPosition.x).ToArray();
+            Assert.Contains(xs, x => x > 0.1f);
+            Assert.Contains(xs, x => x < -0.1f);
+            Assert.All(xs, x => Assert.Equal(Math.Abs(xs[0]), Math.Abs(x), 3));
         }
 
         [Fact]

@@ -54,14 +54,15 @@ namespace Assets._Scripts.All
             // Without random choice the first curve is taken, so the array needs at least one
             // entry whenever isMoveFlag is set.
             AnimationCurve moveCurveX = isMoveFlag ? isRandomBetweenXMoveCurves ? moveCurvesX.Some() : moveCurvesX[0] : null;
-            // On about half of the plays every key value is negated so the move runs the other
-            // way. The keys go into a new curve, leaving the assigned one unchanged.
+            // On about half of the plays every key value and tangent is negated so the move runs
+            // the other way, mirrored. The keys go into a new curve, leaving the assigned one
+            // unchanged.
             if (isMoveFlag && isRandomDirectionX && UnityEngine.Random.value > 0.5f)
             {
                 Keyframe[] keyframes = new Keyframe[moveCurveX.length];
                 for (int i = 0; i < keyframes.Length; ++i)
                 {
-                    keyframes[i] = new Keyframe(moveCurveX[i].time, -moveCurveX[i].value, moveCurveX[i].inTangent, moveCurveX[i].outTangent);
+                    keyframes[i] = new Keyframe(moveCurveX[i].time, -moveCurveX[i].value, -moveCurveX[i].inTangent, -moveCurveX[i].outTangent);
                 }
                 
                 moveCurveX = new AnimationCurve(keyframes);
@@ -74,7 +75,7 @@ namespace Assets._Scripts.All
                 Keyframe[] keyframes = new Keyframe[moveCurveY.length];
                 for (int i = 0; i < keyframes.Length; ++i)
                 {
-                    keyframes[i] = new Keyframe(moveCurveY[i].time, -moveCurveY[i].value, moveCurveY[i].inTangent, moveCurveY[i].outTangent);
+                    keyframes[i] = new Keyframe(moveCurveY[i].time, -moveCurveY[i].value, -moveCurveY[i].inTangent, -moveCurveY[i].outTangent);
                 }
                 
                 moveCurveY = new AnimationCurve(keyframes);
@@ -86,7 +87,7 @@ namespace Assets._Scripts.All
                 Keyframe[] keyframes = new Keyframe[moveCurveZ.length];
                 for (int i = 0; i < keyframes.Length; ++i)
                 {
-                    keyframes[i] = new Keyframe(moveCurveZ[i].time, -moveCurveZ[i].value, moveCurveZ[i].inTangent, moveCurveZ[i].outTangent);
+                    keyframes[i] = new Keyframe(moveCurveZ[i].time, -moveCurveZ[i].value, -moveCurveZ[i].inTangent, -moveCurveZ[i].outTangent);
                 }
                 
                 moveCurveZ = new AnimationCurve(keyframes);

@@ -113,20 +113,16 @@ namespace Assets._Scripts.AudioControl
             if (volume <= 0)
                 return false;
             var source = GetFre(playAudio);
+            // No source now: the entry stays managed and Update retries it until its endTime.
             if (source == null)
-            {
-                _managedAudios.Remove(playAudio);
-                // When called from the Update loop, the removed entry sat at _index, so stepping
-                // back keeps that loop from skipping the next entry.
-                _index--;
                 return false;
-            }
             source.clip = playAudio.audioData.CurrentClip;
             // A late start skips ahead to where the clip would be by now. For example, created at
             // 10.0 and played at 10.5, it starts 0.5 s in. The clamp keeps time inside the clip.
             source.time = Mathf.Min(Time.time - playAudio.startTime, source.clip.length - 0.01f);
             playAudio.source = source;
             _playAudios[source] = playAudio;
+            source.volume = volume;
             source.Play();
             return true;
         }
@@ -220,10 +216,11 @@ namespace Assets._Scripts.AudioControl
             {
                 if (_playAudios.Values[_index] == null)
                     continue;
-                // Each frame, a source is released when its sound ends or leaves hearing range.
-                // Otherwise its volume follows the listener distance.
+                // Each frame, a source is stopped and released when its sound ends or leaves hearing
+                // range. Otherwise its volume follows the listener distance.
                 if (_playAudios.Values[_index].endTime <= Time.time || (value = CalculateVolume(_playAudios.Values[_index])) <= 0)
                 {
+                    _playAudios.Keys[_index].Stop();
                     _playAudios.Values[_index].source = null;
                     _playAudios.Values[_index] = null;
                 }

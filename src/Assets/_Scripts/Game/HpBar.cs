@@ -155,8 +155,8 @@ namespace Assets._Scripts.Game
 
 		protected virtual System.Collections.IEnumerator _Monitore(GamePlayer.Target target)
 		{
-			
-			var privHp = target.Hp;
+			// The bar starts full, so a target registered below its maximum shows its health at once.
+			var privHp = target.MaxHp;
             var fade = true;
 			this.Fade(fade);
 			while (true)

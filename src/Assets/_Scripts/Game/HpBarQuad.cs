@@ -70,6 +70,9 @@ namespace Assets._Scripts.Game
             float separator = 3f + ((target.Hp - 200f) / 5f);
             if (separator > 8f)
                 separator = 8f;
+            // At 185 health or less the bar is one whole segment.
+            if (separator < 1f)
+                separator = 1f;
 
             // The shader takes the gap width as a fraction of the bar, e.g. 5 separators give 0.2.
             _material.SetFloat(_separatorId, 1 / separator);
@@ -110,9 +113,10 @@ namespace Assets._Scripts.Game
 
         protected override System.Collections.IEnumerator _Monitore(GamePlayer.Target target)
         {
-            // Waits a second so the starting health is read after the target has set it up.
+            // Waits a second so the target has set up its health; the bar starts full, so health
+            // already below the maximum shows at once.
             yield return new WaitForSeconds(1);
-            var privHp = target.Hp;
+            var privHp = target.MaxHp;
             var fade = true;
             Fade(fade);
 

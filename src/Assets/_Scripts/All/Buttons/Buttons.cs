@@ -40,7 +40,7 @@ namespace Assets._Scripts.All.Buttons
 
         protected override IEnumerator _OnMouseExit()
         {
-            var target = _startScale + _scleOffset;
+            var target = _startScale;
 
             while (Vector3.Distance(transform.localScale, target) > 0.01f)
             {
