@@ -49,6 +49,9 @@ namespace Assets._Scripts.Game
                 { 
                     CommandCoins[commandId] += 150;
                     EmitCoinEffect(_target, commandId);
+                    if(OnCoinCountUpdate != null)
+                    OnCoinCountUpdate(commandId,CommandCoins[commandId]);
+                    photonView.RPC("SetEcononic", PhotonTargets.Others, CommandCoins, CommandBattlePoints, CommandCristals);
                 }
                 return;
             }

@@ -80,7 +80,7 @@ namespace Assets._Scripts.All.Abstract
                         var pause = attr.OfType<PauseAttribute>();
                         foreach (var pauseAttribute in pause)
                         {
-                            if (pauseAttribute.NonePause) { return; }
+                            if (pauseAttribute.NonePause) { break; }
                             if (pauseAttribute.IPauseble)
                             {
                                 var iPauseble = mb as IPauseble;

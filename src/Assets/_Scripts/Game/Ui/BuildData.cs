@@ -43,10 +43,10 @@ namespace Assets._Scripts.Game.Ui
         {
             // The unit entry gives the costs, while the linked-key entry gives the level, colour,
             // image and unlock state shown on the card.
-            var unit = CrossSettings.BattleSettings.Player.Units[UnitName];
-            var unitWariorsLevelUpgradeKey = CrossSettings.BattleSettings.Player.Units[unit.UnitData.linkedKey];
-            // The null check runs after unit.UnitData has already been read, so it only catches a
-            // missing linked entry.
+            // A missing unit or linked entry stays null, and the check below logs it.
+            Data.Unit unit, unitWariorsLevelUpgradeKey = null;
+            if (CrossSettings.BattleSettings.Player.Units.TryGetValue(UnitName, out unit))
+                CrossSettings.BattleSettings.Player.Units.TryGetValue(unit.UnitData.linkedKey, out unitWariorsLevelUpgradeKey);
             if (unit == null || unitWariorsLevelUpgradeKey == null)
             {
                 Debug.LogError("Name unit or house: " + UnitName + " is exist in DB");

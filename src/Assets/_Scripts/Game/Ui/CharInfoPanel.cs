@@ -94,9 +94,11 @@ namespace Assets._Scripts.Game.Ui
         public override void Hide()
         {
             base.Hide();
-            // Clearing the target ends the monitor loop on its next frame.
+            // The monitor is stopped, so one waiting to hide a dead unit's panel cannot hide the next.
             if (_target != null)
                 _target = null;
+            if (_monitore != null)
+                StopCoroutine(_monitore);
             _monitore = null;
         }
         

@@ -41,6 +41,8 @@ namespace Assets._Scripts.Game.Ui {
 		}
 
 		Coroutine _coroutine;
+		// The pointer's resting scale, taken before its first animation.
+		Vector3 _pointerScale;
 		
 
 		public void OnPointerDown(PointerEventData eventData) {
@@ -54,7 +56,9 @@ namespace Assets._Scripts.Game.Ui {
 
 			Color targetColor = Value ? Enabled : Disabled;
 			Color startColor = Pointer.color;
-			Vector3 startScale = Pointer.transform.localScale;
+			if (_pointerScale == Vector3.zero)
+				_pointerScale = Pointer.transform.localScale;
+			Vector3 startScale = _pointerScale;
 
 			// At 16 per second the animation lasts about 1/16 of a second.
 			for (float time = 0; time < 1; time += Time.deltaTime * 16) {
