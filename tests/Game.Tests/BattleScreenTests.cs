@@ -65,6 +65,8 @@ namespace Game.Tests
             Engine.Run(0.5f);
             Assert.Equal("1500 / 1500", TextOf("UI/Char Info/Health"));
             Assert.Equal("Ground  Air", TextOf("UI/Char Info/Targets"));
+            // a tower's defence is Fortired, its attack Pierce
+            Assert.Equal("Defence Fortired", Program.Find("UI/Char Info/Defence Type").GetComponent<Image>().sprite.name);
             Assert.Empty(Engine.Errors);
         }
 
