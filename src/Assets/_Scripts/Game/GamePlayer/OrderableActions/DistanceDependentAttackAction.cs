@@ -45,7 +45,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
                         return;
                     }
                     AttackData.Attack = (target.IsBuilding) ? UnityEngine.Random.Range(minBuildingDamage, maxBuildingDamage) : UnityEngine.Random.Range(minDamage, maxDamage);
-                    MergeAttack.SetDamage(AttackData, TargetSystem.FrozenTarget.DefendData);
+                    MergeAttack.SetDamage(AttackData, target.DefendData);
                     // The frozen target is cleared only when it is still the one this shell
                     // killed, so a newer target is not dropped.
                     if(target.Hp <= 0f && target == TargetSystem.FrozenTarget) {

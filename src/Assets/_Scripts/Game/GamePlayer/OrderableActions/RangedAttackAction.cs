@@ -44,14 +44,15 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
             shell.transform.rotation = transform.rotation;
 
             // Damage is rolled on impact, not at launch, so the target may have died or been
-            // cleared by then.
-            shell.Move(TargetSystem.FrozenTarget, () =>
+            // cleared by then. It lands on the unit the shell was fired at.
+            var target = TargetSystem.FrozenTarget;
+            shell.Move(target, () =>
             {
                 if (TargetSystem.FrozenTarget == null) return;
                 AttackData.Attack = Random.Range(minDamage, maxDamage);
-                MergeAttack.SetDamage(AttackData, TargetSystem.FrozenTarget.DefendData);
+                MergeAttack.SetDamage(AttackData, target.DefendData);
                 // Clearing the target on death stops later shells from hitting a dead unit.
-                if (TargetSystem.FrozenTarget.Hp <= 0) TargetSystem.FrozenTarget = null;
+                if (target.Hp <= 0 && target == TargetSystem.FrozenTarget) TargetSystem.FrozenTarget = null;
             });
         }
 

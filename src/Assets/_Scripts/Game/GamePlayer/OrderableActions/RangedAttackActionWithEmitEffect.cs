@@ -42,14 +42,15 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
             else shell.transform.position = ShelStart.position + ShelOffset;
             shell.transform.rotation = transform.rotation;
 
-            shell.Move(TargetSystem.FrozenTarget, () =>
+            var target = TargetSystem.FrozenTarget;
+            shell.Move(target, () =>
             {
                 // Damage is rolled on impact, so the target may already be gone by the time the
-                // shell lands.
+                // shell lands. It lands on the unit the shell was fired at.
                 if (TargetSystem.FrozenTarget == null) return;
                 AttackData.Attack = Random.Range(minDamage, maxDamage);
-                MergeAttack.SetDamage(AttackData, TargetSystem.FrozenTarget.DefendData);
-                if (TargetSystem.FrozenTarget.Hp <= 0) TargetSystem.FrozenTarget = null;
+                MergeAttack.SetDamage(AttackData, target.DefendData);
+                if (target.Hp <= 0 && target == TargetSystem.FrozenTarget) TargetSystem.FrozenTarget = null;
             });
             // The effect plays at launch, not on impact; ps_emitEffect must be assigned.
             ps_emitEffect.Play(true);
