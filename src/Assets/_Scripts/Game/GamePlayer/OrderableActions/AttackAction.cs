@@ -112,7 +112,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
         /// </summary>
         public void Action() {
             if(IsRotateToTarget && TargetSystem.FrozenTarget != null && TargetSystem.FrozenTarget.Hp > 0) {
-                var dir = TargetSystem.Target.position - transform.position;
+                var dir = ((Component)TargetSystem.FrozenTarget).transform.position - transform.position;
                 if(dir != Vector3.zero) {
                     // The 5× deltaTime factor gives a smooth turn. The pitch and roll are then
                     // zeroed so the unit stays upright.

@@ -11,7 +11,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
         public int order;
 
         private float _leftTime;
-        private float _animatorSpeed;
+        private float _animatorSpeed = 1f;
         private Timer _timer;
         private Animator _animator;
 
@@ -68,7 +68,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
 
         /// <summary>
         /// Stop can also run via ResetComponent without a prior Action; it then restores the last
-        /// saved animator speed, which is 0 if Action never ran.
+        /// saved animator speed, which is 1 if Action never ran.
         /// </summary>
         public void Stop() {
             _leftTime = 0f;

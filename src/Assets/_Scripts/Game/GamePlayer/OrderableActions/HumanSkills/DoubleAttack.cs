@@ -72,6 +72,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 				if(!IsContinuous)
 					TargetSystem.NeadNewTarget(IsForceTargetFind);
 
+				if (TargetSystem.TargetObject == null)
+					return false;
+
 				// Buildings are measured from TargetNode, other units from their hex.
 				var targetPosition = TargetSystem.TargetObject.IsBuilding ? TargetSystem.TargetNode.Position : TargetSystem.TargetObject.Hex.Position;
 				float sqrDistance;
@@ -95,7 +98,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 		{
 			if (IsRotateToTarget && TargetSystem.FrozenTarget != null && TargetSystem.FrozenTarget.Hp > 0)
 			{
-				var targetPos = TargetSystem.Target.position - transform.position;
+				var targetPos = ((Component)TargetSystem.FrozenTarget).transform.position - transform.position;
 				if (targetPos != Vector3.zero)
 				{
 					transform.rotation = Quaternion.LerpUnclamped(transform.rotation, Quaternion.LookRotation(targetPos),
@@ -227,6 +230,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 				// When the attack interval is shorter than the animation, the animator is sped up
 				// to fit, e.g. interval 0.5 with a 1-second clip gives speed 2.
 				AttackTime = 60f/value;
+				AnimatorSpeed = 1;
 				if (AttackTime < AttackAnimTime)
 				{
 					AnimatorSpeed = AttackAnimTime/AttackTime;
@@ -234,6 +238,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 			};
 
 			AttackTime = 60f/data.AttakSpeed;
+			AnimatorSpeed = 1;
 			if (AttackTime < AttackAnimTime)
 			{
 				AnimatorSpeed = AttackAnimTime/AttackTime;
