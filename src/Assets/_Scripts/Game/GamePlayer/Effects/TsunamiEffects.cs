@@ -41,11 +41,13 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
                 transform.position += dir * Time.deltaTime * Speed;
                 for (int i = 0; i < Enemys.Count; i++)
                 {
+                    // An enemy killed meanwhile is dropped unhit.
+                    if (!Enemys[i] || Enemys[i].Hp <= 0) { Enemys.RemoveAt(i); i--; continue; }
                     Vector3 d = Enemys[i].transform.position - transform.position;
                     d.Normalize();
-                    // An enemy is skipped while it still lies ahead on any axis of travel. It is
-                    // hit once the wave has passed it.
-                    if( (d.x > 0 && dir.x > 0 ) ||  (d.x < 0 &&  dir.x < 0) || (d.z > 0 && dir.z > 0 ) || ( d.z < 0 && dir.z < 0 ))continue;
+                    // An enemy is skipped while it still lies ahead along the direction of travel. It
+                    // is hit once the wave has passed it.
+                    if (Vector3.Dot(d, dir) > 0) continue;
                     Enemys[i].Hp -= MergeAttack.GetDamage(tsunami.Damage, Skill.AttackType, Skill.Parametrs, Enemys[i].DefendData, tsunami.AttackData );
                     // Each enemy is damaged only once, then dropped. i is stepped back so the next
                     // entry is not skipped.
