@@ -19,9 +19,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
         private int _count;
 
         /// <summary>
-        /// With one slot, _count is at most 1, so only the first enemy found is affected.
+        /// Up to 10 enemies found, nearest first; heroes and buildings among them are skipped.
         /// </summary>
-        private readonly Target[] _targets = new Target[1];
+        private readonly Target[] _targets = new Target[10];
 
         private bool _isAnimate;
 
