@@ -63,7 +63,7 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills
                         continue;
                 }
 
-                // Overwrites AttackData.Attack, the same data the normal attack uses.
+                // Sets the skill's own AttackData.Attack (made in Skill.Init), not the normal attack's.
                 AttackData.Attack = aditiveDamage;
                 MergeAttack.SetSkillDamage(AttackData, _targets[i].DefendData, this);
 

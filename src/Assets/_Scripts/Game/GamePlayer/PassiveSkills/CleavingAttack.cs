@@ -56,9 +56,9 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills
             for (int i = 0; i < targetCount; i++)
             {
                 if (_targets[i] == defendData.Target) continue;
-                // Checks whether the main defender, not this splash target, is a building before
-                // choosing the filter.
-                if (defendData.Stats.IsBuilding)
+                // A building in the cone is hit whenever it is alive; a unit only on a layer (air
+                // or ground) the attacker can hit.
+                if (_targets[i].IsBuilding)
                 {
                     if (_targets[i].Hp <= 0) continue;
                 }

@@ -117,9 +117,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 			{
 				_lastUseTime = Time.time;
 
-			    // If the caster itself is damaged, it is targeted first. Otherwise the ally found
-			    // by IsCanInvoke is used.
-			    MergeAttack.SetSkillDamage(AttackData, AttackData.Target.Hp < AttackData.Stats.Hp ? AttackData.Target.DefendData : Targets[_index].DefendData, this);
+			    // If the caster itself is damaged and can take the effect, it is targeted first.
+			    // Otherwise the ally found by IsCanInvoke is used.
+			    MergeAttack.SetSkillDamage(AttackData, AttackData.Target.Hp < AttackData.Stats.Hp && EffectController.IsCanAddEffectTarget(Effect) ? AttackData.Target.DefendData : Targets[_index].DefendData, this);
 			    
 				IsContinuous = true;
 				Activate();

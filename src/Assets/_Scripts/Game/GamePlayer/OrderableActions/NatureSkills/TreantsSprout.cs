@@ -125,6 +125,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         public override void Activate()
         {
             ActiveActivate();
+            _isAnimate = true;
 
             if (Animator != null)
             {
