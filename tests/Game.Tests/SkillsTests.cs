@@ -5,7 +5,9 @@ using Assets._Scripts;
 using Assets._Scripts.All;
 using Assets._Scripts.Game;
 using Assets._Scripts.Game.GamePlayer;
+using Assets._Scripts.Game.GamePlayer.Effects;
 using Assets._Scripts.Game.GamePlayer.FightSystem;
+using Assets._Scripts.Game.GamePlayer.OrderableActions.Naga;
 using Assets._Scripts.Game.HexPathfinding;
 using Assets._Scripts.Game.OfflineMod;
 using Assets._Scripts.Game.Ui;
@@ -147,6 +149,83 @@ namespace Game.Tests
 
             Assert.Equal(40 - 28.75f, MergeAttack.GetDamage(40, AttackType.Spells, new AttackParametr[0], treant.DefendData, spell), 3);
             CrossSettings.BattleSettings.Opponent.Units["Treant"].level = 1;
+        }
+
+        [Fact]
+        public void AKnightsSwingAndASpawnedCycloneKeepTheirAnimatorsRunning()
+        {
+            // A cyclone has no attack: a spawn resets its stun, which restores the speed it saved, none.
+            Assert.Equal(1f, Battle.Spawn("Cyclone", 0, 90, 80).GetComponent<Animator>().speed);
+
+            // A knight's swing (1.34 s) is longer than its clip (1 s); its second half plays three times as fast.
+            var knight = Battle.Spawn("Knight", 0, 82, 92);
+            Battle.Spawn("Rock Golem", 1, 80, 94);
+            var animator = knight.GetComponent<Animator>();
+            for (var t = 0f; t < 10f && animator.speed == 1f; t += 1f / 30f) Engine.Frame(1f / 30f);
+            Assert.Equal(3f, animator.speed);
+        }
+
+        // The shooter freezes a new target (a tower, far off) while its shell flies; the shell hits the unit it flies to.
+        [Theory]
+        [InlineData("Sea Serpent")]
+        [InlineData("Archer")]
+        [InlineData("Catapult")]
+        public void AShellHitsTheUnitItWasFiredAt(string shooter)
+        {
+            var unit = Battle.Spawn(shooter, 0, 84, 92);
+            var target = Battle.Spawn("Rock Golem", 1, 80, 96).GetComponent<Target>();
+            var tower = Object.FindObjectsOfType<Target>().First(t => t.CommandId == 1 && t.name.Contains("Tower"));
+            var towerHp = tower.Hp;
+            var hp = target.Hp;
+            for (var t = 0f; t < 10f && !Object.FindObjectsOfType<Shell>().Any(s => s.name.EndsWith("(Clone)") && s.transform.position.y < 100f); t += 1f / 30f)
+                Engine.Frame(1f / 30f);
+            unit.GetComponent<TargetSystem>().FrozenTarget = tower;
+            Engine.Run(0.5f);
+
+            Assert.True(target.Hp < hp);
+            Assert.Equal(towerHp, tower.Hp);
+        }
+
+        [Fact]
+        public void ATsunamiHitsAnEnemyBesideItsPathOnceTheWaveHasPassedIt()
+        {
+            var tidecaller = Battle.Spawn("Tidecaller", 0, 110, 70);
+            // Across the field as from castle to castle: north-west.
+            var start = new Vector3(84, 0, 92);
+            var dir = new Vector3(-0.78f, 0, 0.62f);
+            var enemy = Battle.Spawn("Rock Golem", 1, 84 + 6 * dir.x + 4 * dir.z, 92 + 6 * dir.z - 4 * dir.x).GetComponent<Target>();
+            var hp = enemy.Hp;
+            var wave = (TsunamiEffects)EffectPool.Instance.GetFreeObject(ObjectEffect.Tsunami);
+            wave.StartPoint = start;
+            wave.TargetPoint = start + 30 * dir;
+            wave.Enemys = new List<Target> { enemy };
+            wave.Skill = tidecaller.GetComponent<Tsunami>();
+            wave.Registrate(tidecaller.transform, Vector3.zero);
+
+            for (var t = 0f; t < 5f && Vector3.Dot(wave.transform.position - enemy.transform.position, dir) < 1.5f; t += 1f / 30f) Engine.Frame(1f / 30f);
+            wave.Stop();
+            EffectPool.Instance.ReturnObject(ObjectEffect.Tsunami, wave);
+            Assert.True(enemy.Hp < hp);
+        }
+
+        [Fact]
+        public void APurgePassesOverTheNearestTowerToTheEnemyUnitBehindIt()
+        {
+            // Ready, its cooldown counted from the battle's start.
+            if (Time.time < 10.5f) Engine.Run(10.5f - Time.time);
+            var siren = Battle.Spawn("Siren", 0, 60, 109);
+            // The siren's control, also ready, would take the unit first.
+            var control = siren.GetComponent<ControlEnamy>();
+            var rollback = control.rollbackTime;
+            control.rollbackTime = 1000;
+            // The tower at 53 110 is nearer to the siren than the sea serpent, which shoots from where it stands.
+            var serpent = Battle.Spawn("Sea Serpent", 1, 60, 118);
+
+            Assert.True(Battle.RunUntilRaised(serpent, ObjectEffect.Purget, 1f));
+            control.rollbackTime = rollback;
+            // Its restore area heals its side while it dies (4.5 s), longer than the field's clearing waits.
+            siren.GetComponent<Target>().Hp = 0;
+            Engine.Run(5f);
         }
     }
 }
