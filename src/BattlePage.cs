@@ -142,7 +142,7 @@ public class BattlePage : BasicPage
 	{
         curStatus = BPStatus.Peace;
 		panelStatusSearch.SetActive(false);
-		// Stops the polling Timer; the server is not told, and a late reply can still arrive.
+		// Stops the polling Timer; the server is not told, and a late reply is ignored.
 		StopAllCoroutines();
 		
 		buttonSearch.SetStatus (curStatus);
@@ -150,6 +150,7 @@ public class BattlePage : BasicPage
 
 	public void QueueAddResponse(string strJson)
 	{
+		if (curStatus == BPStatus.Peace) return;
 		var js = Boomlagoon.JSON.JSONObject.Parse(strJson);
 		turnKey = js.GetString("turnKey");
 		StartCoroutine(Timer());
@@ -157,6 +158,7 @@ public class BattlePage : BasicPage
 
 	public void WaitQueueResponse(string strJson)
 	{
+		if (curStatus == BPStatus.Peace) return;
 		var js = Boomlagoon.JSON.JSONObject.Parse(strJson);
         waitResponse.status = js.GetString("status");
 
@@ -239,6 +241,7 @@ public class BattlePage : BasicPage
 
 	private void ConnectBot(string strJson)
 	{
+		if (curStatus == BPStatus.Peace) return;
 		var js = Boomlagoon.JSON.JSONObject.Parse (strJson);
 		// A bot match keeps isServer at the value set by ResetResponseData, so the player is the
 		// main side.
@@ -601,9 +604,9 @@ public class BattlePage : BasicPage
 				button.interactable = true;
 				lebel.Textlocalize = "START";
 				break;
-			// Search does not change interactable; it relies on the button still being
-			// interactable from Peace.
+			// Search makes the button interactable again, as after Found a "break" returns here.
 			case BPStatus.Search:
+				button.interactable = true;
 				lebel.Textlocalize = "STOP";
 				break;
 			case BPStatus.Found:

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Assets._Scripts.All;
 using Assets._Scripts.Game.Ui;
 using UnityEngine;
@@ -39,6 +40,41 @@ namespace Game.Tests
             Menu.Click("Tabs/Map");
             Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Map/Selected"));
             Assert.Equal("", Menu.Seen("Battle/Search"));
+        }
+
+        [Fact]
+        public void ASearchStoppedBeforeTheServerAnswersStartsNoBattleAndNoPolling()
+        {
+            Menu.Start("{\"Statistic_CountOfWins\":2,\"Statistic_GameCount\":3}");
+            Menu.Click("Search", 0f);
+            Menu.Click("Search", 2f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
+
+            Menu.Start("{\"Statistic_CountOfWins\":5,\"Statistic_GameCount\":3}");
+            Menu.Click("Search", 0f);
+            Menu.Click("Search");
+            // The bytes RequestController has sent and received: no poll adds to them.
+            var traffic = typeof(RequestController).GetNestedType("Help", BindingFlags.NonPublic).GetField("allByte", BindingFlags.NonPublic | BindingFlags.Instance);
+            var before = traffic.GetValue(RequestController.Helper);
+            Menu.Wait(1f);
+            Assert.Equal(before, traffic.GetValue(RequestController.Helper));
+        }
+
+        [Fact]
+        public void AfterPreparationABreakRequeuesWithTheStopButtonWorking()
+        {
+            Menu.Start("{\"Statistic_CountOfWins\":5,\"Statistic_GameCount\":3}");
+            Menu.Click("Search");
+            // The server prepares the battle, then breaks it: queueing again as this device drops the polled turn.
+            UnityEngine.Object.FindObjectOfType<BattlePage>().WaitQueueResponse("{\"status\":\"prepare\"}");
+            RequestController.Send(RequestController.Request.QueueAdd, null, new Parametr { Key = "raceId", Value = "1" });
+            Menu.Until(() => Menu.Seen("Battle/Search") == "[search_Found] (button, off)");
+            Menu.Until(() => Menu.Seen("Battle/Search/Label") == "\"STOP\"");
+            Assert.Equal("[search_Search] (button)", Menu.Seen("Battle/Search"));
+
+            Menu.Click("Search");
+            Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
         }
 
         [Fact]
