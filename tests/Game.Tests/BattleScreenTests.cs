@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Assets._Scripts;
 using Assets._Scripts.All;
 using Assets._Scripts.Game;
@@ -108,6 +110,20 @@ namespace Game.Tests
             Battle(dataPath);
             Assert.Equal(0f, Playing("Battle Music").volume);
             Save.Instance.Sound = Save.Instance.Music = 1f;
+        }
+
+        [Fact]
+        public void ASaveFileLeftEmptyOrCutShortByAKilledAppLoadsAsTheDefaults()
+        {
+            var dataPath = Directory.CreateTempSubdirectory().FullName;
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+            RuntimeHelpers.RunClassConstructor(typeof(Save).TypeHandle);
+            var load = typeof(Save).GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (var text in new[] { "", "{\"level\":3,\"lastLevel\":0,\"coin\":5,\"pts\":0,\"exp\":0.0,\"gameTime\":9.0,\"sound\":0.0,\"mus" })
+            {
+                File.WriteAllText(System.IO.Path.Combine(dataPath, "SaveData"), text);
+                Assert.Equal(1f, ((Save)load.Invoke(null, null)).Sound);
+            }
         }
 
         [Fact]

@@ -113,7 +113,9 @@ namespace Assets._Scripts
                 var reader = new StreamReader(stream);
                 // JsonUtility fills only public and serializable fields, so _gameTimeTmp and event
                 // handlers are not read back.
-                return JsonUtility.FromJson<Save>(reader.ReadToEnd());
+                // A file left empty or cut short by a save the app was killed in gives the defaults.
+                try { return JsonUtility.FromJson<Save>(reader.ReadToEnd()) ?? new Save(); }
+                catch (Exception) { return new Save(); }
             }
         }
 
