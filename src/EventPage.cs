@@ -119,8 +119,8 @@ public class EventPage : BasicPage
 	void CreatureQuest()
 	{
 		listUIQuest = new List<UIEventsForQuest>();
-		// Pool of ten rows; a group with more than ten quests would index past the list.
-		for (int i = 0; i < 10; i++)
+		// Pool of ten rows, or as many as the largest group's quests.
+		for (int i = 0; i < 10 || CoreMenu.questData.GetAllGroupQuest().Exists(g => g.quests.Count > i); i++)
 		{
 			GameObject obj = Instantiate(prefabQuest);
 			obj.name = string.Format("Quest_{0}", i);

@@ -47,9 +47,8 @@ public class QuestData
             QuestType tp = desc.GetQuestType;
             if (tp == QuestType._unknown)
             {
-                // The first quest with an unknown group stops the whole loop, so all later quests
-                // in the array are dropped as well.
-                break;
+                // A quest with an unknown group is skipped; the later quests in the array still load.
+                continue;
             }
 
             if (!allNameGroup.Contains(desc.group))

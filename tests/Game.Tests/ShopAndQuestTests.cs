@@ -1,3 +1,4 @@
+using System.Linq;
 using MainMenu.AdditionsToQuest;
 using UnityStandIn;
 using Xunit;
@@ -59,6 +60,34 @@ namespace Game.Tests
             Assert.Equal(golds + 100, CoreMenu.userData.playerInfo.golds);
             Assert.Equal(QuestStatus.Received, CoreMenu.questData.GetGroupQuest("UseCrystal").quests[0].Status);
             Assert.Equal("[received]", Menu.Seen("Quest_0/Received"));
+        }
+
+        [Fact]
+        public void TwoProgressRepliesThatBothReadyAQuestCountItOnce()
+        {
+            Menu.Start(FourWins);
+            var carriedOut = QuestDescription.CarriedOut;
+            QuestData.AddSpendCrystal(20);
+            QuestData.AddSpendCrystal(20);
+            Menu.Wait(0.5f);
+            Menu.Until(() => Engine.RequestsInFlight == 0);
+
+            Assert.Equal(QuestStatus.Ready, CoreMenu.questData.GetGroupQuest("UseCrystal").quests[0].Status);
+            Assert.Equal(carriedOut + 1, QuestDescription.CarriedOut);
+        }
+
+        [Fact]
+        public void QuestsAfterOneOfAnUnknownGroupLoadAndAGroupOfElevenShowsThemAll()
+        {
+            Menu.Start(FourWins);
+            string Quest(int id, string group) => $"{{\"questId\":{id},\"name\":\"Quest_{group}_1\",\"progressCount\":0,\"taskCount\":{id}," +
+                $"\"status\":\"new\",\"type\":\"daily\",\"position\":{id},\"group\":\"{group}\",\"awardsInfo\":[]}}";
+            var daily = new[] { Quest(0, "WinBlindfolded") }.Concat(Enumerable.Range(1, 11).Select(id => Quest(id, "UseGold")));
+            CoreMenu.questData = new QuestData("{\"daily\":[" + string.Join(",", daily) + "]}");
+            Assert.Equal(11, CoreMenu.questData.GetGroupQuest("UseGold").quests.Count);
+
+            Menu.Click("Tabs/Event");
+            Assert.NotNull(Menu.Find("Quest_10/Text"));
         }
     }
 }

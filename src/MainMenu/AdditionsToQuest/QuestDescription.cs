@@ -202,9 +202,9 @@ namespace MainMenu.AdditionsToQuest
             get { return _status; }
             set
             {
-                // Setting Ready again on a quest that is already Ready counts it twice. Received
+                // A quest is counted once, when it turns Ready. Received
                 // lowers the count only when the previous state was Ready.
-                if (value == QuestStatus.Ready)
+                if (value == QuestStatus.Ready && _status != QuestStatus.Ready)
                 {
                     CarriedOut++;
                 }
