@@ -74,7 +74,7 @@ public class ChestOpeningBetween : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Clears coin, talisman and XP plates and destroys all spawned cards so the next Show starts
+	/// Clears coin, talisman, XP and crystal plates and destroys all spawned cards so the next Show starts
 	/// from an empty card list.
 	/// </summary>
 	public void Hide()
@@ -82,6 +82,7 @@ public class ChestOpeningBetween : MonoBehaviour
 		rewardCoin.Clear();
 		rewardTalisman.Clear();
 		rewardXP.Clear();
+		rewardCrystal.Clear();
 		ClearlistCart();
 		gameObject.SetActive(false);
 	}

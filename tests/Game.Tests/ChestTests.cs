@@ -30,6 +30,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChestWithoutCrystalsShowsNoCrystalPlateAfterOneWithCrystals()
+        {
+            Menu.Start(FourWins);
+            UIManager.myAddress.OpenAwardsChest("Wood", "{\"golds\":30,\"crystal\":5}");
+            Assert.Equal("\"+5\"", Menu.Seen("ChestOpening/Crystals/Value"));
+            Menu.Click("ChestOpening/Ok");
+            UIManager.myAddress.OpenAwardsChest("Wood", "{\"golds\":30}");
+
+            Assert.Equal("", Menu.Seen("ChestOpening/Crystals/Value"));
+        }
+
+        [Fact]
         public void OpeningNowCostsThePriceThatFallsWithTheTimeLeft()
         {
             Menu.Start(FourWins);
@@ -40,6 +52,9 @@ namespace Game.Tests
 
             Assert.Empty(CoreMenu.userData.chestInfo);
             Assert.InRange(CoreMenu.userData.playerInfo.crystals, 93, 97);
+            // The emptied slot's timer stops with it.
+            Menu.Wait(0.5f);
+            Assert.Empty(UnityStandIn.Engine.Errors);
         }
 
         [Fact]
