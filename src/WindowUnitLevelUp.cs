@@ -96,8 +96,7 @@ public class WindowUnitLevelUp : BasicWindow {
         lebelCostLevelUp.text = curUnit.goldToNextLvl.ToString();
 
         //Если not next lvl Кноку отключяем
-        if (!curUnit.IsNextLelel)
-            buttonLevelUP.SetActive(false);
+        buttonLevelUP.SetActive(curUnit.IsNextLelel);
 
     }
 

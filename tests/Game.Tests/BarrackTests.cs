@@ -39,6 +39,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterAUnitAtItsCapTheNextUnitsWindowOffersItsUpgrade()
+        {
+            Menu.Start(FourWins);
+            Menu.Click("Tabs/Barrack");
+            var capped = CoreMenu.userData.GetUnits(UserData.RaceType.Human)[0];
+            (capped.color, capped.lvl) = ("Red", capped.lvlToNextColor);
+            Menu.Click("Units/0");
+            Assert.Equal("", Menu.Seen("UPUnit/LevelUp"));
+            Menu.Click("UPUnit/Close");
+            Menu.Click("Units/1");
+
+            Assert.Equal("(button)", Menu.Seen("UPUnit/LevelUp"));
+        }
+
+        [Fact]
         public void AnUpgradeIsRefusedWhenGoldOrTalismansAreShort()
         {
             Menu.Start(FourWins);
