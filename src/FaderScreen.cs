@@ -40,6 +40,7 @@ public class FaderScreen : MonoBehaviour
 		// out was interrupted.
 		imgColor.a = 0f;
 
+		StopAllCoroutines();
 		StartCoroutine(FadeAnim(1, time));
 	}
 
@@ -52,6 +53,7 @@ public class FaderScreen : MonoBehaviour
 	{
 		imgColor.a = 1f;
 
+		StopAllCoroutines();
 		StartCoroutine(FadeAnim(-1, time));
 	}
 
