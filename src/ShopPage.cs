@@ -33,13 +33,12 @@ public class ShopPage : BasicPage
     {
         if (button == 0)
         {
-            openPos = shelfGold.transform.localPosition.y;
+            openPos = -shelfGold.transform.localPosition.y;
         }
         if (button == 1)
         {
-            openPos = shelfCrystals.transform.localPosition.y;
+            openPos = -shelfCrystals.transform.localPosition.y;
         }
-        openPos *= -1;
     }
 
     public override void Show()
