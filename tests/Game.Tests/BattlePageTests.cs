@@ -59,14 +59,17 @@ namespace Game.Tests
             var before = traffic.GetValue(RequestController.Helper);
             Menu.Wait(1f);
             Assert.Equal(before, traffic.GetValue(RequestController.Helper));
+            PairTheTurnLeftWaiting();
         }
 
         [Fact]
         public void AfterPreparationABreakRequeuesWithTheStopButtonWorking()
         {
             Menu.Start("{\"Statistic_CountOfWins\":5,\"Statistic_GameCount\":3}");
-            Menu.Click("Search");
-            // The server prepares the battle, then breaks it: queueing again as this device drops the polled turn.
+            Menu.Click("Search", 0f);
+            Menu.Until(() => Menu.Seen("Battle/Status/Text").StartsWith("\"Searching"));
+            // Before the first poll the server prepares the battle, then breaks it: queueing again as this device
+            // drops the polled turn.
             UnityEngine.Object.FindObjectOfType<BattlePage>().WaitQueueResponse("{\"status\":\"prepare\"}");
             RequestController.Send(RequestController.Request.QueueAdd, null, new Parametr { Key = "raceId", Value = "1" });
             Menu.Until(() => Menu.Seen("Battle/Search") == "[search_Found] (button, off)");
@@ -75,6 +78,27 @@ namespace Game.Tests
 
             Menu.Click("Search");
             Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
+            PairTheTurnLeftWaiting();
+        }
+
+        // Another device queues and polls once, so the server pairs it with the turn that a stopped search left
+        // waiting there, which no later search then meets.
+        static void PairTheTurnLeftWaiting()
+        {
+            var player = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
+            string reply = null;
+            void AsTaker(RequestController.Request request, params Parametr[] parameters)
+            {
+                reply = null;
+                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", "taker-" + player);
+                RequestController.Send(request, r => reply = r, parameters);
+                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", player);
+                Menu.Until(() => reply != null);
+            }
+            AsTaker(RequestController.Request.PlayerInit);
+            AsTaker(RequestController.Request.QueueAdd, new Parametr { Key = "raceId", Value = "1" });
+            AsTaker(RequestController.Request.WaitQueue, new Parametr { Key = "turnKey", Value = Boomlagoon.JSON.JSONObject.Parse(reply).GetString("turnKey") });
+            Assert.Contains("\"ready\"", reply);
         }
 
         [Fact]
