@@ -42,6 +42,12 @@ namespace Game.Tests
             Assert.Equal(-1, firedAt);
             Engine.Run(0.3f, 0.1f);
             Assert.InRange(firedAt, 1.6f, 1.9f);
+
+            // An event that stops its own timer runs once: Stop runs only the events still waiting.
+            var runs = 0;
+            timer.AddTimeEvent(0.1f, () => { if (runs++ == 0) timer.Stop(); }, false);
+            Engine.Run(0.3f, 0.1f);
+            Assert.Equal(1, runs);
             Assert.Empty(Engine.Errors);
             CrossSettings.BattleSettings = null;
         }

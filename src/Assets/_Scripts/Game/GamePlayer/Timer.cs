@@ -67,6 +67,8 @@ namespace Assets._Scripts.Game.GamePlayer
                     // first event not yet due ends the pass.
                     if(_timeActions[i].Time <= _time)
                     {
+                        // Marked ignorable first, so a Stop called by the action does not run it again.
+                        _timeActions[i].IsIgnorable = true;
                         _timeActions[i].Action.Invoke();
 
                         // An action that called Stop has emptied the list, so the coroutine ends
