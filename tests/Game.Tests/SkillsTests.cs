@@ -138,6 +138,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEffectWithNoDurationOnAUnitThatDiesEndsOnceAsTheUnitGoesBackToThePool()
+        {
+            var myrmidon = Battle.Spawn("Myrmidon", 0, 82, 92);
+            var ends = 0;
+            myrmidon.GetComponent<EffectController>().RiseEffectTarget(ObjectEffect.Bash, 0, null, () => ends++, null);
+            myrmidon.GetComponent<Target>().Hp = 0;
+            for (var second = 0; second < 10 && myrmidon.transform.position.y < 50; second++) Engine.Run(1f);
+
+            Assert.True(myrmidon.transform.position.y > 50);
+            Assert.Equal(1, ends);
+        }
+
+        [Fact]
         public void HardenedSkinCutsEachHitByItsValueScaledToTheTreantsLevel()
         {
             // Level 3 scales a unit's skills by 15 %: the skin's 25 becomes 28.75.

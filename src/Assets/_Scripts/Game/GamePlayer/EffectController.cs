@@ -647,13 +647,14 @@ namespace Assets._Scripts.Game.GamePlayer
         }
 
         /// <summary>
-        /// Only timed effects get their visual returned, yet OnEnd and Stop ids run for every
-        /// entry. Entries with no duration stay in the list.
+        /// Ends timed effects only: their visual is returned and their OnEnd and Stop ids run.
+        /// Entries with no duration stay in the list, untouched, until Stop clears them.
         /// </summary>
         private void ClearDurabe(List<EffectActions> effectActionses, List<ObjectEffect> syncBuffer)
         {
             foreach (var effectActions in effectActionses)
             {
+                if (!effectActions.IsHasDurability) continue;
                 if (effectActions.Effect != null && effectActions.IsHasDurability)
                 {
                     effectActions.Effect.Stop();
