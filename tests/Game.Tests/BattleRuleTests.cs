@@ -53,6 +53,12 @@ namespace Game.Tests
             var offsets = new[] { new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1), new Vector3(-1, 0, 0), new Vector3(0, -1, 0), new Vector3(0, 0, -1) };
             Assert.Equal(1, catapult.GetComponent<TargetSystem>().GetEnamyesInArea(catapult.Hex.Index, 2f, offsets, found));
             Assert.Same(grove, found[0]);
+            // A box, as turned any way, holds what lies in it on every side of its centre: here a unit three to the west.
+            var myrmidon = Spawn("Myrmidon", 1, 43, 40);
+            myrmidon.Hex.Set(myrmidon);
+            var system = catapult.GetComponent<TargetSystem>();
+            Assert.Contains(myrmidon, found.Take(system.GetEnamyesInArea(catapult.Hex.Index, new Vector3(3.5f, 0, 0.5f), Quaternion.identity, found)));
+            Assert.Contains(myrmidon, found.Take(system.GetEnamyesInArea(catapult.Hex.Index, new Vector3(0.5f, 0, 3.5f), Quaternion.Euler(0, 90, 0), found)));
 
             var druid = Spawn("Druid", 1, 46, 41);
             var banish = druid.GetComponent<Banish>();
@@ -60,6 +66,24 @@ namespace Game.Tests
             Engine.Frame(0.1f);
             Assert.Equal(0, catapult.DefendData.Stats.Speed);
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AUnitWithNoTargetLeftTakesTheOneThatAttacksIt()
+        {
+            Play(1, 1f);
+            // the enemy's castle and towers gone, as when they fall
+            foreach (var fort in InPlay(1)) fort.Stop();
+            var system = Spawn("Myrmidon", 0, 60, 48).GetComponent<TargetSystem>();
+            Assert.Null(system.TargetObject);
+            // asked twice in a frame, as its attack and its skills ask
+            system.NeadNewTarget(false);
+            system.NeadNewTarget(false);
+
+            var harpooner = Spawn("Harpooner", 1, 60, 52);
+            system.AddAttacker((IDynamicTarget)harpooner, 1);
+            system.NeadNewTarget(false);
+            Assert.Same(harpooner, system.TargetObject);
         }
     }
 }

@@ -136,20 +136,20 @@ namespace Assets._Scripts.Game.GamePlayer
 		public override int GetEnamyesInArea (Index center, Vector3 halfExtends, Quaternion rotation, Target[] targets)
 		{
 			var centerPos = Grid.GetNode(center).Position;
-			// The Rect uses the centre as its corner and the half extents as its size, not as a
-			// centred box.
-			var area = new Rect(new Vector2(centerPos.x, centerPos.z), new Vector2 (halfExtends.x, halfExtends.z));
+			// The box in its own frame: centred on the origin, twice the half extents in size.
+			var area = new Rect(new Vector2(-halfExtends.x, -halfExtends.z), new Vector2 (halfExtends.x * 2, halfExtends.z * 2));
 			var maskHalfExtends = halfExtends.Mask(1, 0, 1);
 			var maxPath = maskHalfExtends.magnitude;
 			var length  = Grid.GetNodesNonAlloc(center, (int)(maxPath / (Grid.HexSettings.r*2)), _buffer);
 
 			var count = 0;
-			// Inverse rotation brings node positions into the box's own frame.
+			// Inverse rotation brings node offsets from the centre into the box's own frame.
 			rotation = Quaternion.Inverse(rotation);
 			for (var i = 0; i < length; i++) 
 			{
 				if(_buffer[i].IsLock || _buffer[i].IsFoolEmpty) continue;
-				if(!area.Contains(rotation  * ((Vector2)new Vector2(_buffer[i].Position.x, _buffer[i].Position.z))))
+				var local = rotation * (_buffer[i].Position - centerPos);
+				if(!area.Contains(new Vector2(local.x, local.z)))
 					continue;
 				var nodeTargets = _buffer[i].GetTargets();
 				while (nodeTargets.MoveNext()) 

@@ -246,9 +246,10 @@ namespace Assets._Scripts.Game.GamePlayer
         {
             if (!Matching.CheckTerget(attacker)) return;
             Target attack = (Target)attacker;
-            // Order 0 is always queued. Higher orders are queued only when the attacker is a
-            // better match than the current target.
-            if (order == 0)
+            // Order 0 is always queued, and so is any order while there is no current target.
+            // Higher orders are queued only when the attacker is a better match than the current
+            // target.
+            if (order == 0 || TargetObject == null)
             {
                 _targetOrder.AddTarget(attacker, order);
                 return;
@@ -300,7 +301,7 @@ namespace Assets._Scripts.Game.GamePlayer
                 _lastFrame = Time.frameCount;
             }
 
-            if (_lastFrame == Time.frameCount && TargetObject.Hp > 0) return;
+            if (_lastFrame == Time.frameCount && TargetObject != null && TargetObject.Hp > 0) return;
             _lastFrame = Time.frameCount;
 
             if (TargetObject == null)
