@@ -162,6 +162,12 @@ namespace Game.Tests
             Engine.Run(1.5f);
             Assert.True(bastion.transform.position.y > 50);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Ruin" && t.parent == null && t.gameObject.activeSelf);
+            // Built again from the pool, it stands whole, and shows its damaged model again below half its health.
+            Assert.Same(bastion.gameObject, NetServices.Instance.GetFreeObject("Coral Bastion", 1, new Index(70, 30), Quaternion.identity));
+            Assert.True(bastion.transform.Find("Model").gameObject.activeSelf);
+            MergeAttack.SetDamage(blow, bastion.DefendData);
+            Engine.Frame(0.1f);
+            Assert.True(bastion.transform.Find("Damaged Model").gameObject.activeSelf);
             Assert.Empty(Engine.Errors);
         }
         [Fact]

@@ -102,8 +102,18 @@ namespace Assets._Scripts.Game.GamePlayer
 
         }
 
+        /// <summary>
+        /// A reused object starts whole again: both stages can trigger anew. The wreck stays
+        /// where it was released.
+        /// </summary>
         public void ResetComponent()
         {
+            isHalfHp = isDeathHp = false;
+            if (object_destroy_0 != null && object_destroy_1 != null)
+            {
+                object_destroy_0.SetActive(true);
+                object_destroy_1.SetActive(false);
+            }
             Stop();
         }
 
