@@ -23,7 +23,8 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
 
         /// <summary>
         /// The fixed blocks total 37 bytes: header 5, velocity 9, team 2, health 5, position 9,
-        /// target 5 and attack flag 2. The stat entries are written after these.
+        /// target 5 and attack flag 2. The stat entries are written after these, two bytes each,
+        /// and SendData grows the buffer to hold them.
         /// </summary>
         private const int MaxByfferSize = 37;
 
@@ -98,9 +99,9 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         // Speed is the length of the planar velocity. For example, (3, 4) gives a
                         // speed of 5.
                         InvokeData(ObjectStateId.Speed, Mathf.Sqrt(x * x + y * y));
-                        // Rotation is only updated when both components are non-zero. Movement
-                        // along a single axis keeps the current facing.
-                        if (x != 0 && y != 0)
+                        // Rotation is updated for any non-zero velocity, along one axis too. A
+                        // unit standing still keeps its facing.
+                        if (x != 0 || y != 0)
                         {
                             InvokeData(ObjectStateId.Rotation, Quaternion.LookRotation(new Vector3(x, 0, y)));
                         }
@@ -192,6 +193,7 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
         public override int SendData()
         {
             int offset = 0;
+            if (_buffer.Length < MaxByfferSize + Stats.Count * 2) _buffer = new byte[MaxByfferSize + Stats.Count * 2];
 
             Serialize((byte)ObjectStateId.Id, Buffer, ref offset);
             Serialize(PhotonView.viewID, Buffer, ref offset);

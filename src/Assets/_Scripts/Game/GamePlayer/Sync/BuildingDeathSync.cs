@@ -31,7 +31,8 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
 
         private void OnDeathSync(bool isDeath)
         {
-            // This runs whatever value the flag has.
+            // Only a death swaps the models; a false flag leaves the building as it stands.
+            if (!isDeath) return;
             obj_normal_destroy.SetActive(false);
             obj_explosion_destroy.SetActive(true);
             // The explosion object is detached, so it is not affected by what later happens to the

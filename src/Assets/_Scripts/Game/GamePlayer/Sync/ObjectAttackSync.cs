@@ -174,7 +174,7 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                 return;
             }
 
-            StartCoroutine(_LookAtTarget());
+            _rotate = StartCoroutine(_LookAtTarget());
         }
 
         System.Collections.IEnumerator _LookAtTarget()

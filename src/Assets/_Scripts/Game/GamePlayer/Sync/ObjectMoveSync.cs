@@ -97,7 +97,7 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
         {
             if (_firstTake)
             {
-                transform.rotation = _correctPlayerRot;
+                transform.rotation = rotation;
                 _correctPlayerRot = rotation;
             }
             _correctPlayerRot = rotation;
