@@ -74,9 +74,10 @@ namespace Assets._Scripts.Game.GamePlayer
             Vector3 trgPos = _target.position;
             trgPos.y = 0;
 
-            // Vector3.Angle is unsigned and lies in 0..180, so the Mathf.Abs below never changes
-            // the value.
+            // Vector3.Angle is unsigned and lies in 0..180; it is made negative when the target
+            // lies to the left, so adding it turns the unit toward the target.
             float angle = Vector3.Angle(trgPos - myPos, this.transform.forward);
+            if (Vector3.Cross(this.transform.forward, trgPos - myPos).y < 0) angle = -angle;
 
             if (_privTarget == null || _target == null)
             {
@@ -84,8 +85,9 @@ namespace Assets._Scripts.Game.GamePlayer
             }
             else if (_privTarget != _target)
             {
-                // On a target switch it snaps the yaw by the unsigned angle straight away and
-                // skips the side logic.
+                // On a target switch it snaps the yaw by the signed angle straight away, skips
+                // the side logic and keeps the new target, so later calls sidestep again.
+                _privTarget = _target;
                 transform.eulerAngles = new Vector3(0, transform.eulerAngles.y + angle, 0);              
                 return transform.eulerAngles.y;
             }
@@ -160,9 +162,8 @@ namespace Assets._Scripts.Game.GamePlayer
                 {
                     if (_hits[0].transform != transform)
                     {
-                        // This compares the hit stored by an earlier scan with the current target,
-                        // not the new _hits[0].
-                        if (_hit.transform != _target) // unknowing Target
+                        // The single new hit is a blocker unless it is the current target.
+                        if (_hits[0].transform != _target) // unknowing Target
                         {
                             _hit = _hits[0];
                         }                        
