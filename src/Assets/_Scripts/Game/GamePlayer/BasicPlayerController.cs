@@ -58,9 +58,9 @@ namespace Assets._Scripts.Game.GamePlayer
 				_move.ComplateEvent += (a)=>_isSvap = true;
 			}
 
-			// Searched in the current list, which after the move split holds only the pre-move
-			// actions.
-			var deathAction = _orderableActions.FirstOrDefault((action)=>action is DeathAction);
+			// Searched in the full order, since after the move split the current list holds only
+			// the pre-move actions.
+			var deathAction = (_actionOrder ?? _orderableActions).FirstOrDefault((action)=>action is DeathAction);
 			
 			if(deathAction != null)
 			{
