@@ -59,6 +59,9 @@ namespace Game.Tests
             var system = catapult.GetComponent<TargetSystem>();
             Assert.Contains(myrmidon, found.Take(system.GetEnamyesInArea(catapult.Hex.Index, new Vector3(3.5f, 0, 0.5f), Quaternion.identity, found)));
             Assert.Contains(myrmidon, found.Take(system.GetEnamyesInArea(catapult.Hex.Index, new Vector3(0.5f, 0, 3.5f), Quaternion.Euler(0, 90, 0), found)));
+            // At the grid's edge both leave out the cells off it.
+            Assert.Equal(0, system.GetEnamyesInArea(new Index(0, 40), 4f, offsets, found));
+            Assert.Equal(0, system.GetEnamyesInArea(new Index(0, 40), new Vector3(3.5f, 0, 3.5f), Quaternion.identity, found));
 
             var druid = Spawn("Druid", 1, 46, 41);
             var banish = druid.GetComponent<Banish>();

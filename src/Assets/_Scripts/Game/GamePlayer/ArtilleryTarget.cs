@@ -113,6 +113,7 @@ namespace Assets._Scripts.Game.GamePlayer
 				}
 				if(isMathed) continue;
 				var n = Grid.GetNode(index);
+				if(n == null) continue;
 				// The node is queued for the next ring even when it is locked or empty, so the
 				// walk goes on past it.
 				update.Add(n);
@@ -147,7 +148,7 @@ namespace Assets._Scripts.Game.GamePlayer
 			rotation = Quaternion.Inverse(rotation);
 			for (var i = 0; i < length; i++) 
 			{
-				if(_buffer[i].IsLock || _buffer[i].IsFoolEmpty) continue;
+				if(_buffer[i] == null || _buffer[i].IsLock || _buffer[i].IsFoolEmpty) continue;
 				var local = rotation * (_buffer[i].Position - centerPos);
 				if(!area.Contains(new Vector2(local.x, local.z)))
 					continue;
