@@ -32,14 +32,15 @@ namespace Game.Tests
             Menu.Click("Search");
 
             Assert.Equal("\"START\"", Menu.Seen("Battle/Search/Label"));
-            var (pollsSeen, end) = (0, Time.time + 3f);
-            Menu.Until(() => { pollsSeen += Engine.RequestsInFlight; return Time.time > end; });
-            Assert.Equal(0, pollsSeen);
+            var before = Traffic();
+            Menu.Wait(3f);
+            Assert.Equal(before, Traffic());
 
             Menu.Click("Search");
             Menu.Click("Tabs/Map");
             Assert.Equal("[tab_selected]", Menu.Seen("Tabs/Map/Selected"));
             Assert.Equal("", Menu.Seen("Battle/Search"));
+            PairTheTurnLeftWaiting();
         }
 
         [Fact]
@@ -54,13 +55,15 @@ namespace Game.Tests
             Menu.Start("{\"Statistic_CountOfWins\":5,\"Statistic_GameCount\":3}");
             Menu.Click("Search", 0f);
             Menu.Click("Search");
-            // The bytes RequestController has sent and received: no poll adds to them.
-            var traffic = typeof(RequestController).GetNestedType("Help", BindingFlags.NonPublic).GetField("allByte", BindingFlags.NonPublic | BindingFlags.Instance);
-            var before = traffic.GetValue(RequestController.Helper);
+            var before = Traffic();
             Menu.Wait(1f);
-            Assert.Equal(before, traffic.GetValue(RequestController.Helper));
+            Assert.Equal(before, Traffic());
             PairTheTurnLeftWaiting();
         }
+
+        // The bytes RequestController has sent and received: no poll adds to them.
+        static object Traffic() => typeof(RequestController).GetNestedType("Help", BindingFlags.NonPublic)
+            .GetField("allByte", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RequestController.Helper);
 
         [Fact]
         public void AfterPreparationABreakRequeuesWithTheStopButtonWorking()
