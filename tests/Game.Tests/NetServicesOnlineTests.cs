@@ -77,10 +77,7 @@ namespace Game.Tests
             }
         }
     }
-}
 
-namespace Game.Tests
-{
     // What a unit's sync sends and what its copy on the other side does with what it gets, on one battle's units.
     [Collection(nameof(Battle))]
     public class ObjectSyncTests
