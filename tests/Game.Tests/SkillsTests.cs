@@ -176,6 +176,14 @@ namespace Game.Tests
             var animator = knight.GetComponent<Animator>();
             for (var t = 0f; t < 10f && animator.speed == 1f; t += 1f / 30f) Engine.Frame(1f / 30f);
             Assert.Equal(3f, animator.speed);
+
+            // A myrmidon sped up past its clip twice, then slowed back, swings at its own pace again.
+            var stats = Battle.Spawn("Myrmidon", 0, 84, 92).GetComponent<ObjectStats>();
+            var attack = stats.GetComponent<Assets._Scripts.Game.GamePlayer.OrderableActions.AttackAction>();
+            var speed = stats.AttakSpeed;
+            stats.AttakSpeed = stats.AttakSpeed = speed * 4;
+            stats.AttakSpeed = speed;
+            Assert.Equal((1f, 0.4f), (attack.AnimatorSpeed, attack.TimeToDamage));
         }
 
         // The shooter freezes a new target (a tower, far off) while its shell flies; the shell hits the unit it flies to.

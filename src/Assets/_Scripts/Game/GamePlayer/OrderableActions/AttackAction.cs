@@ -235,8 +235,10 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
                 // 1.25 s.
                 AttackTime = 60f / value;
                 // When the cycle is shorter than the animation, the animator is sped up to fit.
-                // Example: anim 1.5 s, cycle 1.25 s gives speed 1.2. TimeToDamage is divided again
-                // on every such change, so repeated changes compound.
+                // Example: anim 1.5 s, cycle 1.25 s gives speed 1.2. The last change is undone
+                // first, so repeated changes do not compound and a slower cycle plays at speed 1.
+                TimeToDamage *= AnimatorSpeed;
+                AnimatorSpeed = 1;
                 if(AttackTime < AttackAnimTime) {
                     AnimatorSpeed = AttackAnimTime / AttackTime;
                     TimeToDamage /= AnimatorSpeed;
