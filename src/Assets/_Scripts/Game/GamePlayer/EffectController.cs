@@ -655,7 +655,7 @@ namespace Assets._Scripts.Game.GamePlayer
             foreach (var effectActions in effectActionses)
             {
                 if (!effectActions.IsHasDurability) continue;
-                if (effectActions.Effect != null && effectActions.IsHasDurability)
+                if (effectActions.Effect != null)
                 {
                     effectActions.Effect.Stop();
                     EffectPool.Instance.ReturnObject(effectActions.EffectId, effectActions.Effect);
