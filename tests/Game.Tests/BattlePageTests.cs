@@ -88,20 +88,26 @@ namespace Game.Tests
         // waiting there, which no later search then meets.
         static void PairTheTurnLeftWaiting()
         {
-            var player = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
             string reply = null;
             void AsTaker(RequestController.Request request, params Parametr[] parameters)
             {
                 reply = null;
-                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", "taker-" + player);
-                RequestController.Send(request, r => reply = r, parameters);
-                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", player);
+                AsDevice("taker-", () => RequestController.Send(request, r => reply = r, parameters));
                 Menu.Until(() => reply != null);
             }
             AsTaker(RequestController.Request.PlayerInit);
             AsTaker(RequestController.Request.QueueAdd, new Parametr { Key = "raceId", Value = "1" });
             AsTaker(RequestController.Request.WaitQueue, new Parametr { Key = "turnKey", Value = Boomlagoon.JSON.JSONObject.Parse(reply).GetString("turnKey") });
             Assert.Contains("\"ready\"", reply);
+        }
+
+        // Sends as another device, whose id is the player's with the prefix.
+        static void AsDevice(string prefix, Action send)
+        {
+            var player = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
+            Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", prefix + player);
+            send();
+            Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", player);
         }
 
         [Fact]
@@ -112,14 +118,7 @@ namespace Game.Tests
             Assert.StartsWith("\"Searching", Menu.Seen("Battle/Status/Text"));
 
             // Another device joins the queue with Nature; the player's next poll finds the match.
-            var player = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
-            void AsOther(Action send)
-            {
-                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", "other-" + player);
-                send();
-                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", player);
-            }
-            AsOther(() => RequestController.Send(RequestController.Request.PlayerInit, reply => AsOther(() =>
+            AsDevice("other-", () => RequestController.Send(RequestController.Request.PlayerInit, reply => AsDevice("other-", () =>
                 RequestController.Send(RequestController.Request.QueueAdd, null, new Parametr { Key = "raceId", Value = "2" }))));
 
             Menu.Until(() => SceneManager.GetActiveScene().name == "Online Battle");

@@ -58,8 +58,14 @@ namespace Game.Tests
         {
             var raised = false;
             unit.GetComponent<EffectController>().AddTargetEffect += e => raised |= e == effect;
-            for (var t = 0f; t < seconds && !raised; t += 1f / 30f) Engine.Frame(1f / 30f);
+            RunUntil(() => raised, seconds);
             return raised;
+        }
+
+        // Runs frames of 1/30 s of game time until done holds, for at most the given seconds.
+        public static void RunUntil(System.Func<bool> done, float seconds)
+        {
+            for (var t = 0f; t < seconds && !done(); t += 1f / 30f) Engine.Frame(1f / 30f);
         }
     }
 
@@ -174,7 +180,7 @@ namespace Game.Tests
             var knight = Battle.Spawn("Knight", 0, 82, 92);
             Battle.Spawn("Rock Golem", 1, 80, 94);
             var animator = knight.GetComponent<Animator>();
-            for (var t = 0f; t < 10f && animator.speed == 1f; t += 1f / 30f) Engine.Frame(1f / 30f);
+            Battle.RunUntil(() => animator.speed != 1f, 10f);
             Assert.Equal(3f, animator.speed);
 
             // A myrmidon sped up past its clip twice, then slowed back, swings at its own pace again.
@@ -198,8 +204,7 @@ namespace Game.Tests
             var tower = Object.FindObjectsOfType<Target>().First(t => t.CommandId == 1 && t.name.Contains("Tower"));
             var towerHp = tower.Hp;
             var hp = target.Hp;
-            for (var t = 0f; t < 10f && !Object.FindObjectsOfType<Shell>().Any(s => s.name.EndsWith("(Clone)") && s.transform.position.y < 100f); t += 1f / 30f)
-                Engine.Frame(1f / 30f);
+            Battle.RunUntil(() => Object.FindObjectsOfType<Shell>().Any(s => s.name.EndsWith("(Clone)") && s.transform.position.y < 100f), 10f);
             unit.GetComponent<TargetSystem>().FrozenTarget = tower;
             Engine.Run(0.5f);
 
@@ -223,7 +228,7 @@ namespace Game.Tests
             wave.Skill = tidecaller.GetComponent<Tsunami>();
             wave.Registrate(tidecaller.transform, Vector3.zero);
 
-            for (var t = 0f; t < 5f && Vector3.Dot(wave.transform.position - enemy.transform.position, dir) < 1.5f; t += 1f / 30f) Engine.Frame(1f / 30f);
+            Battle.RunUntil(() => Vector3.Dot(wave.transform.position - enemy.transform.position, dir) >= 1.5f, 5f);
             wave.Stop();
             EffectPool.Instance.ReturnObject(ObjectEffect.Tsunami, wave);
             Assert.True(enemy.Hp < hp);
