@@ -116,8 +116,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
         public string SerializeGrid()
         {
-            var s = new GridSerializer(_grid);
-            return s.Serialize();
+            return new GridSerializer(_grid).Serialize();
         }
 
         /// <summary>

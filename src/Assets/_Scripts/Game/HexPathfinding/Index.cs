@@ -48,8 +48,7 @@ namespace Assets._Scripts.Game.HexPathfinding
             var dy = Mathf.Abs(from.L - to.L);
             var t = Mathf.Min(dx, dy);
             var t2 = dx + dy;
-            var result = Sqrt2 * t + (t2 - 2 * t);
-            return result;
+            return Sqrt2 * t + (t2 - 2 * t);
         }
 
         public override string ToString()

@@ -196,8 +196,7 @@ namespace Assets._Scripts.Game.HexPathfinding
             var dy = Mathf.Abs(from.y - to.y);
             var t = Mathf.Min(dx, dy);
             var t2 = dx + dy;
-            var result = Sqrt2 * t + (t2 - 2 * t);
-            return result;
+            return Sqrt2 * t + (t2 - 2 * t);
         }
     }
 }
