@@ -38,7 +38,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
         private Target _tatget;
         private Path _path;
-        private const int LastCode = 14;
+        private const int MaxDepth = 14;
         private const int OverlapRadius = 4;
         private const int MaxStepBack = 2;
 
@@ -46,10 +46,10 @@ namespace Assets._Scripts.Game.HexPathfinding
 
         private static PathNode[] _overlaped;
         /// <summary>
-        /// Buff, _goal and _overlaped are static, so every instance shares them. Each search resets
-        /// them when code is 0.
+        /// Branch, _goal and _overlaped are static, so every instance shares them. Each search resets
+        /// them when depth is 0.
         /// </summary>
-        private static readonly List<PathNode> Buff = new List<PathNode>(LastCode + 1);
+        private static readonly List<PathNode> Branch = new List<PathNode>(MaxDepth + 1);
         private static readonly PathNode[] _goal = new PathNode[3];
 
         public HexMoveObject()
@@ -68,7 +68,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                 return CurrentNode;
             }
 
-            Index ind = targetNode.Index;
+            Index goalIndex = targetNode.Index;
 
             // Fixed grid coordinates redirect the intermediate goal through particular cells when
             // the unit and the target lie on opposite sides of these W values.
@@ -77,28 +77,28 @@ namespace Assets._Scripts.Game.HexPathfinding
                 if (Mathf.Abs(targetNode.Index.W - CurrentNode.Index.W) > 2)
                 {
                     if (CurrentNode.Index.L <= 45)
-                        ind = new Index(74, 45);
+                        goalIndex = new Index(74, 45);
                     else
-                        ind = new Index(74, 46);
+                        goalIndex = new Index(74, 46);
                 }
             }
 
             if (CurrentNode.Index.W < 32 && targetNode.Index.W > 32)
             {
                 if (CurrentNode.Index.L <= 45)
-                    ind = new Index(31,66);
+                    goalIndex = new Index(31,66);
                 else if (CurrentNode.Index.L == 68)
-                    ind = new Index(32, 68);
+                    goalIndex = new Index(32, 68);
                 else
-                    ind = new Index(32, 67);
+                    goalIndex = new Index(32, 67);
             }
 
-            if (targetNode.Index.Equals(ind))
+            if (targetNode.Index.Equals(goalIndex))
             {
                 if (targetNode.Index.W < 65 && CurrentNode.Index.W > 65)
-                    ind = new Index(65,51);
+                    goalIndex = new Index(65,51);
                 else if (targetNode.Index.W > 41 && CurrentNode.Index.W < 41)
-                    ind = new Index(41, 63);
+                    goalIndex = new Index(41, 63);
             }
             
 
@@ -125,21 +125,21 @@ namespace Assets._Scripts.Game.HexPathfinding
             // when no cell has been visited yet.
             if (_privNodes.Count < Random.Range(1, 2))
             {
-                NodeDistanceSorter.Sort(CurrentNode.Neighbors, ind);
+                NodeDistanceSorter.Sort(CurrentNode.Neighbors, goalIndex);
             }
             else
             {
                 if (Random.value <= 0.5f)
                 {
-                    NodeDistanceSorter.Sort(CurrentNode.Neighbors, ind);
+                    NodeDistanceSorter.Sort(CurrentNode.Neighbors, goalIndex);
                 }
                 else
                 {
-                    NodeDiagonalDistanceSorter.Sort(CurrentNode.Neighbors, ind, _privNodes.Last(), CurrentNode);
+                    NodeDiagonalDistanceSorter.Sort(CurrentNode.Neighbors, goalIndex, _privNodes.Last(), CurrentNode);
                 }
             }
 
-            var notEmpty = true;
+            var allLocked = true;
             // Neighbors are sorted nearest-first. The first free one that was not visited recently
             // is taken, and null entries sort to the front and are skipped.
             for (var i = 0; i < 6; i++)
@@ -151,17 +151,17 @@ namespace Assets._Scripts.Game.HexPathfinding
                     if (CurrentNode.Neighbors[i].IsLock && i == 0)
                         _stepBack--;
 
-                    notEmpty = notEmpty && CurrentNode.Neighbors[i].IsLock;
+                    allLocked = allLocked && CurrentNode.Neighbors[i].IsLock;
                 }
                 else
                 {
-                    notEmpty = false;
+                    allLocked = false;
                     if (_privNodes.Contains(CurrentNode.Neighbors[i]))
                         continue;
 
                     // _stepBack grows when the step moves away from the goal. Once it reaches 1,
                     // the detour search runs, limited to one run every 200 frames by _nextUse.
-                    if (Index.DiagonalDistance(CurrentNode.Index, ind) < Index.DiagonalDistance(CurrentNode.Neighbors[i].Index, ind))
+                    if (Index.DiagonalDistance(CurrentNode.Index, goalIndex) < Index.DiagonalDistance(CurrentNode.Neighbors[i].Index, goalIndex))
                         _stepBack++;
                     else
                         _stepBack = Mathf.Clamp(_stepBack -= 1, 0, 20);
@@ -197,7 +197,7 @@ namespace Assets._Scripts.Game.HexPathfinding
 
             // This stays true only when every present neighbor is locked, and then the unit's Hp
             // is set to zero.
-            if (notEmpty)
+            if (allLocked)
             {
                 _tatget.Hp = 0;
             }
@@ -214,19 +214,19 @@ namespace Assets._Scripts.Game.HexPathfinding
         }
 
         /// <summary>
-        /// Depth-limited search. code is the depth, capped at LastCode, and stepBackCount counts
+        /// Depth-limited search. depth is capped at MaxDepth, and stepBackCount counts
         /// picks ranked after the third-best neighbor, capped at MaxStepBack. Only the call with
-        /// code 0 resets state and picks up to three free goal cells within OverlapRadius of the
+        /// depth 0 resets state and picks up to three free goal cells within OverlapRadius of the
         /// unit.
         /// </summary>
-        private PathNode PathFind(PathNode current, PathNode target, int code = 0, int stepBackCount = 0)
+        private PathNode PathFind(PathNode current, PathNode target, int depth = 0, int stepBackCount = 0)
         {
 
-            if (code == 0)
+            if (depth == 0)
             {
                 _nextUse = Time.frameCount + 200;
                 _path = new Path();
-                Buff.Clear();
+                Branch.Clear();
 
                 if (_overlaped == null)
                 {
@@ -250,8 +250,8 @@ namespace Assets._Scripts.Game.HexPathfinding
             }
 
 
-            code++;
-            if (code > LastCode)
+            depth++;
+            if (depth > MaxDepth)
             {
                 return null;
             }
@@ -267,20 +267,20 @@ namespace Assets._Scripts.Game.HexPathfinding
             {
                 var node = current.Neighbors[i];
 
-                if (Buff.Contains(node))
+                if (Branch.Contains(node))
                 {
                     continue;
                 }
 
-                // Buff holds the current branch, one cell per depth, so a cell already on the
-                // branch is not visited twice.
-                if (Buff.Count < code)
+                // Branch holds the cells of the current branch, one per depth, so a cell already on
+                // the branch is not visited twice.
+                if (Branch.Count < depth)
                 {
-                    Buff.Add(node);
+                    Branch.Add(node);
                 }
                 else
                 {
-                    Buff[code - 1] = node;
+                    Branch[depth - 1] = node;
                 }
 
                 if (node == target)
@@ -302,21 +302,21 @@ namespace Assets._Scripts.Game.HexPathfinding
 
                 if (!node.IsEmpty(Target, MoveLevel))
                 {
-                    var notEmptyNode = node.GetTarget(MoveLevel);
+                    var occupant = node.GetTarget(MoveLevel);
 
-                    if (notEmptyNode.CommandId == Target.CommandId)
+                    if (occupant.CommandId == Target.CommandId)
                     {
                         continue;
                     }
 
-                    var bMoveLevel = MoveLevel == 0; // боты на земле
+                    var onGround = MoveLevel == 0; // боты на земле
 
-                    if (bMoveLevel && Target.DefendData.Stats.IsGroundAttacker || !bMoveLevel && Target.DefendData.Stats.IsAirAttacker)
+                    if (onGround && Target.DefendData.Stats.IsGroundAttacker || !onGround && Target.DefendData.Stats.IsAirAttacker)
                     {
                         // A unit left without a target only goes round the enemy.
-                        if (TargetSystem.TargetObject != null && (TargetSystem.TargetObject.IsBuilding && notEmptyNode.IsBuilding
-                        || TargetSystem.TargetObject.IsBuilding && !notEmptyNode.IsBuilding
-                        ||notEmptyNode == (Target) TargetSystem.TargetObject))
+                        if (TargetSystem.TargetObject != null && (TargetSystem.TargetObject.IsBuilding && occupant.IsBuilding
+                        || TargetSystem.TargetObject.IsBuilding && !occupant.IsBuilding
+                        ||occupant == (Target) TargetSystem.TargetObject))
                         {
                             return node;
                         }
@@ -332,19 +332,19 @@ namespace Assets._Scripts.Game.HexPathfinding
 
                 // The result is pushed on the way back up, and the first step last, so the Path
                 // stack pops the first step first.
-                node = PathFind(node, target, code, i > MaxStepBack ? stepBackCount + 1 : stepBackCount);
+                node = PathFind(node, target, depth, i > MaxStepBack ? stepBackCount + 1 : stepBackCount);
                 if (node != null)
                 {
                     _path.AddNode(node);
-                    if (code == 1) _path.AddNode(current.Neighbors[i]);
+                    if (depth == 1) _path.AddNode(current.Neighbors[i]);
                     return current.Neighbors[i];
                 }
             }
 
             // On a dead end, this depth's slot is released so that a sibling branch can reuse it.
-            if (Buff.Count == code)
+            if (Branch.Count == depth)
             {
-                Buff.RemoveAt(code - 1);
+                Branch.RemoveAt(depth - 1);
             }
 
             return null;
