@@ -164,7 +164,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                     if (Index.DiagonalDistance(CurrentNode.Index, goalIndex) < Index.DiagonalDistance(CurrentNode.Neighbors[i].Index, goalIndex))
                         _stepBack++;
                     else
-                        _stepBack = Mathf.Clamp(_stepBack -= 1, 0, 20);
+                        _stepBack = Mathf.Clamp(_stepBack - 1, 0, 20);
 
                     if (_stepBack >= 1)
                     {
