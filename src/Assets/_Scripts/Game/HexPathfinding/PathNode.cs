@@ -24,7 +24,7 @@ namespace Assets._Scripts.Game.HexPathfinding
         /// Neighbor offsets differ for odd and even W columns because the hex columns are
         /// staggered.
         /// </summary>
-        private static readonly Dictionary<Vector3, Index> off1 = new Dictionary<Vector3, Index>
+        private static readonly Dictionary<Vector3, Index> OddColumnOffsets = new Dictionary<Vector3, Index>
         {
             {new Vector3(1, 0, 0), new Index(-1, 1)},
             {new Vector3(0, 1, 0), new Index(0, 1)},
@@ -34,7 +34,7 @@ namespace Assets._Scripts.Game.HexPathfinding
             {new Vector3(0, 0, -1), new Index(1, 1)}
         };
 
-        private static readonly Dictionary<Vector3, Index> off2 = new Dictionary<Vector3, Index>
+        private static readonly Dictionary<Vector3, Index> EvenColumnOffsets = new Dictionary<Vector3, Index>
         {
             {new Vector3(1, 0, 0), new Index(-1, 0)},
             {new Vector3(0, 1, 0), new Index(0, 1)},
@@ -48,7 +48,7 @@ namespace Assets._Scripts.Game.HexPathfinding
         {
             get
             {
-                return Index.W % 2 != 0 ? off1 : off2;
+                return Index.W % 2 != 0 ? OddColumnOffsets : EvenColumnOffsets;
             }
         }
 
