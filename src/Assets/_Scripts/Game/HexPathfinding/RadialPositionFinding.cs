@@ -20,9 +20,9 @@ namespace Assets._Scripts.Game.HexPathfinding
             _grid = grid;
         }
 
-        private Index GetClosedPoint(Vector3 pos)
+        private Index GetClosestReferencePoint(Vector3 pos)
         {
-            var closeted = _referencePoints[0];
+            var closest = _referencePoints[0];
             var distance = float.MaxValue;
             // In 3D mode the xz plane is used.
             var tempPos = _grid.Is2D ? (Vector2) pos : new Vector2(pos.x, pos.z);
@@ -38,59 +38,59 @@ namespace Assets._Scripts.Game.HexPathfinding
                 if (dist < distance)
                 {
                     distance = dist;
-                    closeted = _referencePoints[i];
+                    closest = _referencePoints[i];
                 }
             }
-            return closeted;
+            return closest;
         }
 
         private float GetRadius(Index center, Vector3 pos)
         {
             var tempPos = _grid.Is2D ? (Vector2)pos : new Vector2(pos.x, pos.z);
             var tempNode = _grid.GetNode(center);
-            var tempVecor = _grid.Is2D ? (Vector2) tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z);
-            return DiagonalDistance(tempPos, tempVecor);
+            var tempVector = _grid.Is2D ? (Vector2) tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z);
+            return DiagonalDistance(tempPos, tempVector);
         }
 
         public Index GetIndex(Vector3 pos)
         {
             PathNode tempNode;
 
-            var closed = GetClosedPoint(pos);
+            var reference = GetClosestReferencePoint(pos);
             // One ring step is the distance across flats, 2r. A radius of 5 with r = 1 rounds to 3
             // rings.
-            var R = _grid.HexSettings.r * 2;
-            var radius = GetRadius(closed, pos);
+            var ringStep = _grid.HexSettings.r * 2;
+            var radius = GetRadius(reference, pos);
             // With zero rings the reference point itself is returned, even if it is locked.
-            var count = (int) Mathf.Round(radius/R);
+            var count = (int) Mathf.Round(radius/ringStep);
 
             if (count <= 0)
             {
-                return closed;
+                return reference;
             }
 
             // Odd columns shift the row span by one to follow the staggered layout.
-            var offsetD = closed.W % 2 == 0 ? 0 : 1;
+            var offsetD = reference.W % 2 == 0 ? 0 : 1;
             var numPuncts = count*2 + 1;
             var ti = 0;
 
             var tempPos = _grid.Is2D ? (Vector2) pos : new Vector2(pos.x, pos.z);
 
-            var closestPoint = closed;
+            var closestPoint = reference;
             float closestDist = float.MaxValue, tempDist;
             for (var i = 0; i < count + 1; i++)
             {
                 // Row i spans numPuncts − i cells. With count 3 that is 7, 6, 5 and 4, and only
                 // the ends of each row are probed, except in the outermost row.
-                var kol = numPuncts - i; //количество точек для i-ого круга
+                var rowLength = numPuncts - i; //количество точек для i-ого круга
                 var offset = i % 2 == 0 ? 0 : offsetD;
                 var offsetU = i % 2 == 0 ? 1 : 0;
-                var ch = -kol/2 + offset;
-                if (i == 0 && ch == 0)
+                var l = -rowLength/2 + offset;
+                if (i == 0 && l == 0)
                 {
                     continue;
                 }
-                tempNode = _grid.GetNode(closed + new Index(i, ch));
+                tempNode = _grid.GetNode(reference + new Index(i, l));
                 tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
@@ -100,7 +100,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                 }
 
                 // On row 0 the mirrored cell is the same cell, probed again to no effect.
-                tempNode = _grid.GetNode(closed + new Index(-i, ch));
+                tempNode = _grid.GetNode(reference + new Index(-i, l));
                 tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
@@ -109,13 +109,13 @@ namespace Assets._Scripts.Game.HexPathfinding
                     closestPoint = tempNode.Index;
                 }
 
-                ch = kol / 2 + offset + offsetU-1;
-                if (i == 0 && ch == 0)
+                l = rowLength / 2 + offset + offsetU-1;
+                if (i == 0 && l == 0)
                 {
                     continue;
                 }
 
-                tempNode = _grid.GetNode(closed + new Index(i, ch));
+                tempNode = _grid.GetNode(reference + new Index(i, l));
                 tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
@@ -131,7 +131,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                 }
 
 
-                tempNode = _grid.GetNode(closed + new Index(-i, ch));
+                tempNode = _grid.GetNode(reference + new Index(-i, l));
                 tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                 if (tempDist < closestDist)
@@ -142,14 +142,14 @@ namespace Assets._Scripts.Game.HexPathfinding
                 // The outermost row is scanned across its full width, on both the +i and −i sides.
                 if (i == count)
                 {
-                    for (ch = -kol / 2 + offset; ch < kol / 2 + offset + offsetU; ch++)
+                    for (l = -rowLength / 2 + offset; l < rowLength / 2 + offset + offsetU; l++)
                     {
-                        if (i == 0 && ch == 0)
+                        if (i == 0 && l == 0)
                         {
                             continue;
                         }
 
-                        tempNode = _grid.GetNode(closed + new Index(i, ch));
+                        tempNode = _grid.GetNode(reference + new Index(i, l));
                         tempDist = tempNode == null || tempNode.IsLock ? float.MaxValue : DiagonalDistance(tempPos, _grid.Is2D ? (Vector2)tempNode.Position : new Vector2(tempNode.Position.x, tempNode.Position.z));
 
                         if (tempDist < closestDist)
@@ -165,7 +165,7 @@ namespace Assets._Scripts.Game.HexPathfinding
                         }
 
 
-                        tempNode = _grid.GetNode(closed + new Index(-i, ch));
+                        tempNode = _grid.GetNode(reference + new Index(-i, l));
 
                         if (tempNode == null || tempNode.IsLock)
                         {
