@@ -32,21 +32,21 @@ namespace Assets._Scripts.Game.HexPathfinding
 
         public int Compare(object x, object y)
         {
-            var temp = (PathNode)x;
-            var temp2 = (PathNode)y;
+            var first = (PathNode)x;
+            var second = (PathNode)y;
 
-            if (temp == null)
+            if (first == null)
             {
-                return temp2 == null ? 0 : -1;
+                return second == null ? 0 : -1;
             }
 
-            if (temp2 == null)
+            if (second == null)
             {
                 return 1;
             }
 
-            var length1 = Index.Distance(temp.Index, _index);
-            var length2 = Index.Distance(temp2.Index, _index);
+            var length1 = Index.Distance(first.Index, _index);
+            var length2 = Index.Distance(second.Index, _index);
 
             if (length1 > length2)
             {
@@ -59,24 +59,24 @@ namespace Assets._Scripts.Game.HexPathfinding
             }
 
             var center = _sorter._center;
-            var c = new Vector2(center.Position.x - _priv.Position.x, center.Position.z - _priv.Position.z);
+            var lastStep = new Vector2(center.Position.x - _priv.Position.x, center.Position.z - _priv.Position.z);
             // If priv and center are the same cell there is no direction, and ties stay equal.
-            if (c == Vector2.zero)
+            if (lastStep == Vector2.zero)
             {
                 return 0;
             }
 
             
 
-            var a = new Vector2(temp.Position.x - center.Position.x, temp.Position.z - center.Position.z);
-            var b = new Vector2(temp2.Position.x - center.Position.x, temp2.Position.z - center.Position.z);
+            var firstStep = new Vector2(first.Position.x - center.Position.x, first.Position.z - center.Position.z);
+            var secondStep = new Vector2(second.Position.x - center.Position.x, second.Position.z - center.Position.z);
             
-            if ((a - c).sqrMagnitude < (b - c).sqrMagnitude)
+            if ((firstStep - lastStep).sqrMagnitude < (secondStep - lastStep).sqrMagnitude)
             {
                 return -1;
             }
             
-            return (a - c).sqrMagnitude > (b - c).sqrMagnitude ? 1 : 0;
+            return (firstStep - lastStep).sqrMagnitude > (secondStep - lastStep).sqrMagnitude ? 1 : 0;
         }
     }
 }

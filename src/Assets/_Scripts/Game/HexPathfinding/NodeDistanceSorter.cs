@@ -31,21 +31,21 @@ namespace Assets._Scripts.Game.HexPathfinding
 
         public int Compare(object x, object y)
         {
-            var temp = (PathNode)x;
-            var temp2 = (PathNode)y;
+            var first = (PathNode)x;
+            var second = (PathNode)y;
 
-            if (temp == null)
+            if (first == null)
             {
-                return temp2 == null ? 0 : -1;
+                return second == null ? 0 : -1;
             }
 
-            if (temp2 == null)
+            if (second == null)
             {
                 return 1;
             }
 
-            var length1 = Index.Distance(temp.Index, _index);
-            var length2 = Index.Distance(temp2.Index, _index);
+            var length1 = Index.Distance(first.Index, _index);
+            var length2 = Index.Distance(second.Index, _index);
 
             if (length1 > length2)
             {
@@ -59,8 +59,8 @@ namespace Assets._Scripts.Game.HexPathfinding
 
             if (length1 == length2)
             {
-                length1 = Mathf.Min(Mathf.Abs(_index.W - temp.Index.W), Mathf.Abs(_index.L - temp.Index.L));
-                length2 = Mathf.Min(Mathf.Abs(_index.W - temp2.Index.W), Mathf.Abs(_index.L - temp2.Index.L));
+                length1 = Mathf.Min(Mathf.Abs(_index.W - first.Index.W), Mathf.Abs(_index.L - first.Index.L));
+                length2 = Mathf.Min(Mathf.Abs(_index.W - second.Index.W), Mathf.Abs(_index.L - second.Index.L));
                 if (length1 > length2)
                 {
                     return 1;
