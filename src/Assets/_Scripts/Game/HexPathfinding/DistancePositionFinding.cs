@@ -191,20 +191,20 @@ namespace Assets._Scripts.Game.HexPathfinding
             var offset = center.W % 2 == 0 ? 0 : 1;
             // Counts the cells around the center, not the center itself. Size 1 gives 2 + 4 = 6
             // and size 2 gives 4 + 6 + 8 = 18.
-            var tempSize = size * 2;
-            var w = tempSize + 1;
+            var count = size * 2;
+            var length = count + 1;
             var d = size + 1;
-            for (; d < w; d++)
+            for (; d < length; d++)
             {
-                tempSize += d * 2;
+                count += d * 2;
             }
-            var pathNodes = new PathNode[tempSize];
+            var pathNodes = new PathNode[count];
             int x = 0;
             for (d = 0; d < size + 1; d++)
             {
-                // Column offset d holds w - d cells. On odd offsets the range shifts by one when
+                // Column offset d holds length - d cells. On odd offsets the range shifts by one when
                 // the center column is odd, matching the staggered layout.
-                var ll = w - d;
+                var ll = length - d;
                 var wOffset = d % 2 == 0 ? 0 : offset;
                 for (int i = (d % 2 == 0) ? 1 : 0, l = -(ll / 2) + wOffset; l < ll / 2 + wOffset + i; l++)
                 {
