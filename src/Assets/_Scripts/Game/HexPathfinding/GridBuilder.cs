@@ -55,15 +55,15 @@ namespace Assets._Scripts.Game.HexPathfinding
             /// </summary>
             public PathNode[,] ConvertTo2D()
             {
-                var two = new PathNode[PathNodes.Length, PathNodes[0].PathNodes.Length];
-                for (var i = 0; i < two.GetLength(0); i++)
+                var nodes = new PathNode[PathNodes.Length, PathNodes[0].PathNodes.Length];
+                for (var i = 0; i < nodes.GetLength(0); i++)
                 {
-                    for (var j = 0; j < two.GetLength(1); j++)
+                    for (var j = 0; j < nodes.GetLength(1); j++)
                     {
-                        two[i, j] = PathNodes[i].PathNodes[j];
+                        nodes[i, j] = PathNodes[i].PathNodes[j];
                     }
                 }
-                return two;
+                return nodes;
             }
 
             public string Serialize()
@@ -125,8 +125,8 @@ namespace Assets._Scripts.Game.HexPathfinding
         /// </summary>
         public void DeserializeGrid(string gridData)
         {
-            var s = new GridSerializer(gridData);
-            _grid = new Grid { Is2D = s.Is2D, PathNodes = s.ConvertTo2D() };
+            var serializer = new GridSerializer(gridData);
+            _grid = new Grid { Is2D = serializer.Is2D, PathNodes = serializer.ConvertTo2D() };
             
             var nodes = _grid.PathNodes;
 
