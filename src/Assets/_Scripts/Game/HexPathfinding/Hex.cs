@@ -78,8 +78,8 @@ namespace Assets._Scripts.Game.HexPathfinding
             for (var i = 0; i < 6; i++)
             {
                 // Vertexes lie at 30°, 90°, …, 330°, relative to the hex center.
-                var value = 60 * i + 30;
-                var angleRad = Mathf.Deg2Rad * value;
+                var angleDeg = 60 * i + 30;
+                var angleRad = Mathf.Deg2Rad * angleDeg;
                 _vertexes[i] = new Vector2(R * Mathf.Cos(angleRad), R * Mathf.Sin(angleRad));
             }
         }
