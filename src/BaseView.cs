@@ -14,7 +14,7 @@ public class BaseView : MonoBehaviour
 		CameraHeight = (CameraHeight/4f)*OrtoValue;
 		
 		Resources.UnloadUnusedAssets();
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		GetComponent<Camera>().orthographicSize = OrtoValue;
 		GetComponent<Camera>().aspect = CameraWidth / CameraHeight;

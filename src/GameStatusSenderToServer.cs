@@ -171,13 +171,13 @@ public class GameStatusSenderToServer : MonoBehaviour
             pr[0] = new Parametr()
             {
                 Key = "playerHp",
-                Value = ((int)((float)castle_mine_tr.Hp + (float)tower_mine_1.Hp + (float)tower_mine_2.Hp)).ToString()
+                Value = ((int)(castle_mine_tr.Hp + tower_mine_1.Hp + tower_mine_2.Hp)).ToString()
             };
 
             pr[1] = new Parametr()
             {
                 Key = "opponentHp",
-                Value = ((int)((float)castle_enemies_tr.Hp + (float)tower_enemies_1.Hp + (float)tower_enemies_2.Hp)).ToString()
+                Value = ((int)(castle_enemies_tr.Hp + tower_enemies_1.Hp + tower_enemies_2.Hp)).ToString()
             };
 
             pr[2] = new Parametr()
