@@ -94,8 +94,7 @@ public	class	BarrackPage : BasicPage
         for (int i = 0; i < units.Count; i++)
         {
             unitPlate[i].gameObject.SetActive(true);
-            var unit = units[i];
-            unitPlate[i].InitPlate(unit);
+            unitPlate[i].InitPlate(units[i]);
         }
     }
 

@@ -79,8 +79,7 @@ static class RequestController
     /// <param name="parametrs">Параметры</param>
     public static void Send(Request reqestType, Action<string> callback, params Parametr[] parametrs)
     {
-        var reqest = RequestToString(reqestType);
-        Send(reqest, callback, parametrs);
+        Send(RequestToString(reqestType), callback, parametrs);
     }
 
     /// <summary>
@@ -205,7 +204,6 @@ static class RequestController
 
         void OnApplicationQuit()
         {
-            float fkb = allByte / 1000f;
         }
     }
 }

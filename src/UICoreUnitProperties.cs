@@ -76,8 +76,7 @@ public class UICoreUnitProperties : MonoBehaviour
         // shows as +8.
         var overload = (minDamNextLvl - curMinDamage) + (maxDamNextLvl - curMaxDamage);
 
-        var str = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(overload));
-        uip.SetValues = str;
+        uip.SetValues = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(overload));
     }
 
     private void PTargets(UIUintProperties uip)
@@ -95,7 +94,7 @@ public class UICoreUnitProperties : MonoBehaviour
         }
         else if (curUnitData.unitStats.isGroundAttacker == false && curUnitData.unitStats.isAirAttacker == true)
         {
-            str = Localizer.GetTextLocalize("Air"); ;
+            str = Localizer.GetTextLocalize("Air");
         }
         else
         {

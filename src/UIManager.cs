@@ -233,7 +233,7 @@ public class UIManager : MonoBehaviour
     {
         // The tutorial lasts while the stored win count is below 4. Zero wins is the default when
         // the key is missing.
-        bool inTutorial = PlayerPrefs.GetInt("Statistic_CountOfWins", 0) < 4 ? true : false;
+        bool inTutorial = PlayerPrefs.GetInt("Statistic_CountOfWins", 0) < 4;
 
         foreach (GameObject g in TabClosedTutorial)
         {

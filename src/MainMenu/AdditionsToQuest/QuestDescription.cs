@@ -148,8 +148,7 @@ namespace MainMenu.AdditionsToQuest
                 // The step is (max - min) / 10 with integer division, times the rank title.
                 // Example: min 10, max 110, title 3 gives 10 * 3 + 10 = 40. Titles above 10 go
                 // past max.
-                int val = (maxValue - minValue) / 10 * title + minValue;
-                return val;
+                return (maxValue - minValue) / 10 * title + minValue;
             }
         }
     }

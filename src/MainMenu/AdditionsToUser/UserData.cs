@@ -416,7 +416,7 @@ namespace MainMenu.AdditionsToUser
         {
             get
             {
-                return active == 1 ? true : false;
+                return active == 1;
             }
         }
 
