@@ -359,15 +359,15 @@ public class BattlePage : BasicPage
         List<InfoUnit> listInfoUnits = CoreMenu.userData.GetUnits(CoreMenu.CurrentRace);
         Dictionary<string, Unit> result = new Dictionary<string, Unit>();
 
-        foreach (var pair in listUnitData)
+        foreach (var unitData in listUnitData)
         {
             // Units the player does not own count as unlocked at level 1 with White.
-            InfoUnit inf = listInfoUnits.Find(x => x.name == pair.key);
+            InfoUnit inf = listInfoUnits.Find(x => x.name == unitData.key);
             Unit unit = new Unit
             {
-                key = pair.key,
+                key = unitData.key,
                 isUnlock = inf != null ? inf.IsActive : true,
-                UnitData = pair,
+                UnitData = unitData,
                 level = inf != null ? inf.lvl : 1,
                 talismanType = inf != null ? inf.GetColor : UserData.ColorType.White
             };

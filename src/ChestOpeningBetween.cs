@@ -103,13 +103,13 @@ public class ChestOpeningBetween : MonoBehaviour
 			obj.transform.localScale = Vector3.one;
 			listCart.Add(obj);
 
-			string raceName = jsUnit.GetString("unitName");
+			string unitName = jsUnit.GetString("unitName");
 			// The numeric race id is cast straight to the enum, so server ids must match RaceType
 			// values.
 			UserData.RaceType raceId = (UserData.RaceType)jsUnit.GetNumber("unitRaceId");
 			Debug.LogFormat("race: {0} | {1}", raceId, (int)jsUnit.GetNumber("unitRaceId"));
 			UserData.ColorType color = CoreMenu.StringToColorType(jsUnit.GetString("color"));
-			obj.GetComponent<UnitCard>().SetData(raceId, raceName, color);
+			obj.GetComponent<UnitCard>().SetData(raceId, unitName, color);
 		}
 	}
 

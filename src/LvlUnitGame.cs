@@ -44,8 +44,8 @@ public static class LvlUnitGame
     public static int ConvertLvlToLvl(int publicLevel)
     {
         // The levels of the colours below are taken off, e.g. publicLevel 5: colour Green, 5 - 3 = 2.
-        int max =ConvertLevel(LvlUnitGame.ConvertLvlToColor(publicLevel), 0);
-        int lvl = publicLevel - max;
+        int levelsBelow =ConvertLevel(LvlUnitGame.ConvertLvlToColor(publicLevel), 0);
+        int lvl = publicLevel - levelsBelow;
         if (lvl <= 0)
             lvl = publicLevel;
 

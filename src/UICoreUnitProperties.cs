@@ -51,8 +51,8 @@ public class UICoreUnitProperties : MonoBehaviour
         var nextLvl = new NextLevel(colorType, lvl);
         // The green "+" shows the gain from moving to the next level or color, worked out as
         // next-level HP minus current HP.
-        var overload = NetServices.CalculateCoeffDamage(curUnitData.unitStats.hp, GameSettings.GetUnitUpgradeCoeff(nextLvl.GetColor, nextLvl.GetLevel)) - curValues;
-        uip.SetValues = string.Format("{0}  <color=#4BD61DFF>+{1}</color>", System.Math.Round(curValues), System.Math.Round(overload));
+        var gain = NetServices.CalculateCoeffDamage(curUnitData.unitStats.hp, GameSettings.GetUnitUpgradeCoeff(nextLvl.GetColor, nextLvl.GetLevel)) - curValues;
+        uip.SetValues = string.Format("{0}  <color=#4BD61DFF>+{1}</color>", System.Math.Round(curValues), System.Math.Round(gain));
     }
 
     private void PDamage(UIUintProperties uip, UserData.ColorType colorType, int lvl)
@@ -67,16 +67,16 @@ public class UICoreUnitProperties : MonoBehaviour
         var curMaxDamage = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, coeff);
 
         var nextLvl = new NextLevel(colorType, lvl);
-        var coeffOverload = GameSettings.GetUnitUpgradeCoeff( nextLvl.GetColor, nextLvl.GetLevel);
+        var nextCoeff = GameSettings.GetUnitUpgradeCoeff( nextLvl.GetColor, nextLvl.GetLevel);
         // The next-level coefficient is applied to the base damage, as for HP.
-        var minDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.minDamage, coeffOverload);
-        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, coeffOverload);
+        var minDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.minDamage, nextCoeff);
+        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, nextCoeff);
 
         // The gain is the sum of the min and max increases. For example, +3 on min and +5 on max
         // shows as +8.
-        var overload = (minDamNextLvl - curMinDamage) + (maxDamNextLvl - curMaxDamage);
+        var gain = (minDamNextLvl - curMinDamage) + (maxDamNextLvl - curMaxDamage);
 
-        uip.SetValues = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(overload));
+        uip.SetValues = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(gain));
     }
 
     private void PTargets(UIUintProperties uip)

@@ -30,17 +30,17 @@ public class WindowEndTheFight : BasicWindow
 		}
         base.Show(new object[0]);
 
-	    int itemsOpenChest = (int)parm[0];
+	    int ratingChange = (int)parm[0];
 	    int awardGolds = (int)parm[1];
 	    string nameChest = (string)parm[2];
 	    bool isLimitChest = (bool)parm[3];
 
         // Gains are green with a plus sign; zero and losses are orange with no sign added.
-        if(itemsOpenChest > 0){
-            lebelRating.text = string.Format("<color=#97ED28FF>+{0}</color>", itemsOpenChest);
+        if(ratingChange > 0){
+            lebelRating.text = string.Format("<color=#97ED28FF>+{0}</color>", ratingChange);
         }else{
-            print(itemsOpenChest);
-            lebelRating.text = string.Format("<color=#ED5D28FF>{0}</color>", itemsOpenChest);
+            print(ratingChange);
+            lebelRating.text = string.Format("<color=#ED5D28FF>{0}</color>", ratingChange);
         }
 
 		lebelCoin.text = string.Format("+{0}", awardGolds);

@@ -519,8 +519,8 @@ namespace MainMenu.AdditionsToUser
                 string time = string.Empty;
 
                 string abbHours = Localizer.GetTextLocalize("h."); // "ч.";
-                string min = Localizer.GetTextLocalize("m."); // "м.";
-                string sec = Localizer.GetTextLocalize("sec."); // "сек.";
+                string abbMinutes = Localizer.GetTextLocalize("m."); // "м.";
+                string abbSeconds = Localizer.GetTextLocalize("sec."); // "сек.";
 
                 // Every read at zero sends checkTimeAward again, so polling this every frame
                 // repeats the request until the status changes.
@@ -537,7 +537,7 @@ namespace MainMenu.AdditionsToUser
                 // Up to 60 seconds shows seconds only. Above that, leftover seconds are dropped:
                 // 3725 s gives "1h. 2m.", and 7200 s gives "2h. " with a trailing space.
                 if (s <= 60)
-                    return string.Format("{0}{1}", s, sec);
+                    return string.Format("{0}{1}", s, abbSeconds);
 
                 int min_temp = s / 60;
                 int hour_temp = min_temp / 60;
@@ -549,7 +549,7 @@ namespace MainMenu.AdditionsToUser
                 if (hour_temp > 0)
                     time += string.Format("{0}{1} ", hour_temp, abbHours);
                 if (min_temp != 0)
-                    time += string.Format("{0}{1}", min_temp, min);
+                    time += string.Format("{0}{1}", min_temp, abbMinutes);
 
                 return time;
             }
