@@ -93,9 +93,9 @@ public class ChestOpeningBetween : MonoBehaviour
 	/// </summary>
 	void CreatureCart(Boomlagoon.JSON.JSONArray jsAr)
 	{
-		foreach (Boomlagoon.JSON.JSONValue jAwakrd in jsAr)
+		foreach (Boomlagoon.JSON.JSONValue unitValue in jsAr)
 		{
-			Boomlagoon.JSON.JSONObject jsUnit = jAwakrd.Obj;
+			Boomlagoon.JSON.JSONObject jsUnit = unitValue.Obj;
 
 			GameObject obj = Instantiate(prefabsUnitCart);
 			obj.transform.SetParent(parentUnitCart);

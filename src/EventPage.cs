@@ -126,8 +126,8 @@ public class EventPage : BasicPage
 			obj.name = string.Format("Quest_{0}", i);
 			obj.transform.SetParent(parentQuest);
 			obj.transform.localScale = Vector3.one;
-			UIEventsForQuest iEQ = obj.GetComponent<UIEventsForQuest>();
-			listUIQuest.Add(iEQ);
+			UIEventsForQuest questRow = obj.GetComponent<UIEventsForQuest>();
+			listUIQuest.Add(questRow);
 			obj.SetActive(false);
 		}
 		prefabQuest.gameObject.SetActive(false);
@@ -176,8 +176,8 @@ public class EventPage : BasicPage
 		
 		// Content height is taken from the last active row's offset plus 100, e.g. a row at y =
 		// -900 gives height 1000. A group with no quests leaves step at 0 and this read fails.
-		float hh = listUIQuest[step-1].GetComponent<RectTransform>().localPosition.y * -1;
-		float maxSize = hh + 100;
+		float lastRowDepth = listUIQuest[step-1].GetComponent<RectTransform>().localPosition.y * -1;
+		float maxSize = lastRowDepth + 100;
 		parentQuest.sizeDelta = new Vector2(0, maxSize);
 
 		for (int j = step; j < listUIQuest.Count; j++)

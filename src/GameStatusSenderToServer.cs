@@ -113,12 +113,12 @@ public class GameStatusSenderToServer : MonoBehaviour
         {
             // A loss at or below 1 lowers WinRate by 2, else by 1; floor is -4. Example: 1 becomes
             // -1, 3 becomes 2.
-            int d = 1;
+            int drop = 1;
             if (winRate <= 1)
             {
-                d = 2;
+                drop = 2;
             }
-            PlayerPrefs.SetInt("WinRate", Mathf.Max((winRate - d), -4));
+            PlayerPrefs.SetInt("WinRate", Mathf.Max((winRate - drop), -4));
         }
 
         Parametr[] pr = new Parametr[3];

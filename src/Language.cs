@@ -74,34 +74,34 @@ public static class Localizer
         }
 
         dicLocalizer = new Dictionary<string, Language>();
-        string[ , ] stdL = CSVReader.Instance.SplitCsvGrid(Lang.En);
+        string[ , ] grid = CSVReader.Instance.SplitCsvGrid(Lang.En);
 
-        for (int i = 0; i < stdL.GetLength(1); i++)
+        for (int i = 0; i < grid.GetLength(1); i++)
         {
-            if (string.IsNullOrEmpty(stdL[1, i]))
+            if (string.IsNullOrEmpty(grid[1, i]))
             {
                 continue;
             }
 
-            dicLocalizer.Add(stdL[1, i], new Language(Lang.En, stdL[2, i]));
+            dicLocalizer.Add(grid[1, i], new Language(Lang.En, grid[2, i]));
         }
 
-        stdL = CSVReader.Instance.SplitCsvGrid(Lang.Ru);
+        grid = CSVReader.Instance.SplitCsvGrid(Lang.Ru);
 
-        for (int i = 0; i < stdL.GetLength(1); i++)
+        for (int i = 0; i < grid.GetLength(1); i++)
         {
-            if (string.IsNullOrEmpty(stdL[1, i]))
+            if (string.IsNullOrEmpty(grid[1, i]))
             {
                 continue;
             }
 
-            if(dicLocalizer.ContainsKey(stdL[1, i]))
+            if(dicLocalizer.ContainsKey(grid[1, i]))
             {
-                dicLocalizer[stdL[1, i]].ln_ru = stdL[2, i];
+                dicLocalizer[grid[1, i]].ln_ru = grid[2, i];
             }
             else
             {
-                dicLocalizer.Add(stdL[1, i], new Language(Lang.Ru, stdL[2, i]));
+                dicLocalizer.Add(grid[1, i], new Language(Lang.Ru, grid[2, i]));
             }
         }
 

@@ -60,11 +60,11 @@ public class MapPage : BasicPage
 	public void Start()
 	{
 		infoCountries = new Dictionary<UserData.RaceType, UIMapCountries>();
-		foreach (UIMapCountries red in countries)
+		foreach (UIMapCountries country in countries)
 		{
-			red.MapCore = this;
+			country.MapCore = this;
 			// RaceType is the key, so two countries with the same race would throw here.
-			infoCountries.Add(red.GetRace, red);
+			infoCountries.Add(country.GetRace, country);
 		}
 	}
 

@@ -82,13 +82,13 @@ public class QuestData
 
     public List<QuestGroupBasic> GetAllGroupQuest()
     {
-        var allGQuset = new List<QuestGroupBasic>();
+        var allGroups = new List<QuestGroupBasic>();
         foreach (KeyValuePair<QuestType, QuestGroupBasic> grQst in dbQuest)
         {
-            allGQuset.Add(grQst.Value);
+            allGroups.Add(grQst.Value);
         }
 
-        return allGQuset;
+        return allGroups;
     }
 
     public QuestGroupBasic GetGroupQuest(string nameGroup)

@@ -40,11 +40,11 @@ public class RewardPlate : MonoBehaviour
     /// </summary>
     private Sprite GetIcon(int sum)
     {
-        for (int a = listFromSum.Count - 1; a > -1; a--)
+        for (int i = listFromSum.Count - 1; i > -1; i--)
         {
-            if (sum > listFromSum[a])
+            if (sum > listFromSum[i])
             {
-                return listIcon[a];
+                return listIcon[i];
             }
         }
         // A sum that is not above any threshold, for example 0 when the lowest threshold is 0,

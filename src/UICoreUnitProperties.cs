@@ -152,9 +152,9 @@ public class UICoreUnitProperties : MonoBehaviour
 
         // The respawn time is derived from the linked unit's gold cost: gold / 15, rounded. For
         // example, 150 gold shows "10 sec.".
-        var someUnitData = CoreMenu.myAddress.GetUnitData(curUnitData.linkedKey);
-        var lebl = Localizer.GetTextLocalize("sec.");
-        uip.SetValues = string.Format("{0} {1}", System.Math.Round(someUnitData.gold / 15f, 0), lebl);
+        var linkedUnitData = CoreMenu.myAddress.GetUnitData(curUnitData.linkedKey);
+        var secLabel = Localizer.GetTextLocalize("sec.");
+        uip.SetValues = string.Format("{0} {1}", System.Math.Round(linkedUnitData.gold / 15f, 0), secLabel);
     }
 
     #endregion Init

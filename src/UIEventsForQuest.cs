@@ -59,7 +59,7 @@ public class UIEventsForQuest : MonoBehaviour
     [SerializeField] private float alphaReward = 0.4f;
     private void SetReward()
     {
-        var dd = curQuest.awards;
+        var awards = curQuest.awards;
 
         // All reward panels are hidden first, so reused entries don't keep rewards from a previous
         // quest.
@@ -68,13 +68,13 @@ public class UIEventsForQuest : MonoBehaviour
         lebelCrystal.SetActive = false;
         lebelChest.SetActive(false);
 
-        foreach (var a in dd)
+        foreach (var award in awards)
         {
-            switch (a.GetAwardsType)
+            switch (award.GetAwardsType)
             {
-                case MainMenu.AdditionsToQuest.QAwardsType.Golds: lebelCoin.SetReward(a.GetValue); break;
-                case MainMenu.AdditionsToQuest.QAwardsType.Talismans: lebelTalisman.SetReward(a.GetValue); break;
-                case MainMenu.AdditionsToQuest.QAwardsType.Crystals: lebelCrystal.SetReward(a.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Golds: lebelCoin.SetReward(award.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Talismans: lebelTalisman.SetReward(award.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Crystals: lebelCrystal.SetReward(award.GetValue); break;
                 case MainMenu.AdditionsToQuest.QAwardsType.Chests: lebelChest.SetActive(true); break;
             }
         }

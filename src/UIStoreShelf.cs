@@ -20,8 +20,8 @@ public class UIStoreShelf_Chests : UIStoreShelf
     {
         // Always shows exactly three products, so both the products list and shopData.chests need
         // at least three entries.
-        for (int a = 0; a < 3; a++)
-            products[a].Init(CoreMenu.shopData.chests[a]);
+        for (int i = 0; i < 3; i++)
+            products[i].Init(CoreMenu.shopData.chests[i]);
     }
 
     public override void Button_Click(int idButton)
@@ -89,8 +89,8 @@ public class UIStoreShelf_Crystals : UIStoreShelf
 
     public override void Init()
     {
-        for (int a = 0; a < 3; a++)
-            products[a].Init(CoreMenu.shopData.crystals[a]);
+        for (int i = 0; i < 3; i++)
+            products[i].Init(CoreMenu.shopData.crystals[i]);
     }
 
     public override void Button_Click(int idButton)
@@ -123,8 +123,8 @@ public class UIStoreShelf_Gold : UIStoreShelf
 
     public override void Init()
     {
-        for (int a = 0; a < 3; a++)
-            products[a].Init(CoreMenu.shopData.golds[a]);
+        for (int i = 0; i < 3; i++)
+            products[i].Init(CoreMenu.shopData.golds[i]);
     }
 
     public override void Button_Click(int idButton)

@@ -8,11 +8,11 @@ namespace GameStatisticData
         private string name;
         private List<int> value;
 
-        public StatiParametr(GSDType sdTp)
+        public StatiParametr(GSDType statType)
         {
             value = new List<int>();
             // The PlayerPrefs key comes from the enum name, e.g. "SP_" followed by the type name.
-            name = string.Format("SP_{0}", sdTp);
+            name = string.Format("SP_{0}", statType);
 
             Load();
         }

@@ -16,8 +16,8 @@ namespace MainMenu.AdditionsToQuest
 
             if (PlayerPrefs.HasKey(SAVE_KEY))
             {
-                var custom = PlayerPrefs.GetString(SAVE_KEY);
-                loadName.AddRange(custom.Split('|'));
+                var saved = PlayerPrefs.GetString(SAVE_KEY);
+                loadName.AddRange(saved.Split('|'));
             }
         }
 
@@ -50,14 +50,14 @@ namespace MainMenu.AdditionsToQuest
 
         static void Save()
         {
-            string custom = loadName[0];
+            string joined = loadName[0];
 
             for (int i = 1; i < loadName.Count; i++)
             {
-                custom += string.Format("|{0}", loadName[i]);
+                joined += string.Format("|{0}", loadName[i]);
             }
 
-            PlayerPrefs.SetString(SAVE_KEY, custom);
+            PlayerPrefs.SetString(SAVE_KEY, joined);
         }
         public static int NowManyIsNew()
         {

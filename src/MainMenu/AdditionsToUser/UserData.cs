@@ -71,17 +71,17 @@ public class UserData
             // The id-to-name map covers units of every race, including races that have no list.
             idNameUnit.Add((int)val.Obj.GetNumber("unitId"), val.Obj.GetString("name"));
 
-            InfoUnit u = new InfoUnit(val.Obj);
+            InfoUnit unit = new InfoUnit(val.Obj);
             switch ((RaceType)(int)val.Obj.GetNumber("raceId"))
             {
                 case RaceType.Human:
-                    unitsHuman.Add(u);
+                    unitsHuman.Add(unit);
                     break;
                 case RaceType.Nature:
-                    unitsNature.Add(u);
+                    unitsNature.Add(unit);
                     break;
                 case RaceType.Naga:
-                    unitsNaga.Add(u);
+                    unitsNaga.Add(unit);
                     break;
             }
         }
@@ -298,10 +298,10 @@ namespace MainMenu.AdditionsToUser
             {
                 // Only a drop counts as spending, e.g. 50 -> 30 reports 20. Gains are not
                 // reported.
-                int newTale = (int)objJson.GetNumber("talismans");
-                if (newTale < talismans)
-                    QuestData.AddSpendTalisman(talismans - newTale);
-                talismans = newTale;
+                int newTalismans = (int)objJson.GetNumber("talismans");
+                if (newTalismans < talismans)
+                    QuestData.AddSpendTalisman(talismans - newTalismans);
+                talismans = newTalismans;
             }
 
             if (objJson.ContainsKey("crystals"))
@@ -524,9 +524,9 @@ namespace MainMenu.AdditionsToUser
 
                 // Every read at zero sends checkTimeAward again, so polling this every frame
                 // repeats the request until the status changes.
-                int s = this.timeOfOpen.HowMuchSecondsLeft;
+                int secondsLeft = this.timeOfOpen.HowMuchSecondsLeft;
 
-                if (s == 0)
+                if (secondsLeft == 0)
                 {
                     RequestController.Send(
                                RequestController.Request.checkTimeAward,
@@ -536,10 +536,10 @@ namespace MainMenu.AdditionsToUser
 
                 // Up to 60 seconds shows seconds only. Above that, leftover seconds are dropped:
                 // 3725 s gives "1h. 2m.", and 7200 s gives "2h. " with a trailing space.
-                if (s <= 60)
-                    return string.Format("{0}{1}", s, abbSeconds);
+                if (secondsLeft <= 60)
+                    return string.Format("{0}{1}", secondsLeft, abbSeconds);
 
-                int min_temp = s / 60;
+                int min_temp = secondsLeft / 60;
                 int hour_temp = min_temp / 60;
                 //Заменяем минуты, так как часы 
                 //уже вычислены

@@ -70,9 +70,9 @@ namespace MainMenu.AdditionsToQuest.Testing
         {
             for (int i = 0; i < count; i++)
             {
-                UserData.RaceType rp = (UserData.RaceType)(wb_RacePlayer + 1);
-                UserData.RaceType re = (UserData.RaceType)(wb_RaceEnemy + 1);
-                QuestData.EndOfBattles(rp, re, wb_TimeSeconds, 1, wb_Buildings);
+                UserData.RaceType playerRace = (UserData.RaceType)(wb_RacePlayer + 1);
+                UserData.RaceType enemyRace = (UserData.RaceType)(wb_RaceEnemy + 1);
+                QuestData.EndOfBattles(playerRace, enemyRace, wb_TimeSeconds, 1, wb_Buildings);
                 yield return new WaitForSeconds(0.1f);
             }
         }
