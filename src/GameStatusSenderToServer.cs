@@ -11,8 +11,8 @@ using UnityEngine;
 public class GameStatusSenderToServer : MonoBehaviour
 {
     public static GameStatusSenderToServer instance;
-    Target castle_mine_tr;
-    Target castle_enemies_tr;
+    Target castle_mine;
+    Target castle_enemies;
 
     /// <summary>
     /// Each side registers two towers; a third registration for a side overwrites the second slot.
@@ -46,40 +46,40 @@ public class GameStatusSenderToServer : MonoBehaviour
         NetServices.Instance.CommandLoose += GameOver;
     }
 
-    public void SetCastleTarget(Target _tr, int _command)
+    public void SetCastleTarget(Target _target, int _command)
     {
         if (_command == 0)
         {
-            castle_mine_tr = _tr;
+            castle_mine = _target;
         }
         else
         {
-            castle_enemies_tr = _tr;
+            castle_enemies = _target;
         }
     }
 
-    public void SetTowerData(Target _tr, int _command)
+    public void SetTowerData(Target _target, int _command)
     {
         if (_command == 0)
         {
             if (tower_mine_1 == null)
             {
-                tower_mine_1 = _tr;
+                tower_mine_1 = _target;
             }
             else
             {
-                tower_mine_2 = _tr;
+                tower_mine_2 = _target;
             }
         }
         else
         {
             if (tower_enemies_1 == null)
             {
-                tower_enemies_1 = _tr;
+                tower_enemies_1 = _target;
             }
             else
             {
-                tower_enemies_2 = _tr;
+                tower_enemies_2 = _target;
             }
         }
     }
@@ -160,7 +160,7 @@ public class GameStatusSenderToServer : MonoBehaviour
             {
                 break;
             }
-            else if (castle_mine_tr == null || castle_enemies_tr == null)
+            else if (castle_mine == null || castle_enemies == null)
             {
                 continue;
             }
@@ -171,13 +171,13 @@ public class GameStatusSenderToServer : MonoBehaviour
             pr[0] = new Parametr()
             {
                 Key = "playerHp",
-                Value = ((int)(castle_mine_tr.Hp + tower_mine_1.Hp + tower_mine_2.Hp)).ToString()
+                Value = ((int)(castle_mine.Hp + tower_mine_1.Hp + tower_mine_2.Hp)).ToString()
             };
 
             pr[1] = new Parametr()
             {
                 Key = "opponentHp",
-                Value = ((int)(castle_enemies_tr.Hp + tower_enemies_1.Hp + tower_enemies_2.Hp)).ToString()
+                Value = ((int)(castle_enemies.Hp + tower_enemies_1.Hp + tower_enemies_2.Hp)).ToString()
             };
 
             pr[2] = new Parametr()

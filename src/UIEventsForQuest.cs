@@ -135,11 +135,11 @@ public class UIEventsForQuest : MonoBehaviour
         public Text lebel;
         public bool SetActive { set => objectPanel.SetActive(value); }
 
-        public void SetReward(int r)
+        public void SetReward(int reward)
         {
             // A zero reward hides the panel only when the panel is currently visible. Otherwise it
             // falls through and shows "0".
-            if (r == 0 && objectPanel.activeSelf)
+            if (reward == 0 && objectPanel.activeSelf)
             {
                 objectPanel.SetActive(false);
             }
@@ -148,7 +148,7 @@ public class UIEventsForQuest : MonoBehaviour
                 if (!objectPanel.activeSelf)
                     objectPanel.SetActive(true);
 
-                lebel.text = r.ToString();
+                lebel.text = reward.ToString();
             }
         }
     }

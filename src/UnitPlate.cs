@@ -16,13 +16,13 @@ public class UnitPlate : MonoBehaviour, IPointerClickHandler
 
         public bool IsLvlUp { get { return ProgressFull.activeSelf; } }
 
-        public void SetProgress(int howMuch, int right)
+        public void SetProgress(int howMuch, int cost)
         {
-            labelCount.text = string.Format("{0}/{1}", howMuch, right);
+            labelCount.text = string.Format("{0}/{1}", howMuch, cost);
 
             // Once owned reaches the cost the full marker shows and the fill image is left as it
             // was, so IsLvlUp reads this marker's active state.
-            if (right <= howMuch)
+            if (cost <= howMuch)
             {
                 ProgressFull.SetActive(true);
             }
@@ -30,10 +30,10 @@ public class UnitPlate : MonoBehaviour, IPointerClickHandler
             {
                 if (ProgressFull.activeSelf)ProgressFull.SetActive(false);
                 float fill = 0;
-                // Fill is the ratio howMuch/right clamped by the branch: 30 of 120 gives
-                // 30*100/120/100 = 0.25. Zero or negative owned leaves it at 0, and right is above
+                // Fill is the ratio howMuch/cost clamped by the branch: 30 of 120 gives
+                // 30*100/120/100 = 0.25. Zero or negative owned leaves it at 0, and cost is above
                 // howMuch here, so it is never zero or negative with positive howMuch.
-                if (howMuch > 0) fill = howMuch * 100f / right / 100f;
+                if (howMuch > 0) fill = howMuch * 100f / cost / 100f;
                 imgProgress.fillAmount = fill;
             }
         }

@@ -539,17 +539,17 @@ namespace MainMenu.AdditionsToUser
                 if (secondsLeft <= 60)
                     return string.Format("{0}{1}", secondsLeft, abbSeconds);
 
-                int min_temp = secondsLeft / 60;
-                int hour_temp = min_temp / 60;
+                int minutes = secondsLeft / 60;
+                int hours = minutes / 60;
                 //Заменяем минуты, так как часы 
                 //уже вычислены
-                min_temp = min_temp % 60;
+                minutes = minutes % 60;
 
 
-                if (hour_temp > 0)
-                    time += string.Format("{0}{1} ", hour_temp, abbHours);
-                if (min_temp != 0)
-                    time += string.Format("{0}{1}", min_temp, abbMinutes);
+                if (hours > 0)
+                    time += string.Format("{0}{1} ", hours, abbHours);
+                if (minutes != 0)
+                    time += string.Format("{0}{1}", minutes, abbMinutes);
 
                 return time;
             }
@@ -614,7 +614,7 @@ namespace MainMenu.AdditionsToUser
             //начальное время 
             int startSeconds;
             //Seed 1%
-            float seedPercent;
+            float secondsPerPercent;
 
             public TimeOfCostOpen(int cost, int time)
             {
@@ -624,7 +624,7 @@ namespace MainMenu.AdditionsToUser
                 this.startSeconds = -1;
                 // One percent of the wait time. E.g. cost 100, time 600, 300 s left: 300 / 6 = 50
                 // percent, so 50 crystals.
-                this.seedPercent = timeSeconds / 100f;
+                this.secondsPerPercent = timeSeconds / 100f;
             }
 
             //Цена по времени
@@ -637,7 +637,7 @@ namespace MainMenu.AdditionsToUser
                     //Скока процент 
                     if (sec != 0)
                     {
-                        float persent = sec / this.seedPercent;
+                        float persent = sec / this.secondsPerPercent;
                         //Скока цены
                         float cost = (this.fullCostCrystals / 100f) * persent;
                         // Rounded up, so any time left costs at least one crystal while the full
