@@ -27,10 +27,10 @@ public class MapPage : BasicPage
 		{
 			switch (lang)
 			{
-			case 0:
+			case (int)Localizer.Lang.En:
 				lebel.sprite = eng;
 				break;
-			case 1:
+			case (int)Localizer.Lang.Ru:
 				lebel.sprite = ru;
 				break;
 			}

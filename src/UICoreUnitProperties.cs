@@ -175,8 +175,8 @@ public class UICoreUnitProperties : MonoBehaviour
                 int col = (int)colorType + 1;
                 // At the top color the result is level 1 of the same color, so the shown gain
                 // compares against a lower level.
-                if (col > 5)
-                    col = 5;
+                if (col > (int)UserData.ColorType.Red)
+                    col = (int)UserData.ColorType.Red;
                 GetColor = (UserData.ColorType)col;
             }
             else
