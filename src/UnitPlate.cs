@@ -51,7 +51,7 @@ public class UnitPlate : MonoBehaviour, IPointerClickHandler
             set { panel.SetActive(value); }
         }
 
-        public void SetLevel(int lvl, UserData.ColorType colorUnity)
+        public void SetLevel(int lvl, UserData.ColorType colorType)
         {
             if (!Active)
                 Active = true;
@@ -63,7 +63,7 @@ public class UnitPlate : MonoBehaviour, IPointerClickHandler
                 lebelLvl.gameObject.SetActive(true);
 
             lebelLvl.text = string.Format("{0} {1}", Localizer.GetTextLocalize("Level"), lvl);
-            lebelLvl.color = CoreMenu.GetColorFrameUnit(colorUnity);
+            lebelLvl.color = CoreMenu.GetColorFrameUnit(colorType);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Assets._Scripts
         /// Not serialized, so each run starts from zero and adds the Time.time elapsed since the
         /// previous save.
         /// </summary>
-        float _gameTimeTmp;
+        float _lastSaveTime;
         public float gameTime;
         public float sound = 1;
         public float music = 1;
@@ -111,7 +111,7 @@ namespace Assets._Scripts
             using (var stream = new FileStream(filePath, FileMode.Open))
             {
                 var reader = new StreamReader(stream);
-                // JsonUtility fills only public and serializable fields, so _gameTimeTmp and event
+                // JsonUtility fills only public and serializable fields, so _lastSaveTime and event
                 // handlers are not read back.
                 // A file left empty or cut short by a save the app was killed in gives the defaults.
                 try { return JsonUtility.FromJson<Save>(reader.ReadToEnd()) ?? new Save(); }
@@ -121,8 +121,8 @@ namespace Assets._Scripts
 
         public void SaveProgress()
         {
-            GameTime += Time.time - _gameTimeTmp;
-            _gameTimeTmp = Time.time;
+            GameTime += Time.time - _lastSaveTime;
+            _lastSaveTime = Time.time;
             var path = string.Format("{0}/{1}", Application.persistentDataPath, FileName);
             var result = JsonUtility.ToJson(this);
             // FileMode.Create truncates the old file, so a failure mid-write can leave it
