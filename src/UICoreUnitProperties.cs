@@ -51,8 +51,8 @@ public class UICoreUnitProperties : MonoBehaviour
         var nextLvl = new NextLevel(colorType, lvl);
         // The green "+" shows the gain from moving to the next level or color, worked out as
         // next-level HP minus current HP.
-        var overload = NetServices.CalculateCoeffDamage(curUnitData.unitStats.hp, GameSettings.GetUnitUpgradeCoeff(nextLvl.GetColor, nextLvl.GetLevel)) - curValues;
-        uip.SetValues = string.Format("{0}  <color=#4BD61DFF>+{1}</color>", System.Math.Round(curValues), System.Math.Round(overload));
+        var gain = NetServices.CalculateCoeffDamage(curUnitData.unitStats.hp, GameSettings.GetUnitUpgradeCoeff(nextLvl.GetColor, nextLvl.GetLevel)) - curValues;
+        uip.SetValues = string.Format("{0}  <color=#4BD61DFF>+{1}</color>", System.Math.Round(curValues), System.Math.Round(gain));
     }
 
     private void PDamage(UIUintProperties uip, UserData.ColorType colorType, int lvl)
@@ -67,17 +67,16 @@ public class UICoreUnitProperties : MonoBehaviour
         var curMaxDamage = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, coeff);
 
         var nextLvl = new NextLevel(colorType, lvl);
-        var coeffOverload = GameSettings.GetUnitUpgradeCoeff( nextLvl.GetColor, nextLvl.GetLevel);
+        var nextCoeff = GameSettings.GetUnitUpgradeCoeff( nextLvl.GetColor, nextLvl.GetLevel);
         // The next-level coefficient is applied to the base damage, as for HP.
-        var minDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.minDamage, coeffOverload);
-        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, coeffOverload);
+        var minDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.minDamage, nextCoeff);
+        var maxDamNextLvl = NetServices.CalculateCoeffDamage(curUnitData.unitStats.maxDamage, nextCoeff);
 
         // The gain is the sum of the min and max increases. For example, +3 on min and +5 on max
         // shows as +8.
-        var overload = (minDamNextLvl - curMinDamage) + (maxDamNextLvl - curMaxDamage);
+        var gain = (minDamNextLvl - curMinDamage) + (maxDamNextLvl - curMaxDamage);
 
-        var str = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(overload));
-        uip.SetValues = str;
+        uip.SetValues = string.Format("{0}-{1}  <color=#4BD61DFF>+{2}</color>", System.Math.Round(curMinDamage), System.Math.Round(curMaxDamage), System.Math.Round(gain));
     }
 
     private void PTargets(UIUintProperties uip)
@@ -95,7 +94,7 @@ public class UICoreUnitProperties : MonoBehaviour
         }
         else if (curUnitData.unitStats.isGroundAttacker == false && curUnitData.unitStats.isAirAttacker == true)
         {
-            str = Localizer.GetTextLocalize("Air"); ;
+            str = Localizer.GetTextLocalize("Air");
         }
         else
         {
@@ -153,9 +152,9 @@ public class UICoreUnitProperties : MonoBehaviour
 
         // The respawn time is derived from the linked unit's gold cost: gold / 15, rounded. For
         // example, 150 gold shows "10 sec.".
-        var someUnitData = CoreMenu.myAddress.GetUnitData(curUnitData.linkedKey);
-        var lebl = Localizer.GetTextLocalize("sec.");
-        uip.SetValues = string.Format("{0} {1}", System.Math.Round(someUnitData.gold / 15f, 0), lebl);
+        var linkedUnitData = CoreMenu.myAddress.GetUnitData(curUnitData.linkedKey);
+        var secLabel = Localizer.GetTextLocalize("sec.");
+        uip.SetValues = string.Format("{0} {1}", System.Math.Round(linkedUnitData.gold / 15f, 0), secLabel);
     }
 
     #endregion Init
@@ -176,8 +175,8 @@ public class UICoreUnitProperties : MonoBehaviour
                 int col = (int)colorType + 1;
                 // At the top color the result is level 1 of the same color, so the shown gain
                 // compares against a lower level.
-                if (col > 5)
-                    col = 5;
+                if (col > (int)UserData.ColorType.Red)
+                    col = (int)UserData.ColorType.Red;
                 GetColor = (UserData.ColorType)col;
             }
             else

@@ -59,7 +59,7 @@ public class UIEventsForQuest : MonoBehaviour
     [SerializeField] private float alphaReward = 0.4f;
     private void SetReward()
     {
-        var dd = curQuest.awards;
+        var awards = curQuest.awards;
 
         // All reward panels are hidden first, so reused entries don't keep rewards from a previous
         // quest.
@@ -68,13 +68,13 @@ public class UIEventsForQuest : MonoBehaviour
         lebelCrystal.SetActive = false;
         lebelChest.SetActive(false);
 
-        foreach (var a in dd)
+        foreach (var award in awards)
         {
-            switch (a.GetAwardsType)
+            switch (award.GetAwardsType)
             {
-                case MainMenu.AdditionsToQuest.QAwardsType.Golds: lebelCoin.SetReward(a.GetValue); break;
-                case MainMenu.AdditionsToQuest.QAwardsType.Talismans: lebelTalisman.SetReward(a.GetValue); break;
-                case MainMenu.AdditionsToQuest.QAwardsType.Crystals: lebelCrystal.SetReward(a.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Golds: lebelCoin.SetReward(award.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Talismans: lebelTalisman.SetReward(award.GetValue); break;
+                case MainMenu.AdditionsToQuest.QAwardsType.Crystals: lebelCrystal.SetReward(award.GetValue); break;
                 case MainMenu.AdditionsToQuest.QAwardsType.Chests: lebelChest.SetActive(true); break;
             }
         }
@@ -135,11 +135,11 @@ public class UIEventsForQuest : MonoBehaviour
         public Text lebel;
         public bool SetActive { set => objectPanel.SetActive(value); }
 
-        public void SetReward(int r)
+        public void SetReward(int reward)
         {
             // A zero reward hides the panel only when the panel is currently visible. Otherwise it
             // falls through and shows "0".
-            if (r == 0 && objectPanel.activeSelf)
+            if (reward == 0 && objectPanel.activeSelf)
             {
                 objectPanel.SetActive(false);
             }
@@ -148,7 +148,7 @@ public class UIEventsForQuest : MonoBehaviour
                 if (!objectPanel.activeSelf)
                     objectPanel.SetActive(true);
 
-                lebel.text = r.ToString();
+                lebel.text = reward.ToString();
             }
         }
     }

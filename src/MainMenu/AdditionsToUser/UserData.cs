@@ -71,17 +71,17 @@ public class UserData
             // The id-to-name map covers units of every race, including races that have no list.
             idNameUnit.Add((int)val.Obj.GetNumber("unitId"), val.Obj.GetString("name"));
 
-            InfoUnit u = new InfoUnit(val.Obj);
+            InfoUnit unit = new InfoUnit(val.Obj);
             switch ((RaceType)(int)val.Obj.GetNumber("raceId"))
             {
                 case RaceType.Human:
-                    unitsHuman.Add(u);
+                    unitsHuman.Add(unit);
                     break;
                 case RaceType.Nature:
-                    unitsNature.Add(u);
+                    unitsNature.Add(unit);
                     break;
                 case RaceType.Naga:
-                    unitsNaga.Add(u);
+                    unitsNaga.Add(unit);
                     break;
             }
         }
@@ -298,10 +298,10 @@ namespace MainMenu.AdditionsToUser
             {
                 // Only a drop counts as spending, e.g. 50 -> 30 reports 20. Gains are not
                 // reported.
-                int newTale = (int)objJson.GetNumber("talismans");
-                if (newTale < talismans)
-                    QuestData.AddSpendTalisman(talismans - newTale);
-                talismans = newTale;
+                int newTalismans = (int)objJson.GetNumber("talismans");
+                if (newTalismans < talismans)
+                    QuestData.AddSpendTalisman(talismans - newTalismans);
+                talismans = newTalismans;
             }
 
             if (objJson.ContainsKey("crystals"))
@@ -416,7 +416,7 @@ namespace MainMenu.AdditionsToUser
         {
             get
             {
-                return active == 1 ? true : false;
+                return active == 1;
             }
         }
 
@@ -519,14 +519,14 @@ namespace MainMenu.AdditionsToUser
                 string time = string.Empty;
 
                 string abbHours = Localizer.GetTextLocalize("h."); // "ч.";
-                string min = Localizer.GetTextLocalize("m."); // "м.";
-                string sec = Localizer.GetTextLocalize("sec."); // "сек.";
+                string abbMinutes = Localizer.GetTextLocalize("m."); // "м.";
+                string abbSeconds = Localizer.GetTextLocalize("sec."); // "сек.";
 
                 // Every read at zero sends checkTimeAward again, so polling this every frame
                 // repeats the request until the status changes.
-                int s = this.timeOfOpen.HowMuchSecondsLeft;
+                int secondsLeft = this.timeOfOpen.HowMuchSecondsLeft;
 
-                if (s == 0)
+                if (secondsLeft == 0)
                 {
                     RequestController.Send(
                                RequestController.Request.checkTimeAward,
@@ -536,20 +536,20 @@ namespace MainMenu.AdditionsToUser
 
                 // Up to 60 seconds shows seconds only. Above that, leftover seconds are dropped:
                 // 3725 s gives "1h. 2m.", and 7200 s gives "2h. " with a trailing space.
-                if (s <= 60)
-                    return string.Format("{0}{1}", s, sec);
+                if (secondsLeft <= 60)
+                    return string.Format("{0}{1}", secondsLeft, abbSeconds);
 
-                int min_temp = s / 60;
-                int hour_temp = min_temp / 60;
+                int minutes = secondsLeft / 60;
+                int hours = minutes / 60;
                 //Заменяем минуты, так как часы 
                 //уже вычислены
-                min_temp = min_temp % 60;
+                minutes = minutes % 60;
 
 
-                if (hour_temp > 0)
-                    time += string.Format("{0}{1} ", hour_temp, abbHours);
-                if (min_temp != 0)
-                    time += string.Format("{0}{1}", min_temp, min);
+                if (hours > 0)
+                    time += string.Format("{0}{1} ", hours, abbHours);
+                if (minutes != 0)
+                    time += string.Format("{0}{1}", minutes, abbMinutes);
 
                 return time;
             }
@@ -614,7 +614,7 @@ namespace MainMenu.AdditionsToUser
             //начальное время 
             int startSeconds;
             //Seed 1%
-            float seedPercent;
+            float secondsPerPercent;
 
             public TimeOfCostOpen(int cost, int time)
             {
@@ -624,7 +624,7 @@ namespace MainMenu.AdditionsToUser
                 this.startSeconds = -1;
                 // One percent of the wait time. E.g. cost 100, time 600, 300 s left: 300 / 6 = 50
                 // percent, so 50 crystals.
-                this.seedPercent = timeSeconds / 100f;
+                this.secondsPerPercent = timeSeconds / 100f;
             }
 
             //Цена по времени
@@ -637,7 +637,7 @@ namespace MainMenu.AdditionsToUser
                     //Скока процент 
                     if (sec != 0)
                     {
-                        float persent = sec / this.seedPercent;
+                        float persent = sec / this.secondsPerPercent;
                         //Скока цены
                         float cost = (this.fullCostCrystals / 100f) * persent;
                         // Rounded up, so any time left costs at least one crystal while the full
