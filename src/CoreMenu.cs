@@ -393,7 +393,7 @@ public class CoreMenu : MonoBehaviour
 
 
         // Before the increment below, a count of 0 means the first launch, which opens tab 3
-        // (quests). Otherwise tab 2 opens.
+        // (the Map). Otherwise tab 2 (Battle) opens.
         if (PlayerPrefs.GetInt("Statistic_GameCount", 0) < 1)
             UIManager.myAddress.Tab_Press(3);   // Если первый раз, то открывае сразу квесты
         else
