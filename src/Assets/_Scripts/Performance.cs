@@ -12,16 +12,16 @@ namespace Assets._Scripts
         public float GetPerformance()
         {
             var start = Time.realtimeSinceStartup;
-            // Only the first Tester is disposed by using; replacements assigned to name are not.
-            Tester name = null;
-            using (name = new Tester())
+            // Only the first Tester is disposed by using; replacements assigned to kept are not.
+            Tester kept = null;
+            using (kept = new Tester())
             {
                 for (int a = 0; a < 10000; a++)
                 {
-                    var b = new Tester();
-                    if (!name.name.Contains(b.name))
+                    var candidate = new Tester();
+                    if (!kept.name.Contains(candidate.name))
                     {
-                        name = b;
+                        kept = candidate;
                     }
                 }
             }

@@ -19,12 +19,12 @@ namespace Assets._Scripts
         }
         public IEnumerator Start()
         {
-            var dt = Delay - 5;
+            var disconnectBelow = Delay - 5;
             while (Delay > 0)
             {
                 Delay -= Time.deltaTime;
                 // Disconnect is called on every frame once five seconds have elapsed, not once.
-                if(Delay < dt)
+                if(Delay < disconnectBelow)
                 {
                     PhotonNetwork.Disconnect();
                 }
