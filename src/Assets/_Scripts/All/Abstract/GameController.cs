@@ -49,12 +49,12 @@ namespace Assets._Scripts.All.Abstract
         {
             Application.Quit();
         }
-        public virtual void GameEnable(bool b)
+        public virtual void GameEnable(bool enable)
         {
             // Repeated calls with the same state return early, so Pause or Restore is never sent
             // twice in a row.
-            if (IsEnable == b) { return; }
-            IsEnable = b;
+            if (IsEnable == enable) { return; }
+            IsEnable = enable;
             Feature.RecursivelyAction(_Interface, (obj) =>
             {
                 MonoBehaviour[] mbs = obj.GetComponents<MonoBehaviour>();
@@ -65,7 +65,7 @@ namespace Assets._Scripts.All.Abstract
                     // The object itself is then handled instead.
                     if (mb == null)
                     {
-                        SimplePause(obj,b);
+                        SimplePause(obj,enable);
                         continue;
                     }
                     
@@ -86,7 +86,7 @@ namespace Assets._Scripts.All.Abstract
                                 var iPauseble = mb as IPauseble;
                                 if (iPauseble!=null)
                                 {
-                                    if (b)
+                                    if (enable)
                                     {
                                         iPauseble.Restore();
                                     }
@@ -102,16 +102,16 @@ namespace Assets._Scripts.All.Abstract
                             if (pauseAttribute.ColliderEnable)
                             {
                                 var col = obj.GetComponent<Collider>();
-                                if (col != null) {col.enabled = b;}
+                                if (col != null) {col.enabled = enable;}
 
                                 var col2 = obj.GetComponent<Collider2D>();
-                                if (col2 != null) {col2.enabled = b;}
+                                if (col2 != null) {col2.enabled = enable;}
                             }
                         }
                     }
                     else
                     {
-                        SimplePause(mb,b);
+                        SimplePause(mb,enable);
                     }
                 }
             });
@@ -126,13 +126,13 @@ namespace Assets._Scripts.All.Abstract
             Pausebles = new List<IPauseble>(FindObjectsOfType<MonoBehaviour>().OfType<IPauseble>());
         }
 
-        private static void SimplePause(Component mb,bool b)
+        private static void SimplePause(Component mb,bool enable)
         {
             // IPauseble wins; colliders are toggled only for components that do not implement it.
             var iPauseble = mb as IPauseble;
             if (iPauseble!=null)
             {
-                if (b)
+                if (enable)
                 {
                     iPauseble.Restore();
                 }
@@ -144,10 +144,10 @@ namespace Assets._Scripts.All.Abstract
             else
             {
                 var col = mb.GetComponent<Collider>();
-                if (col != null) {col.enabled = b;}
+                if (col != null) {col.enabled = enable;}
 
                 var col2 = mb.GetComponent<Collider2D>();
-                if (col2 != null) {col2.enabled = b;}
+                if (col2 != null) {col2.enabled = enable;}
             }
         }
         protected abstract void ButtonInitor();

@@ -55,7 +55,7 @@ namespace Assets._Scripts.All.Abstract
                     while (Vector3.Distance(targetPos, transform.position) > 0.1f)
                     {
                         // Lerp by Speed * deltaTime closes a fixed fraction of the gap each frame.
-                        // The loop ends within 0.1, then line 218 snaps to the target.
+                        // The loop ends within 0.1, then the line after the switch snaps to the target.
                         transform.position = Vector3.Lerp(transform.position, targetPos, Speed * Time.deltaTime);
                         yield return null;
                     }
