@@ -74,7 +74,7 @@ namespace Assets._Scripts.AudioControl
                 return null;
             playAudio.isStaticPosition = false;
             playAudio.objectPosition = @object;
-            var isPlay = TryPlayAudio(playAudio);
+            TryPlayAudio(playAudio);
             return playAudio;
         }
 
@@ -211,21 +211,21 @@ namespace Assets._Scripts.AudioControl
                 }
             }
             
-            float value = 0;
+            float volume = 0;
             for (_index = 0; _index < _playAudios.Count; _index++)
             {
                 if (_playAudios.Values[_index] == null)
                     continue;
                 // Each frame, a source is stopped and released when its sound ends or leaves hearing
                 // range. Otherwise its volume follows the listener distance.
-                if (_playAudios.Values[_index].endTime <= Time.time || (value = CalculateVolume(_playAudios.Values[_index])) <= 0)
+                if (_playAudios.Values[_index].endTime <= Time.time || (volume = CalculateVolume(_playAudios.Values[_index])) <= 0)
                 {
                     _playAudios.Keys[_index].Stop();
                     _playAudios.Values[_index].source = null;
                     _playAudios.Values[_index] = null;
                 }
                 else
-                    _playAudios.Keys[_index].volume = value;
+                    _playAudios.Keys[_index].volume = volume;
             }
             
 
@@ -260,7 +260,7 @@ namespace Assets._Scripts.AudioControl
             }
         }
 
-        private ushort _lastValue;
+        private ushort _lastMinOrder;
         private int _lastFrame;
 
         /// <summary>
@@ -273,9 +273,9 @@ namespace Assets._Scripts.AudioControl
             get
             {
                 if (_lastFrame == Time.frameCount)
-                    return _lastValue;
+                    return _lastMinOrder;
                 _lastFrame = Time.frameCount;
-                return _lastValue = _playAudios.Values.Min(pa=>pa!=null?pa.audioData.order:ushort.MaxValue);
+                return _lastMinOrder = _playAudios.Values.Min(pa=>pa!=null?pa.audioData.order:ushort.MaxValue);
             } 
         }
         
@@ -337,10 +337,10 @@ namespace Assets._Scripts.AudioControl
         /// </summary>
         private float CalculateVolume(PlayAudio playAudio)
         {
-            var magnitute = (_audioListener.position - playAudio.Posotion).sqrMagnitude;
-            if (magnitute >= _maxPlaySqrDistance)
+            var sqrDistance = (_audioListener.position - playAudio.Posotion).sqrMagnitude;
+            if (sqrDistance >= _maxPlaySqrDistance)
                 return 0;
-            return SoundsVolume * _volumeCurve.Evaluate(magnitute/_maxPlaySqrDistance) * playAudio.audioData.startVolume;
+            return SoundsVolume * _volumeCurve.Evaluate(sqrDistance/_maxPlaySqrDistance) * playAudio.audioData.startVolume;
         }
 
         /// <summary>
