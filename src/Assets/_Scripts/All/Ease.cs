@@ -170,21 +170,13 @@ namespace Assets._Scripts.All
 
             if (t < 1.0f)
             {
-                float c = 0.5f;
-                float a2 = a;
-                float b = 2.0f;
-                float multTime = 10f;
                 // As in InElastic, Sin reads t after this shift.
                 float postTime = t -= 1.0f;
-                return (-c * (a2 * Mathf.Pow(b, multTime * postTime) * Mathf.Sin((t * 1.0f - s) * (2.0f*Mathf.PI) / p)));
+                return (-0.5f * (a * Mathf.Pow(2.0f, 10f * postTime) * Mathf.Sin((t * 1.0f - s) * (2.0f*Mathf.PI) / p)));
             }
 
-            float c2 = 0.5f;
-            float a3 = a;
-            float b2 = 2.0f;
-            float multTime2 = -10f;
             float postTime2 = t -= 1.0f;
-            return a3 * Mathf.Pow(b2, multTime2 * postTime2) * Mathf.Sin((t * 1.0f - s) * (2.0f*Mathf.PI) / p) * 0.5f +1.0f;
+            return a * Mathf.Pow(2.0f, -10f * postTime2) * Mathf.Sin((t * 1.0f - s) * (2.0f*Mathf.PI) / p) * 0.5f +1.0f;
         }
 
         public static float InOutExpo(float t)
@@ -291,43 +283,19 @@ namespace Assets._Scripts.All
 
             if (t < (2 / 2.75))
             {
-                float c = 1.0f;
-                float b = 7.5625f;
-                float c2 = 1.0f;
-                float b2 = 2.75f;
-                float o = 1.5f;
-                float N = o/c2;
-                // This works out to 1.5/2.75, the centre of the second arc, where it dips to 0.75.
-                float a = N/b2;
-                float multTime = a;
-                float postTime = t -= multTime;
-                return c * (b * postTime * t + 0.75f);
+                // This shifts by 1.5/2.75, the centre of the second arc, where it dips to 0.75.
+                float postTime = t -= 1.5f / 2.75f;
+                return 7.5625f * postTime * t + 0.75f;
             }
 
             if (t < (2.5 / 2.75))
             {
-                float d = 1.0f;
-                float e = 7.5625f;
-                float c3 = 1.0f;
-                float b3 = 2.75f;
-                float o2 = 2.25f;
-                float N2 = o2/c3;
-                float a2 = N2/b3;
-                float multTime2 = a2;
-                float postTime2 = t -= multTime2;
-                return d * (e * postTime2 * t + 0.9375f);
+                float postTime2 = t -= 2.25f / 2.75f;
+                return 7.5625f * postTime2 * t + 0.9375f;
             }
 
-            float g = 1.0f;
-            float i = 7.5625f;
-            float c4 = 1.0f;
-            float b4 = 2.75f;
-            float o3 = 2.625f;
-            float N3 = o3/c4;
-            float a3 = N3/b4;
-            float multTime3 = a3;
-            float postTime3 = t -= multTime3;
-            return g * (i * postTime3 * t + 0.984375f);
+            float postTime3 = t -= 2.625f / 2.75f;
+            return 7.5625f * postTime3 * t + 0.984375f;
         }
 
         public static float OutCirc(float t)
