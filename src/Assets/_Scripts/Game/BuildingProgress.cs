@@ -51,9 +51,9 @@ namespace Assets._Scripts.Game
 
             // Separator = 1 / min(1 + duration/4, 8). For example, duration 12 gives 4, so 0.25;
             // durations of 28 or more give 0.125.
-            float par = 1 + (float)spawner.spawnDuration / 4;
-            if (par > 8) par = 8;
-            _material.SetFloat(_separatorId, 1f / par);
+            float divisions = 1 + spawner.spawnDuration / 4;
+            if (divisions > 8) divisions = 8;
+            _material.SetFloat(_separatorId, 1f / divisions);
         }
         public void Stop()
         {

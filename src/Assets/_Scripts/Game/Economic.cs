@@ -56,12 +56,12 @@ namespace Assets._Scripts.Game
                 return;
             }
             var key = NetServices.NameToKey(_target.name);
-            var cm = _target.CommandId == 0
+            var owner = _target.CommandId == 0
                 ? CrossSettings.BattleSettings.Player
                 : CrossSettings.BattleSettings.Opponent;
             try
             {
-                var unit = cm.Units[cm.Units[key].UnitData.linkedKey];
+                var unit = owner.Units[owner.Units[key].UnitData.linkedKey];
                 CommandCoins[commandId] += unit.UnitData.gold/60;
                 EmitCoinEffect(_target, commandId);
                 if(OnCoinCountUpdate != null)
@@ -87,12 +87,12 @@ namespace Assets._Scripts.Game
 
         public void OnBuild(GameObject building)
         {
-            var bp = building.GetComponent<BattlePointHolder>();
-            if (bp == null)
+            var holder = building.GetComponent<BattlePointHolder>();
+            if (holder == null)
                 return;
             photonView.RPC("SetEcononic", PhotonTargets.Others, CommandCoins, CommandBattlePoints, CommandCristals);
             if(OnBattlePointUpdate != null)
-            OnBattlePointUpdate(bp.CommandId, CommandBattlePoints[bp.CommandId]);
+            OnBattlePointUpdate(holder.CommandId, CommandBattlePoints[holder.CommandId]);
         }
 
 

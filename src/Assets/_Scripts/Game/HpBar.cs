@@ -121,10 +121,10 @@ namespace Assets._Scripts.Game
 			{
 				time += Time.deltaTime * speed;
 
-				var color = Mathf.Lerp(startAlpha, alpha, time);
+				var currentAlpha = Mathf.Lerp(startAlpha, alpha, time);
 
 				for (int i = 0; i < this._graphycs.Length; i++)
-					this._graphycs[i].color = new Color(this._graphycs[i].color.r, _graphycs[i].color.g, _graphycs[i].color.b, color);
+					this._graphycs[i].color = new Color(this._graphycs[i].color.r, _graphycs[i].color.g, _graphycs[i].color.b, currentAlpha);
 
 				yield return null;
 			}
