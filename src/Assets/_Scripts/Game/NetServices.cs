@@ -40,7 +40,7 @@ namespace Assets._Scripts.Game
         private readonly Dictionary<string, List<GameObject>> _gameObjects =
             new Dictionary<string, List<GameObject>>();
 
-        private Dictionary<GameObject, Vector3> _vector3s = new Dictionary<GameObject, Vector3>();
+        private Dictionary<GameObject, Vector3> _spawnPositions = new Dictionary<GameObject, Vector3>();
 
         public NetServices()
         {
@@ -49,9 +49,9 @@ namespace Assets._Scripts.Game
 
         public static NetServices Instance { get; protected set; }
 
-        public static float CalculateCoeffDamage(float _base_damage, float _coeff)
+        public static float CalculateCoeffDamage(float baseDamage, float coeff)
         {
-            return (((_base_damage * _coeff) / 100) + _base_damage);
+            return (((baseDamage * coeff) / 100) + baseDamage);
         }
 
         public virtual void Init()
@@ -283,16 +283,16 @@ namespace Assets._Scripts.Game
         protected void UpgradeUnitRpc(byte commandId, int prefabId)
         {
 
-            var s = Prefabs[prefabId].name;
+            var prefabName = Prefabs[prefabId].name;
             for (int i = 0; i < AllObjects.Count; i++)
             {
-                if (!AllObjects[i].name.Contains(s))
+                if (!AllObjects[i].name.Contains(prefabName))
                     continue;
-                var tr = AllObjects[i].GetComponent<Target>();
-                if (tr == null || tr.CommandId != commandId)
+                var target = AllObjects[i].GetComponent<Target>();
+                if (target == null || target.CommandId != commandId)
                     continue;
 
-                var upgrader = tr.GetComponent<ObjectUpgrader>();
+                var upgrader = target.GetComponent<ObjectUpgrader>();
                 if (!upgrader)
                     continue;
                 upgrader.Upgrade();
@@ -442,35 +442,35 @@ namespace Assets._Scripts.Game
             if (stream.isWriting)
             {
                 int count = 0;
-                List<byte> buff = new List<byte>(1200);
+                List<byte> buffer = new List<byte>(1200);
                 foreach (var handler in _instantiatedGameObjects.Values)
                 {
                     count = handler.SendData();
 
                     for (int i = 0; i < count; i++)
                     {
-                        buff.Add(handler.Buffer[i]);
+                        buffer.Add(handler.Buffer[i]);
                     }
 
                     if (handler.EffectController != null)
                     {
                         if (handler.EffectController.TargetEffectsBuffer.Count > 0)
                         {
-                            buff.Add((byte) ObjectStateId.Effects);
-                            buff.Add((byte) handler.EffectController.TargetEffectsBuffer.Count);
+                            buffer.Add((byte) ObjectStateId.Effects);
+                            buffer.Add((byte) handler.EffectController.TargetEffectsBuffer.Count);
                             for (int i = 0; i < handler.EffectController.TargetEffectsBuffer.Count; i++)
                             {
-                                buff.Add((byte) handler.EffectController.TargetEffectsBuffer[i]);
+                                buffer.Add((byte) handler.EffectController.TargetEffectsBuffer[i]);
                             }
                             handler.EffectController.TargetEffectsBuffer.Clear();
                         }
                         if (handler.EffectController.UsedEffectsBuffer.Count > 0)
                         {
-                            buff.Add((byte) ObjectStateId.UseEffects);
-                            buff.Add((byte) handler.EffectController.UsedEffectsBuffer.Count);
+                            buffer.Add((byte) ObjectStateId.UseEffects);
+                            buffer.Add((byte) handler.EffectController.UsedEffectsBuffer.Count);
                             for (int i = 0; i < handler.EffectController.UsedEffectsBuffer.Count; i++)
                             {
-                                buff.Add((byte) handler.EffectController.UsedEffectsBuffer[i]);
+                                buffer.Add((byte) handler.EffectController.UsedEffectsBuffer[i]);
                             }
                             handler.EffectController.UsedEffectsBuffer.Clear();
                         }
@@ -478,7 +478,7 @@ namespace Assets._Scripts.Game
                     }
                 }
 
-                stream.SendNext(buff.ToArray());
+                stream.SendNext(buffer.ToArray());
             }
             else
             {
@@ -626,14 +626,14 @@ namespace Assets._Scripts.Game
 
         public GameObject GetFreeObject(string objName, byte commandId, Vector3 position, Quaternion rotation, bool isClone = false)
         {
-            var ind = GridBuilder.Instance.Grid.GetNode(position).Index;
-            var hexx = GridBuilder.Instance.Grid.GetNode(ind);
-            if (hexx.Neighbors.All(pathNode => pathNode.IsLock))
+            var gridIndex = GridBuilder.Instance.Grid.GetNode(position).Index;
+            var node = GridBuilder.Instance.Grid.GetNode(gridIndex);
+            if (node.Neighbors.All(pathNode => pathNode.IsLock))
             {
                print("WTF"); 
             }
 
-            var obj = GetFreeObject(objName, commandId, ind, rotation, isClone);
+            var obj = GetFreeObject(objName, commandId, gridIndex, rotation, isClone);
             obj.transform.position = new Vector3(position.x, obj.transform.position.y, position.z);
             return obj;
         }
@@ -648,10 +648,10 @@ namespace Assets._Scripts.Game
                 AddObject(PhotonNetwork.Instantiate(key, _holdPos, Quaternion.identity, 0));
             }
 
-            GameObject value = _gameObjects[key][0];
+            GameObject spawned = _gameObjects[key][0];
             _gameObjects[key].RemoveAt(0);
 
-            ObjectStats objectStats = value.GetComponent<ObjectStats>();
+            ObjectStats objectStats = spawned.GetComponent<ObjectStats>();
             var unitUpgrade = All.CrossSettings.BattleSettings.GetUnitUpgrade(commandId, objName);
             //Получаем статы,  если это спецо юнит 
 
@@ -661,9 +661,9 @@ namespace Assets._Scripts.Game
                 objectStats.minDamage = CalculateCoeffDamage(unitUpgrade.UnitStats.minDamage, unitUpgrade.Coef);
                 objectStats.maxDamage = CalculateCoeffDamage(unitUpgrade.UnitStats.maxDamage, unitUpgrade.Coef);
             }
-            value.SendMessage("ScaleStats", unitUpgrade.Coef, SendMessageOptions.DontRequireReceiver);
+            spawned.SendMessage("ScaleStats", unitUpgrade.Coef, SendMessageOptions.DontRequireReceiver);
 
-            Target target = value.GetComponent<Target>();
+            Target target = spawned.GetComponent<Target>();
 
             target.CommandId = commandId;
             target.Hex = node;
@@ -673,22 +673,22 @@ namespace Assets._Scripts.Game
             target.isInitComplete = true;
             target.isClone_forFixBug = isClone;
 
-            value.transform.position = node.Position + new Vector3(0, 0.4f, 0);
-            value.transform.rotation = rotation;
+            spawned.transform.position = node.Position + new Vector3(0, 0.4f, 0);
+            spawned.transform.rotation = rotation;
 
-            _economic.OnBuild(value);
+            _economic.OnBuild(spawned);
 
-            BasicPlayerController player = value.GetComponent<BasicPlayerController>();
+            BasicPlayerController player = spawned.GetComponent<BasicPlayerController>();
             if (player != null)
             {
                 player.ReinitPlayer();
             }
 
-            _vector3s[value] = node.Position + new Vector3(0, 0.4f, 0); //это для починки бага, что они спамят туда-сюда
+            _spawnPositions[spawned] = node.Position + new Vector3(0, 0.4f, 0); //это для починки бага, что они спамят туда-сюда
 
             if (OnSpavnObject != null)
-                OnSpavnObject(value);
-            return value;
+                OnSpavnObject(spawned);
+            return spawned;
         }
 
         public ObjectStats GetStats(string objName)
@@ -760,11 +760,11 @@ namespace Assets._Scripts.Game
                 }
             }
 
-            foreach (var value in _instantiatedGameObjects)
+            foreach (var entry in _instantiatedGameObjects)
             {
                 try
                 {
-                    value.Value.GetComponent<BasicPlayerController>().StopGame();
+                    entry.Value.GetComponent<BasicPlayerController>().StopGame();
                 }
                 catch
                 {
