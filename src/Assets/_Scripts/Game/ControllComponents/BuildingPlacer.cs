@@ -96,20 +96,19 @@ namespace Assets._Scripts.Game.ControllComponents
 
         /// <summary>
         /// Starts at cell (0, 0) and draws random cells until one is unoccupied. Integer
-        /// Random.Range excludes the upper bound, so x runs from -half to half-1. The x count comes
-        /// from xHalfSize despite its name.
+        /// Random.Range excludes the upper bound, so x runs from -half to half-1.
         /// </summary>
         public Vector3 GetStartPoint(byte commandId)
         {
             var grid = _commandSettings.First(s => s.commandId == commandId);
             Index point;
             point = new Index();
-            int zHalfCount = (int)(grid.xHalfSize / GridSize);
-            int xHalfCount = (int)(grid.zHalfSize / GridSize);
+            int xHalfCount = (int)(grid.xHalfSize / GridSize);
+            int zHalfCount = (int)(grid.zHalfSize / GridSize);
             while (_indices[commandId].Contains(point))
             {
-                point.x = UnityEngine.Random.Range(-zHalfCount, zHalfCount);
-                point.z = UnityEngine.Random.Range(-xHalfCount, xHalfCount);
+                point.x = UnityEngine.Random.Range(-xHalfCount, xHalfCount);
+                point.z = UnityEngine.Random.Range(-zHalfCount, zHalfCount);
             }
 
             var startPoint = new Vector3(point.x * GridSize, 3.4f, point.z * GridSize);
@@ -184,22 +183,22 @@ namespace Assets._Scripts.Game.ControllComponents
         public List<PositionSettings> GetGrid(byte commandId)
         {
             var grid = _commandSettings.First(s => s.commandId == commandId);
-            int zHalfCount = (int)(grid.xHalfSize / GridSize);
-            int xHalfCount = (int)(grid.zHalfSize / GridSize);
+            int xHalfCount = (int)(grid.xHalfSize / GridSize);
+            int zHalfCount = (int)(grid.zHalfSize / GridSize);
             List<PositionSettings> result = new List<PositionSettings>();
             var index = new Index();
             index.commandId = commandId;
             var offset = new Vector3(grid.x,0,grid.z);
             // i runs from 1 to 2·half − 1, so index.x spans −(half−1)..half−1. For example,
             // xHalfSize 10 and GridSize 2 give half 5 and x from −4 to 4.
-            for (int i = 1; i < zHalfCount * 2; i++)
-                for (int j = 1; j < xHalfCount * 2; j++)
+            for (int i = 1; i < xHalfCount * 2; i++)
+                for (int j = 1; j < zHalfCount * 2; j++)
                 {
-                    index.x = i - zHalfCount;
-                    index.z = j - xHalfCount;
+                    index.x = i - xHalfCount;
+                    index.z = j - zHalfCount;
                     // Leaves a path strip free. Columns within PathLine of the centre are skipped:
                     // for command 0 where z ≥ −1, for command 1 where z ≤ 1.
-                    if (Mathf.Abs(zHalfCount - i) < PathLine && ((commandId == 0 && j >= xHalfCount-1) || (commandId == 1 && j <= xHalfCount+1)))
+                    if (Mathf.Abs(xHalfCount - i) < PathLine && ((commandId == 0 && j >= zHalfCount-1) || (commandId == 1 && j <= zHalfCount+1)))
                         continue;
                     Vector3 pos = new Vector3(index.x * GridSize, 3.4f, index.z * GridSize);
 
