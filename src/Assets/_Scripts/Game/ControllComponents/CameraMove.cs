@@ -15,11 +15,11 @@ namespace Assets._Scripts.Game.ControllComponents
         public float CenterCameraHeigh;
         public float CameraBack;
         public float ScrollReduceForce = 3;
-        private float _prd;
+        private float _backOffset;
         private float _lastDelta;
         private Camera _camera;
 
-        private readonly Vector3 _vector = new Vector3(-1.003f, -1.707f, -1.003f);
+        private readonly Vector3 _viewDirection = new Vector3(-1.003f, -1.707f, -1.003f);
         private float _centerZ;
         private float _borderDist;
         private float _scaleDist;
@@ -96,11 +96,11 @@ namespace Assets._Scripts.Game.ControllComponents
             }
             delta = Mathf.Abs(_centerZ - _camera.transform.position.z);
             var k = delta < 20 ? 1 : (_borderDist - delta) / _scaleDist;
-            var prd = Mathf.Lerp(0, CameraBack, k);
+            var backOffset = Mathf.Lerp(0, CameraBack, k);
             _camera.transform.position = new Vector3(_camera.transform.position.x, minPos.y + Mathf.Lerp(0, CenterCameraHeigh, k),
                 _camera.transform.position.z)
-                                         - _vector * (prd - _prd);
-            _prd = prd;
+                                         - _viewDirection * (backOffset - _backOffset);
+            _backOffset = backOffset;
             _privInput = Input.mousePosition;
         }
 
@@ -117,11 +117,11 @@ namespace Assets._Scripts.Game.ControllComponents
             _camera.transform.position= position;
             var delta = Mathf.Abs(_centerZ - _camera.transform.position.z);
             var k = delta < 20 ? 1 : (_borderDist - delta) / _scaleDist;
-            var prd = Mathf.Lerp(0, CameraBack, k);
+            var backOffset = Mathf.Lerp(0, CameraBack, k);
             _camera.transform.position = new Vector3(_camera.transform.position.x, minPos.y + Mathf.Lerp(0, CenterCameraHeigh, k),
                 _camera.transform.position.z)
-                                         - _vector * (prd - _prd);
-            _prd = prd;
+                                         - _viewDirection * (backOffset - _backOffset);
+            _backOffset = backOffset;
             
         }
     }
