@@ -28,7 +28,7 @@ namespace Assets._Scripts.Game.GameControll
         private Vector3 _holdPlace = new Vector3(100, 100, 100);
         private string _buildingName;
         private BuildingPlacer.Index _buildIndex;
-        private UserData.RaceType _raceName;
+        private UserData.RaceType _race;
         private bool isOpenBuildGrid;
 
         private BuildData _buildingData;
@@ -36,7 +36,7 @@ namespace Assets._Scripts.Game.GameControll
         public void Init()
         {
             Instance = this;
-            _raceName = CrossSettings.BattleSettings.Player.Race;
+            _race = CrossSettings.BattleSettings.Player.Race;
             _buildingPlacer = GetComponent<BuildingPlacer>();
             _cameraMove = GetComponent<CameraMove>();
             NetServices.Instance.OnStartGame += Instance_OnStartGame;
@@ -51,13 +51,13 @@ namespace Assets._Scripts.Game.GameControll
 
         void Instance_OnReturnObject(GameObject obj)
         {
-            var tr = obj.GetComponent<Target>();
+            var target = obj.GetComponent<Target>();
             
-            if (!tr)
+            if (!target)
                 return;
-            if(!tr.IsBuilding)
+            if(!target.IsBuilding)
                 return;
-            NetServices.Instance.photonView.RPC("SendMessage", PhotonTargets.All, "ClearPoint", (byte)1, _buildingPlacer.GetIndex(tr.CommandId, obj.transform.position).Serialize());
+            NetServices.Instance.photonView.RPC("SendMessage", PhotonTargets.All, "ClearPoint", (byte)1, _buildingPlacer.GetIndex(target.CommandId, obj.transform.position).Serialize());
         }
 
         private void Start()
@@ -126,11 +126,11 @@ namespace Assets._Scripts.Game.GameControll
             }
             isOpenBuildGrid = true;
             _cameraMove.enabled = false;
-            var list = _buildingPlacer.GetGrid(_commandId);
-            for (int i = 0; i < list.Count; i++)
+            var cells = _buildingPlacer.GetGrid(_commandId);
+            for (int i = 0; i < cells.Count; i++)
             {
-                _pool[i].transform.position = new Vector3(list[i].x, 3.5f, list[i].z);
-                _pool[i].name = list[i].index.x + " " + list[i].index.z;
+                _pool[i].transform.position = new Vector3(cells[i].x, 3.5f, cells[i].z);
+                _pool[i].name = cells[i].index.x + " " + cells[i].index.z;
             }
             StartCoroutine(_ChoosePlace());
             
@@ -170,12 +170,12 @@ namespace Assets._Scripts.Game.GameControll
         }
         private void ShowBuildings()
         {
-            GameUiController.Instance.ShowRacePanel(_raceName);
+            GameUiController.Instance.ShowRacePanel(_race);
         }
 
         public void OnRaceChange(int i)
         {
-            _raceName = (UserData.RaceType) i;
+            _race = (UserData.RaceType) i;
         }
 
         public void StartBuild(BuildData buildingData)
