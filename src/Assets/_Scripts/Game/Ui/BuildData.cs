@@ -44,10 +44,10 @@ namespace Assets._Scripts.Game.Ui
             // The unit entry gives the costs, while the linked-key entry gives the level, colour,
             // image and unlock state shown on the card.
             // A missing unit or linked entry stays null, and the check below logs it.
-            Data.Unit unit, unitWariorsLevelUpgradeKey = null;
+            Data.Unit unit, linkedUnit = null;
             if (CrossSettings.BattleSettings.Player.Units.TryGetValue(UnitName, out unit))
-                CrossSettings.BattleSettings.Player.Units.TryGetValue(unit.UnitData.linkedKey, out unitWariorsLevelUpgradeKey);
-            if (unit == null || unitWariorsLevelUpgradeKey == null)
+                CrossSettings.BattleSettings.Player.Units.TryGetValue(unit.UnitData.linkedKey, out linkedUnit);
+            if (unit == null || linkedUnit == null)
             {
                 Debug.LogError("Name unit or house: " + UnitName + " is exist in DB");
                 return;
@@ -55,8 +55,8 @@ namespace Assets._Scripts.Game.Ui
             GoldCost = unit.UnitData.gold;
             BattlePointCost = unit.UnitData.battlePoint;
             LinkedKey = unit.UnitData.linkedKey;
-            colorType = unitWariorsLevelUpgradeKey.talismanType;
-            Description = unitWariorsLevelUpgradeKey.UnitData.descriptionKey;
+            colorType = linkedUnit.talismanType;
+            Description = linkedUnit.UnitData.descriptionKey;
 
             // A level lock applies only when user data exists; otherwise the stored unlock flag of
             // the linked unit decides.
@@ -66,11 +66,11 @@ namespace Assets._Scripts.Game.Ui
             }
             else
             {
-                IsUnlock = unitWariorsLevelUpgradeKey.isUnlock;
+                IsUnlock = linkedUnit.isUnlock;
             }
 
-            UnitImage.sprite = unitWariorsLevelUpgradeKey.UnitData.view;
-            Level = unitWariorsLevelUpgradeKey.level;
+            UnitImage.sprite = linkedUnit.UnitData.view;
+            Level = linkedUnit.level;
             DescriptionText.text = Localizer.GetTextLocalize("Level") + " " + LvlUnitGame.ConvertLevel(colorType, Level);
             DescriptionText.color = CoreMenu.GetColorFrameUnit(colorType); 
             c_CostText.text = GoldCost.ToString();

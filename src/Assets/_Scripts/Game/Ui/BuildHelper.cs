@@ -31,7 +31,7 @@ namespace Assets._Scripts.Game.Ui
         {
             _pool = new List<RectTransform>(5);
             _freePool = new List<RectTransform>(5);
-            SceneManager.sceneLoaded += (arg0, mode) =>
+            SceneManager.sceneLoaded += (scene, mode) =>
              {
                  _pool.Clear();
                  _freePool.Clear();
@@ -56,11 +56,11 @@ namespace Assets._Scripts.Game.Ui
             // Only the first helper after a scene load fills the pool with 5 selection frames.
             if (_pool.Count > 0)
                 return;
-            var rect = Resources.Load<RectTransform>(Selection);
-            print(rect + " скрипт на удаление");
+            var framePrefab = Resources.Load<RectTransform>(Selection);
+            print(framePrefab + " скрипт на удаление");
             for (int i = 0; i < 5; i++)
             {
-                AddObject(Instantiate(rect, Panel.PanelTransform.parent));
+                AddObject(Instantiate(framePrefab, Panel.PanelTransform.parent));
             }
         }
 
@@ -91,9 +91,9 @@ namespace Assets._Scripts.Game.Ui
 
         private void Select(BuildData buildData)
         {
-            var slc = GetFreeObject();
-            slc.transform.position = buildData.transform.position;
-            _use.Add(slc);
+            var frame = GetFreeObject();
+            frame.transform.position = buildData.transform.position;
+            _use.Add(frame);
         }
 
         public List<RectTransform> AllObjects { get { return _pool; } set { } }
@@ -117,9 +117,9 @@ namespace Assets._Scripts.Game.Ui
             // When all frames are in use, one more is created and stays in the pool from then on.
             if (_freePool.Count == 0)
                 AddObject(Instantiate(Resources.Load<RectTransform>(Selection), Panel.PanelTransform.parent));
-            var rt = _freePool[0];
+            var frame = _freePool[0];
             _freePool.RemoveAt(0);
-            return rt;
+            return frame;
         }
 
         public void ReturnObject(RectTransform @object)

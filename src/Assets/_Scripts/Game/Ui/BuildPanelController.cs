@@ -76,7 +76,7 @@ public class BuildPanelController : MonoBehaviour
         SelectTab(0);
     }
 
-    public void UpdatePriceUnits(byte _id, float a)
+    public void UpdatePriceUnits(byte _id, float count)
     {
         var commandId = (byte)(NetServices.Instance.IsMainPlayer ? 0 : 1);
 

@@ -110,24 +110,24 @@ namespace Assets._Scripts.Game.Ui
             var stats = target.DefendData.Stats;
             _target = target;
 
-            var par = CrossSettings.BattleSettings.Player;
+            var owner = CrossSettings.BattleSettings.Player;
 
             // Stats are looked up in the player's or opponent's unit table by whether the target's
             // team matches ours (main player is team 0).
             if (NetServices.Instance.IsMainPlayer)
             {
                 if (target.CommandId == (byte)1) { 
-                    par = CrossSettings.BattleSettings.Opponent;
+                    owner = CrossSettings.BattleSettings.Opponent;
                 }
             }
             else
             {
                 if (target.CommandId == (byte)0) { 
-                    par = CrossSettings.BattleSettings.Opponent;
+                    owner = CrossSettings.BattleSettings.Opponent;
                 }
             }
-            string k = NetServices.NameToKey(unit.name);
-            Unit unitData = par.Units[k];
+            string key = NetServices.NameToKey(unit.name);
+            Unit unitData = owner.Units[key];
             
             unitImg.sprite = unitData.UnitData.view;
             unitlevel.text= Localizer.GetTextLocalize("Level") + " - " + unitData.level;
@@ -164,13 +164,13 @@ namespace Assets._Scripts.Game.Ui
 
             // Deltas are current value minus base value; for example current max damage 30 over
             // base 25 shows 5.
-            var startAttack = stats.MaxDamage - stats.maxDamage;
+            var delta = stats.MaxDamage - stats.maxDamage;
 
-            AttakForceDelta.text = startAttack.ToString("#####");
+            AttakForceDelta.text = delta.ToString("#####");
 
-            startAttack = stats.Defence - stats.defence;
+            delta = stats.Defence - stats.defence;
 
-            DefenceDelta.text = startAttack.ToString("#####");
+            DefenceDelta.text = delta.ToString("#####");
 
             // Only one monitor runs, for the most recently shown unit.
             if (_monitore != null)
