@@ -60,8 +60,8 @@ namespace Assets._Scripts.Game.Ui {
 		[SerializeField]
 		UserSkil smallBomb, attack, armor, hill;
 
-		Transform _obj;
-		Vector3 _tPos;
+		Transform _pressedUnit;
+		Vector3 _pressPosition;
 		int _clickFrame;
 
 		int sleep_timeout_cache;
@@ -402,27 +402,27 @@ namespace Assets._Scripts.Game.Ui {
 
 			if (Input.GetMouseButtonDown(0)) {
 				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-				_tPos = Input.mousePosition;
+				_pressPosition = Input.mousePosition;
 				RaycastHit hit;
 				if (Physics.Raycast(ray, out hit)) {
 					// Only objects on layers 8 and 9 can be picked to open unit info.
 					if (hit.transform.gameObject.layer == 8 || hit.transform.gameObject.layer == 9)
-						_obj = hit.transform;
+						_pressedUnit = hit.transform;
 				}
 			}
-			if (Input.GetMouseButtonUp(0) && _obj != null) {
+			if (Input.GetMouseButtonUp(0) && _pressedUnit != null) {
 				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 				RaycastHit hit;
 				if (Physics.Raycast(ray, out hit)) {
-					if (_obj == hit.transform) {
-						CharInfoPanel.Show(_obj.gameObject);
-					} else if ((_tPos - Input.mousePosition).sqrMagnitude < 1) {
+					if (_pressedUnit == hit.transform) {
+						CharInfoPanel.Show(_pressedUnit.gameObject);
+					} else if ((_pressPosition - Input.mousePosition).sqrMagnitude < 1) {
 						CharInfoPanel.Hide();
 					}
 				}
-				_obj = null;
-			} else if (Input.GetMouseButtonUp(0) && _obj == null) {
-				if ((_tPos - Input.mousePosition).sqrMagnitude < 1) {
+				_pressedUnit = null;
+			} else if (Input.GetMouseButtonUp(0) && _pressedUnit == null) {
+				if ((_pressPosition - Input.mousePosition).sqrMagnitude < 1) {
 					CharInfoPanel.Hide();
 				}
 			}

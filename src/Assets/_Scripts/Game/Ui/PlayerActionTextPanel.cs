@@ -27,7 +27,7 @@ namespace Assets._Scripts.Game.Ui {
 		public float ShowTime = 2f;
 
 		private float _leftTime;
-		private Coroutine _time;
+		private Coroutine _hider;
 		
 		public override void Init() {
 			base.Init();
@@ -43,8 +43,8 @@ namespace Assets._Scripts.Game.Ui {
 			_leftTime = ShowTime;
 			Show();
 
-			if (_time == null) {
-				_time = StartCoroutine(_Hider());
+			if (_hider == null) {
+				_hider = StartCoroutine(_Hider());
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace Assets._Scripts.Game.Ui {
 				yield return null;
 			}
 
-			_time = null;
+			_hider = null;
 			Hide();
 		}
 	}

@@ -32,10 +32,10 @@ namespace Assets._Scripts.Game.Ui {
 
 		public void LightFinish() {
 			// Reports the opponent's team as the loser, so the local player wins.
-			byte playerWinnerId = 0;
+			byte loserId = 0;
 			if (NetServices.Instance.IsMainPlayer)
-				playerWinnerId = 1;
-			NetServices.Instance.OnCommandLoose(playerWinnerId);
+				loserId = 1;
+			NetServices.Instance.OnCommandLoose(loserId);
 			Hide();
 		}
 	}

@@ -42,9 +42,9 @@ namespace Assets._Scripts.Game.Ui
             while (isTimerActive)
             {
                 scondCounter++;
-                var t = TimeSpan.FromSeconds(scondCounter);
+                var elapsed = TimeSpan.FromSeconds(scondCounter);
                 // TimeSpan.Minutes wraps at 60, so 3725 seconds shows as 02:05, dropping the hour.
-                timer_txt.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
+                timer_txt.text = string.Format("{0:D2}:{1:D2}", elapsed.Minutes, elapsed.Seconds);
                 //handle analytic event -> battleTime 
                 AnalitycsBattle.Instance.SetBattleTime(scondCounter);
                 yield return new WaitForSeconds(1);

@@ -90,22 +90,22 @@ namespace Assets._Scripts.Game.Ui
             // value, which the loop may skip.
             for (float time = 0; time < 1; time += UnityEngine.Time.deltaTime * 10)
             {
-                var lc = Color.white * Mathf.Lerp(startColor, endColor, time);
+                var tint = Color.white * Mathf.Lerp(startColor, endColor, time);
                 // Multiplying white by a factor also scales alpha, so alpha is restored to keep
                 // the button opaque.
-                lc.a = 1;
+                tint.a = 1;
                 for (int a = 0; a < graphycs.Length; a++)
                 {
-                    graphycs[a].color = lc;
+                    graphycs[a].color = tint;
                 }
                 yield return null;
             }
             {
-                var lc = Color.white * endColor;
-                lc.a = 1;
+                var tint = Color.white * endColor;
+                tint.a = 1;
                 for (int a = 0; a < graphycs.Length; a++)
                 {
-                    graphycs[a].color = lc;
+                    graphycs[a].color = tint;
                 }
             }
         }
@@ -125,17 +125,17 @@ namespace Assets._Scripts.Game.Ui
                 scalePoints[a].Scale(startScale);
             }
             var i = 0;
-            var ss = startScale;
+            var fromScale = startScale;
             var time = 0f;
             var timescale = 7;
             while (i != scalePoints.Length)
             {
                 time += UnityEngine.Time.deltaTime * timescale;
-                obj.localScale = Vector3.SlerpUnclamped(ss, scalePoints[i], time);
+                obj.localScale = Vector3.SlerpUnclamped(fromScale, scalePoints[i], time);
                 if (time >= 1)
                 {
                     time = 0;
-                    ss = scalePoints[i];
+                    fromScale = scalePoints[i];
                     i++;
                     // Each later keyframe plays faster because the speed grows by one per step.
                     timescale++;
