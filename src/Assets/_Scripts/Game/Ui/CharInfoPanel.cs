@@ -116,13 +116,13 @@ namespace Assets._Scripts.Game.Ui
             // team matches ours (main player is team 0).
             if (NetServices.Instance.IsMainPlayer)
             {
-                if (target.CommandId == (byte)1) { 
+                if (target.CommandId == 1) { 
                     owner = CrossSettings.BattleSettings.Opponent;
                 }
             }
             else
             {
-                if (target.CommandId == (byte)0) { 
+                if (target.CommandId == 0) { 
                     owner = CrossSettings.BattleSettings.Opponent;
                 }
             }
