@@ -64,7 +64,7 @@ namespace Assets._Scripts.Game.OfflineMod
         /// Places the building on the grid cell closest to startPoint, comparing squared distance
         /// in the x-z plane so no square root is needed.
         /// </summary>
-        private GameObject BuildingSpawnInRandomePlace(ObjectStats stats, byte commandId, Vector3 startPoint)
+        private GameObject BuildingSpawnNearPoint(ObjectStats stats, byte commandId, Vector3 startPoint)
         {
             if (!stats.isBuilding)
             {
@@ -82,7 +82,7 @@ namespace Assets._Scripts.Game.OfflineMod
             return NetServices.Instance.GetFreeObject(stats.name, commandId, new Vector3 (nearSettings.x, 3.4f, nearSettings.z), Quaternion.identity, false);
         }
 
-        private GameObject BuildingSpawnInRandomePlace(UnitData data, byte commandId, Vector3 startPoint)
+        private GameObject BuildingSpawnNearPoint(UnitData data, byte commandId, Vector3 startPoint)
         {
             if (!data.unitStats.isBuilding)
             {
@@ -149,7 +149,7 @@ namespace Assets._Scripts.Game.OfflineMod
         /// </summary>
         public GameObject ObjectSpawn(ObjectStats stats, byte commandId, Vector3 startPoint)
         {
-            return !stats.isBuilding ? UnitSpawn(stats, commandId, startPoint) : BuildingSpawnInRandomePlace(stats, commandId, startPoint);
+            return !stats.isBuilding ? UnitSpawn(stats, commandId, startPoint) : BuildingSpawnNearPoint(stats, commandId, startPoint);
         }
 
         /// <summary>
@@ -160,19 +160,19 @@ namespace Assets._Scripts.Game.OfflineMod
         {
             return !stats.isBuilding
                 ? UnitSpawn(stats, commandId, startPoint)
-                : BuildingSpawnInRandomePlace(stats, commandId, GridBuilder.Instance.Grid.GetIndexPosition(startPoint));
+                : BuildingSpawnNearPoint(stats, commandId, GridBuilder.Instance.Grid.GetIndexPosition(startPoint));
         }
 
         public GameObject ObjectSpawn(UnitData data, byte commandId, Vector3 startPoint)
         {
-            return !data.unitStats.isBuilding ? UnitSpawn(data, commandId, startPoint) : BuildingSpawnInRandomePlace(data, commandId, startPoint);
+            return !data.unitStats.isBuilding ? UnitSpawn(data, commandId, startPoint) : BuildingSpawnNearPoint(data, commandId, startPoint);
         }
 
         public GameObject ObjectSpawn(UnitData data, byte commandId, Index startPoint)
         {
             return !data.unitStats.isBuilding
                 ? UnitSpawn(data, commandId, startPoint)
-                : BuildingSpawnInRandomePlace(data, commandId, GridBuilder.Instance.Grid.GetIndexPosition(startPoint));
+                : BuildingSpawnNearPoint(data, commandId, GridBuilder.Instance.Grid.GetIndexPosition(startPoint));
         }
 
         /// <summary>
