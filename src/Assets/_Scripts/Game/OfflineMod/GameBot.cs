@@ -292,13 +292,13 @@ namespace Assets._Scripts.Game.OfflineMod
                 return;
             }
 
-            var UnitsContr = _contrUnit.GetContrUnitsId(CrossSettings.BattleSettings.Opponent.Race);
+            var counterIds = _contrUnit.GetContrUnitsId(CrossSettings.BattleSettings.Opponent.Race);
 
-            if (string.IsNullOrEmpty(UnitsContr)) {
+            if (string.IsNullOrEmpty(counterIds)) {
                 return;
             }
 			 
-            var unitsId = ConvertContrUnitsId_ToUnitsName (UnitsContr, CrossSettings.BattleSettings.Opponent.Units, listContrUnits_bot);
+            var unitsId = ConvertContrUnitsId_ToUnitsName (counterIds, CrossSettings.BattleSettings.Opponent.Units, listContrUnits_bot);
 
             if (unitsId.Length == 0)
                 return;
@@ -360,7 +360,7 @@ namespace Assets._Scripts.Game.OfflineMod
             // to a valid index; after 2 minutes with the curve at 2, the range is 3..5.
             _nextCount = Mathf.Clamp(UnityEngine.Random.Range(3, 4 + (int) BuildCountIncrease.Evaluate((Time.time - startTime) / 60)), 1, _buildList.Length - 1);
 
-            bool begin = false;
+            bool waitForCounter = false;
             Unit spawnBuild = null;
 
             if (availablePriorityBuildList.Count > 0)
@@ -373,14 +373,14 @@ namespace Assets._Scripts.Game.OfflineMod
                 {
                     if (IsBotQualityAccess(spawnBuild))
                     {
-                        begin = IsBPPriorityAccess(spawnBuild);
+                        waitForCounter = IsBPPriorityAccess(spawnBuild);
                     }
 
                     spawnBuild = null;
                 }
             }
 
-            if (spawnBuild == null && _availableBuildList.Count > 0 && !begin)
+            if (spawnBuild == null && _availableBuildList.Count > 0 && !waitForCounter)
             {
                 spawnBuild = _availableBuildList.Some();
                 

@@ -81,29 +81,29 @@ namespace Assets._Scripts.Game.OfflineMod
         /// </summary>
         public override void SmallBomb(Vector3 place)
         {
-            var _command = (byte)(IsMainPlayer ? 0 : 1);
-            SmallBombExplose(_command, place.x, place.z);
+            var commandId = (byte)(IsMainPlayer ? 0 : 1);
+            SmallBombExplose(commandId, place.x, place.z);
             GameUiController.Instance.ActionTextPanel.Show(PlayerActionTextPanel.Text.Damage);
         }
 
         public override void Attack(Vector3 place)
         {
-            var _command = (byte)(IsMainPlayer ? 0 : 1);
-            AttackBuff(_command, place.x, place.z);
+            var commandId = (byte)(IsMainPlayer ? 0 : 1);
+            AttackBuff(commandId, place.x, place.z);
             GameUiController.Instance.ActionTextPanel.Show(PlayerActionTextPanel.Text.BuffAttack);
         }
 
         public override void Armor(Vector3 place)
         {
-            var _command = (byte)(IsMainPlayer ? 0 : 1);
-            ArmorBuff(_command, place.x, place.z);
+            var commandId = (byte)(IsMainPlayer ? 0 : 1);
+            ArmorBuff(commandId, place.x, place.z);
             GameUiController.Instance.ActionTextPanel.Show(PlayerActionTextPanel.Text.BuffDefence);
         }
 
         public override void Hill(Vector3 place)
         {
-            var _command = (byte)(IsMainPlayer ? 0 : 1);
-            Hill(_command, place.x, place.z);
+            var commandId = (byte)(IsMainPlayer ? 0 : 1);
+            Hill(commandId, place.x, place.z);
             GameUiController.Instance.ActionTextPanel.Show(PlayerActionTextPanel.Text.Hill);
         }
 

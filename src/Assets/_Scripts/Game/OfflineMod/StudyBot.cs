@@ -17,7 +17,7 @@ namespace Assets._Scripts.Game.OfflineMod
         public TimeSpawnData NatureData;
         public TimeSpawnData NagaData;
 
-        private TimeSpawnData _bot;
+        private TimeSpawnData _script;
         private float _time;
         private int _index;
 
@@ -39,7 +39,7 @@ namespace Assets._Scripts.Game.OfflineMod
                 return;
 
             // Stops once every scripted step has run.
-            if (_index >= _bot.spawnData.Length)
+            if (_index >= _script.spawnData.Length)
             {
                 Pause();
                 return;
@@ -48,10 +48,10 @@ namespace Assets._Scripts.Game.OfflineMod
             _time += Time.deltaTime;
 
             // Time only counts while playing, so pausing delays the script.
-            if (_time < _bot.spawnData[_index].time)
+            if (_time < _script.spawnData[_index].time)
                 return;
 
-            foreach (var stats in _bot.spawnData[_index].SpawningList.ObjectsToSpawn)
+            foreach (var stats in _script.spawnData[_index].SpawningList.ObjectsToSpawn)
             {
                 BuildingSpawnInRandomePlace(stats, 1);
             }
@@ -60,20 +60,20 @@ namespace Assets._Scripts.Game.OfflineMod
         }
 
         /// <summary>
-        /// Race is chosen before base.Init; races with no data leave _bot null and the sort throws.
+        /// Race is chosen before base.Init; races with no data leave _script null and the sort throws.
         /// </summary>
         public override void Init()
         {
             switch (CrossSettings.BattleSettings.Player.Race)
             {
                 case UserData.RaceType.Human:
-                    _bot = HumanData;
+                    _script = HumanData;
                     break;
                 case UserData.RaceType.Nature:
-                    _bot = NatureData;
+                    _script = NatureData;
                     break;
                 case UserData.RaceType.Naga:
-                    _bot = NagaData;
+                    _script = NagaData;
                     break;
             }
 
@@ -81,7 +81,7 @@ namespace Assets._Scripts.Game.OfflineMod
             _index = 0;
 
             // Sorting by time lets Update walk the steps in order with one index.
-            Array.Sort(_bot.spawnData);
+            Array.Sort(_script.spawnData);
 
             Play();
         }
