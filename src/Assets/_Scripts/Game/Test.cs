@@ -31,11 +31,11 @@ namespace Assets._Scripts.Game
             {
                 for (int j = 0; j < Grid.PathNodes.GetLength(1); j++)
                 {
-                    var g = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                    g.transform.eulerAngles = new Vector3(45, 0, 45);
-                    g.transform.parent = parent;
-                    g.transform.position = Grid.PathNodes[i, j].Position;
-                    g.name = Grid.PathNodes[i, j].Index.W + " " + Grid.PathNodes[i, j].Index.L;
+                    var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                    cube.transform.eulerAngles = new Vector3(45, 0, 45);
+                    cube.transform.parent = parent;
+                    cube.transform.position = Grid.PathNodes[i, j].Position;
+                    cube.name = Grid.PathNodes[i, j].Index.W + " " + Grid.PathNodes[i, j].Index.L;
                 }
             }
         }

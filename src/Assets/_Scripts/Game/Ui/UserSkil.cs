@@ -110,9 +110,9 @@ namespace Assets._Scripts.Game.Ui
             }
         }
 
-        private IEnumerator _ClickScale(Transform obj)
+        private IEnumerator _ClickScale(Transform button)
         {
-            var startScale = obj.localScale;
+            var startScale = button.localScale;
             var scalePoints = new Vector3[]
             {
                 new Vector3(0.8f,1.2f),
@@ -131,7 +131,7 @@ namespace Assets._Scripts.Game.Ui
             while (i != scalePoints.Length)
             {
                 time += UnityEngine.Time.deltaTime * timescale;
-                obj.localScale = Vector3.SlerpUnclamped(fromScale, scalePoints[i], time);
+                button.localScale = Vector3.SlerpUnclamped(fromScale, scalePoints[i], time);
                 if (time >= 1)
                 {
                     time = 0;
@@ -144,7 +144,7 @@ namespace Assets._Scripts.Game.Ui
             }
             // Ends at unit scale rather than the start scale, so a non-unit starting scale is not
             // restored.
-            obj.localScale = Vector3.one;
+            button.localScale = Vector3.one;
         }
     }
 }
