@@ -633,9 +633,9 @@ namespace Assets._Scripts.Game
                print("WTF"); 
             }
 
-            var obj = GetFreeObject(objName, commandId, gridIndex, rotation, isClone);
-            obj.transform.position = new Vector3(position.x, obj.transform.position.y, position.z);
-            return obj;
+            var spawned = GetFreeObject(objName, commandId, gridIndex, rotation, isClone);
+            spawned.transform.position = new Vector3(position.x, spawned.transform.position.y, position.z);
+            return spawned;
         }
 
         public GameObject GetFreeObject(string objName, byte commandId, HexPathfinding.Index gridIndex, Quaternion rotation, bool isClone = false)
