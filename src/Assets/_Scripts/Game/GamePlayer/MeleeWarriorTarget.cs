@@ -249,7 +249,7 @@ namespace Assets._Scripts.Game.GamePlayer
             // Order 0 is always queued, and so is any order while there is no current target.
             // Higher orders are queued only when the attacker is a better match than the current
             // target.
-            if (order == 0 || TargetObject == null)
+            if (order == TargetOrder.PRIORITY_ORDER || TargetObject == null)
             {
                 _targetOrder.AddTarget(attacker, order);
                 return;

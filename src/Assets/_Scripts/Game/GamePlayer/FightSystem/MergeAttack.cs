@@ -50,7 +50,7 @@ namespace Assets._Scripts.Game.GamePlayer.FightSystem
             {
                 // Attacks reported here use order 1, which makes them eligible to take over the
                 // defender's target.
-                defendData.TargetSystem.AddAttacker(attackData.TargetSystem.Current,1);
+                defendData.TargetSystem.AddAttacker(attackData.TargetSystem.Current, TargetSystem.TargetOrder.DEFAULT_ORDER);
             }
         }
 
