@@ -317,8 +317,7 @@ namespace Assets._Scripts.Game.GamePlayer
 	           float yDistance = Mathf.Abs(fromy - toy);
 	           float extra = Mathf.Min(xDistance, yDistance);
 	           float orthogonal = xDistance + yDistance;
-	           float toReturn = Sqrt2 * extra + (orthogonal - 2 * extra);
-	           return toReturn;
+	           return Sqrt2 * extra + (orthogonal - 2 * extra);
 	       }
 	}
 }

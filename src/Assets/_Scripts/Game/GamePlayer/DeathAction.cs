@@ -142,8 +142,7 @@ namespace Assets._Scripts.Game.GamePlayer
         /// </summary>
         public IEnumerator _GoUnderground()
         {
-            Vector3 target;
-            target = new Vector3(transform.position.x, GroundLevel, transform.position.z);
+            var target = new Vector3(transform.position.x, GroundLevel, transform.position.z);
 
             while ((transform.position - target).sqrMagnitude > 0.1f)
             {

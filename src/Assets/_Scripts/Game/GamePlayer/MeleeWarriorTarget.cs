@@ -88,8 +88,7 @@ namespace Assets._Scripts.Game.GamePlayer
             float dy = Mathf.Abs(fromy - toy);
             float minDist = Mathf.Min(dx, dy);
             float maxDist = dx + dy;
-            float h = Sqrt2 * minDist + (maxDist - 2 * minDist);
-            return h;
+            return Sqrt2 * minDist + (maxDist - 2 * minDist);
         }
 
         public override int GetEnamyesInArea(Index center, float radius, Target[] targets)

@@ -91,13 +91,11 @@ namespace Assets._Scripts.Game.GamePlayer
                 transform.eulerAngles = new Vector3(0, transform.eulerAngles.y + angle, 0);              
                 return transform.eulerAngles.y;
             }
-            float res;
             if (Mathf.Abs(angle) > 90)
             {
                 _isLeft = !_isLeft;
-                res = transform.eulerAngles.y + angle;
                 _lastSideTime = Time.time;
-                return res;
+                return transform.eulerAngles.y + angle;
             }
 
             // A call within one second of the last one keeps the same side, so the unit does not
@@ -110,8 +108,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
             _lastSideTime = Time.time;
             _isLeft = UnityEngine.Random.Range(0, 2) < 1;
-            res = transform.eulerAngles.y + (_isLeft ? (-90) : 90);
-            return res;
+            return transform.eulerAngles.y + (_isLeft ? (-90) : 90);
         }
 
         public bool IsContinuous { get; set; }

@@ -89,7 +89,6 @@ namespace Assets._Scripts.Game.GamePlayer
             var startPos = transform.position;
 
             var moveYTime = moveCurveY[moveCurveY.length - 1].time;
-            float time = moveYTime;
 
             var timeAtCurve = 0f;
 
@@ -105,11 +104,11 @@ namespace Assets._Scripts.Game.GamePlayer
 
             transform.LookAt(wrappTransfor.GetTransformPosition + target.ObjectCenterOffset);
 
-            while (timeAtCurve <= time)
+            while (timeAtCurve <= moveYTime)
             {
-                var position = new Vector3(Mathf.Lerp(startPos.x, wrappTransfor.GetTransformPosition.x + target.ObjectCenterOffset.x, timeAtCurve / time),
-                                           Mathf.Lerp(startPos.y, wrappTransfor.GetTransformPosition.y + target.ObjectCenterOffset.y, timeAtCurve / time) + moveCurveY.Evaluate(Mathf.Clamp(timeAtCurve, 0f, moveYTime)) / timescale,
-                                           Mathf.Lerp(startPos.z, wrappTransfor.GetTransformPosition.z + target.ObjectCenterOffset.z, timeAtCurve / time));
+                var position = new Vector3(Mathf.Lerp(startPos.x, wrappTransfor.GetTransformPosition.x + target.ObjectCenterOffset.x, timeAtCurve / moveYTime),
+                                           Mathf.Lerp(startPos.y, wrappTransfor.GetTransformPosition.y + target.ObjectCenterOffset.y, timeAtCurve / moveYTime) + moveCurveY.Evaluate(Mathf.Clamp(timeAtCurve, 0f, moveYTime)) / timescale,
+                                           Mathf.Lerp(startPos.z, wrappTransfor.GetTransformPosition.z + target.ObjectCenterOffset.z, timeAtCurve / moveYTime));
 
                 timeAtCurve += Time.deltaTime * timescale;
 

@@ -55,7 +55,6 @@ namespace Assets._Scripts.Game.GamePlayer
         IEnumerator _Timer()
         {
             _time = 0;
-            float t = Time.realtimeSinceStartup;
             while (true)
             {
                 // At TimeScale 0.5 a 5 s event takes 10 real seconds. At 0 all events pause.

@@ -17,7 +17,6 @@ namespace Assets._Scripts.Game.GamePlayer.Shells
             var startPos = transform.position;
 
             var moveYTime = moveCurveY[moveCurveY.length - 1].time;
-            float time = moveYTime;
 
             var timeAtCurve = 0f;
 
@@ -32,11 +31,11 @@ namespace Assets._Scripts.Game.GamePlayer.Shells
 
             var axis = transform.right;
 
-            while (timeAtCurve <= time)
+            while (timeAtCurve <= moveYTime)
             {
-                var position = new Vector3(Mathf.Lerp(startPos.x, targetTransform.position.x + target.ObjectCenterOffset.x , timeAtCurve/time),
-                                           Mathf.Lerp(startPos.y, targetTransform.position.y + target.ObjectCenterOffset.y, timeAtCurve / time) + moveCurveY.Evaluate(Mathf.Clamp(timeAtCurve, 0f, moveYTime)) / timescale,
-										   Mathf.Lerp(startPos.z, targetTransform.position.z + target.ObjectCenterOffset.z , timeAtCurve/time));
+                var position = new Vector3(Mathf.Lerp(startPos.x, targetTransform.position.x + target.ObjectCenterOffset.x , timeAtCurve/moveYTime),
+                                           Mathf.Lerp(startPos.y, targetTransform.position.y + target.ObjectCenterOffset.y, timeAtCurve / moveYTime) + moveCurveY.Evaluate(Mathf.Clamp(timeAtCurve, 0f, moveYTime)) / timescale,
+										   Mathf.Lerp(startPos.z, targetTransform.position.z + target.ObjectCenterOffset.z , timeAtCurve/moveYTime));
 
                 timeAtCurve += Time.deltaTime * timescale;
 

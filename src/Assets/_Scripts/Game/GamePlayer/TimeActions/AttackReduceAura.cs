@@ -40,9 +40,7 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
 
             _nextUseTime = Time.time + RollbackTime;
 
-            var factAreaRadius = radius;
-
-            int countEnamy = AttackData.TargetSystem.GetEnamyesInArea(AttackData.TargetSystem.Current.Hex.Index, factAreaRadius, Targets);
+            int countEnamy = AttackData.TargetSystem.GetEnamyesInArea(AttackData.TargetSystem.Current.Hex.Index, radius, Targets);
             for (int i = 0; i < countEnamy; i++)
             {
                 // Buildings, heroes, and targets with no stats or no effect controller are left
