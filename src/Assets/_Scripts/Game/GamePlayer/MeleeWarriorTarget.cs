@@ -35,28 +35,28 @@ namespace Assets._Scripts.Game.GamePlayer
 
         public override void CheckTarget(RaycastHit hit)
         {
-            Target temp = hit.transform.GetComponent<Target>();
-            if (!Matching.CheckTerget(temp))
+            Target target = hit.transform.GetComponent<Target>();
+            if (!Matching.CheckTerget(target))
             {
                 return;
             }
 
-            Target = temp.transform;
-            TargetObject = temp;
+            Target = target.transform;
+            TargetObject = target;
         }
 
         public override void CheckTarget(PathNode[] pathNodes)
         {
-            int d;
-            // Only nodes no farther than the current target are considered. len shrinks as closer
-            // targets are found, so the last match is the nearest.
-            int len = Index.Distance(Current.Hex.Index, TargetObject.Hex.Index);
+            int distance;
+            // Only nodes no farther than the current target are considered. bestDistance shrinks as
+            // closer targets are found, so the last match is the nearest.
+            int bestDistance = Index.Distance(Current.Hex.Index, TargetObject.Hex.Index);
             Target newTarget = null;
             for (int i = 0; i < pathNodes.Length; i++)
             {
                 if (pathNodes[i].IsLock || pathNodes[i].IsFoolEmpty) continue;
-                d = Index.Distance(Current.Hex.Index, pathNodes[i].Index);
-                if (d > len) continue;
+                distance = Index.Distance(Current.Hex.Index, pathNodes[i].Index);
+                if (distance > bestDistance) continue;
                 var iterator = pathNodes[i].GetTargets();
 
                 while (iterator.MoveNext())
@@ -75,7 +75,7 @@ namespace Assets._Scripts.Game.GamePlayer
                 }
                 Target = newTarget.transform;
                 TargetObject = newTarget;
-                len = d;
+                bestDistance = distance;
             }
         }
         /// <summary>
@@ -94,7 +94,7 @@ namespace Assets._Scripts.Game.GamePlayer
         public override int GetEnamyesInArea(Index center, float radius, Target[] targets)
         {
 
-            int range = 0;
+            int found = 0;
             Vector3 start = Grid.GetNode(center).Position;
 
             int count = 0;
@@ -105,13 +105,13 @@ namespace Assets._Scripts.Game.GamePlayer
                 {
                     Vector3 end = target.Hex.Position;
 
-                    float ret = DiagonalDistance(start.x, start.z, end.x, end.z);
-                    if (ret > radius)
+                    float distance = DiagonalDistance(start.x, start.z, end.x, end.z);
+                    if (distance > radius)
                     {
                         return float.MaxValue;
                     }
                     count++;
-                    return ret;
+                    return distance;
                 });
 
 
@@ -119,35 +119,35 @@ namespace Assets._Scripts.Game.GamePlayer
             {
                 // Stops after count entries, so only in-radius targets are returned, nearest
                 // first, up to the size of targets.
-                if (range == targets.Length || count == 0)
+                if (found == targets.Length || count == 0)
                 {
-                    return range;
+                    return found;
                 }
                 count--;
                 if (!Matching.IsEnemy(target))continue;
-                targets[range++] = (Target)target;
+                targets[found++] = (Target)target;
             }
-            return range;
+            return found;
         }
 
         public override int GetEnamyesInArea(Index center, float radius, Vector3[] offset, Target[] targets)
         {
             // Each ring step covers one hex diameter. For example, radius 20 with r 5 gives 2
             // expansion rings.
-            int cicl = (int)(radius / (Grid.HexSettings.r * 2));
-            int range = 0;
+            int rings = (int)(radius / (Grid.HexSettings.r * 2));
+            int found = 0;
             var nodes = new System.Collections.Generic.List<PathNode>() { Grid.GetNode(center) };
 
-            for (int i = 0; i < cicl; i++)
+            for (int i = 0; i < rings; i++)
             {
                 var newNodes = new System.Collections.Generic.List<PathNode>();
                 for (int n = 0; n < nodes.Count; n++)
                 {
-                        range = AddTarget(nodes[n], offset, targets, range, newNodes);
+                        found = AddTarget(nodes[n], offset, targets, found, newNodes);
                 }
                 nodes = newNodes;
             }
-            return range;
+            return found;
         }
 
         private int AddTarget(PathNode node, Vector3[] offset, Target[] targets, int count,System.Collections.Generic.List<PathNode> update)
@@ -162,19 +162,19 @@ namespace Assets._Scripts.Game.GamePlayer
                 // Hexes whose index already holds a collected target are skipped, so one hex is
                 // not collected twice.
                 Index index = node.Index + node.PathNodesOffsets[offset[i]];
-                bool isCreate = false;
+                bool isCollected = false;
                 for (int f = 0; f < count; f++)
                 {
                     if (targets[f].Hex.Index.Equals(index))
                     {
-                        isCreate = true;
+                        isCollected = true;
                         break;
                     }
                 }
-                if (isCreate) continue;
-                var tmpNodes = Grid.GetNode(index);
+                if (isCollected) continue;
+                var offsetNode = Grid.GetNode(index);
 
-                if (tmpNodes == null)
+                if (offsetNode == null)
                 {
                     continue;
                 }
@@ -182,12 +182,12 @@ namespace Assets._Scripts.Game.GamePlayer
            
                 // Locked and empty nodes still go into the next ring, so the search spreads past
                 // them.
-                update.Add(tmpNodes);
-                if (tmpNodes.IsLock || tmpNodes.IsFoolEmpty)
+                update.Add(offsetNode);
+                if (offsetNode.IsLock || offsetNode.IsFoolEmpty)
                 {
                     continue;
                 }
-                var enamys = tmpNodes.GetTargets();
+                var enamys = offsetNode.GetTargets();
 
                 while (enamys.MoveNext())
                 {
@@ -210,7 +210,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
         public override int GetFriendsInArea(Index center, float radius, Target[] targets)
         {
-            int range = 0;
+            int found = 0;
             Vector3 start = Grid.GetNode(center).Position;
 
             int count = 0;
@@ -219,32 +219,32 @@ namespace Assets._Scripts.Game.GamePlayer
                 {
                     Vector3 end = target.Hex.Position;
 
-                    float ret = DiagonalDistance(start.x, start.z, end.x, end.z);
-                    if (ret > radius)
+                    float distance = DiagonalDistance(start.x, start.z, end.x, end.z);
+                    if (distance > radius)
                     {
                         return float.MaxValue;
                     }
                     count++;
-                    return ret;
+                    return distance;
                 });
 
 
             foreach (var target in overlaped)
             {
-                if (range == targets.Length || count == 0)
+                if (found == targets.Length || count == 0)
                 {
-                    return range;
+                    return found;
                 }
                 count--;
-                targets[range++] = (Target)target;
+                targets[found++] = (Target)target;
             }
-            return range;
+            return found;
         }
 
         public override void AddAttacker(IDynamicTarget attacker, int order)
         {
             if (!Matching.CheckTerget(attacker)) return;
-            Target attack = (Target)attacker;
+            Target attackerTarget = (Target)attacker;
             // Order 0 is always queued, and so is any order while there is no current target.
             // Higher orders are queued only when the attacker is a better match than the current
             // target.
@@ -254,13 +254,13 @@ namespace Assets._Scripts.Game.GamePlayer
                 return;
             }
 
-            ObjectStats stat = TargetObject.GetComponent<ObjectStats>();
-            ObjectStats attackStat = attack.GetComponent<ObjectStats>();
+            ObjectStats targetStats = TargetObject.GetComponent<ObjectStats>();
+            ObjectStats attackerStats = attackerTarget.GetComponent<ObjectStats>();
             // Prefers units over buildings, and attackers the current target cannot hit back on
             // this unit's layer (air or ground).
             if ((TargetObject.IsBuilding && !attacker.IsBuilding) ||
-                (Current.IsFly && !stat.IsAirAttacker && attackStat.IsAirAttacker)||
-                (!Current.IsFly && !stat.IsGroundAttacker && attackStat.IsGroundAttacker))
+                (Current.IsFly && !targetStats.IsAirAttacker && attackerStats.IsAirAttacker)||
+                (!Current.IsFly && !targetStats.IsGroundAttacker && attackerStats.IsGroundAttacker))
             {
                 _targetOrder.AddTarget(attacker, order);
             }
