@@ -112,13 +112,13 @@ namespace Assets._Scripts.Game.GamePlayer
 					}
 				}
 				if(isMathed) continue;
-				var n = Grid.GetNode(index);
-				if(n == null) continue;
+				var offsetNode = Grid.GetNode(index);
+				if(offsetNode == null) continue;
 				// The node is queued for the next ring even when it is locked or empty, so the
 				// walk goes on past it.
-				update.Add(n);
-				if(n.IsLock || n.IsFoolEmpty) continue;
-				var nodeTargets = n.GetTargets();
+				update.Add(offsetNode);
+				if(offsetNode.IsLock || offsetNode.IsFoolEmpty) continue;
+				var nodeTargets = offsetNode.GetTargets();
 				while (nodeTargets.MoveNext()) 
 				{
 					var value = nodeTargets.Current;
@@ -227,18 +227,18 @@ namespace Assets._Scripts.Game.GamePlayer
 			if(!force && _nextTime > Time.time) return;
 			_nextTime = Time.time + 9;
 			if(_mirage == null) return;
-			var target = Targets.Where((t)=>_enamyIds.Contains(t.CommandId) && !t.IsBuilding && t.Hp > 0);
-			ITarget mirage = null;
-			foreach (var t in target) 
+			var candidates = Targets.Where((t)=>_enamyIds.Contains(t.CommandId) && !t.IsBuilding && t.Hp > 0);
+			ITarget chosen = null;
+			foreach (var t in candidates) 
 			{
-				if(mirage == null) mirage = t; 
+				if(chosen == null) chosen = t; 
 				if (Random.value < 0.2f)
 				{
-					mirage = t;
+					chosen = t;
 				}
 			}
 			// With no enemy units left, the mirage is put on node (80,80) under an enemy team id.
-			if(mirage == null)
+			if(chosen == null)
 			{
 				var p = Grid.GetNode(80,80);
 				_mirage.transform.position = p.Position;
@@ -250,9 +250,9 @@ namespace Assets._Scripts.Game.GamePlayer
 				return;
 			}
 			
-			_mirage.transform.position = ((Target)mirage).transform.position;
-			_mirage.Hex = mirage.Hex;
-			_mirage.CommandId = mirage.CommandId;
+			_mirage.transform.position = ((Target)chosen).transform.position;
+			_mirage.Hex = chosen.Hex;
+			_mirage.CommandId = chosen.CommandId;
 			Target = _mirage.transform;
 			TargetObject = _mirage;
 			TargetNode = _mirage.Hex;
@@ -267,11 +267,11 @@ namespace Assets._Scripts.Game.GamePlayer
 		{
 			// Skills narrow what this unit may target through Matching (Banish), as on a melee unit.
 			Matching = new SelectPredicate(this);
-			var ct = GetComponent<Target>();
-			Current = (IDynamicTarget)ct;
+			var target = GetComponent<Target>();
+			Current = (IDynamicTarget)target;
 			Registration (Current);
 			// The enemy set and physics layer follow this unit's team when it changes.
-			ct.CommandChange += (id) =>
+			target.CommandChange += (id) =>
 			{	
 				_enamyIds = AllEnamyIds.Distinct(new byte[]{id}).ToArray();
 				gameObject.layer = LayerMask.NameToLayer(PlayersLeyer[id]);
