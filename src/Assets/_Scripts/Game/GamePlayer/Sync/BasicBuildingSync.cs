@@ -92,13 +92,13 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         {
                            break;
                         }
-                        byte count;
-                        DeserealizeBlock(out count, data, ref offset);
+                        byte effectCount;
+                        DeserealizeBlock(out effectCount, data, ref offset);
                         // A count of 0 reads nothing further.
-                        for (int i = 0; i < count; i++)
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out commandId, data, ref offset);
-                            InvokeData(key, (ObjectEffect)commandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            InvokeData(key, (ObjectEffect)effectId);
                         }
                         break;
                 }

@@ -150,7 +150,7 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         InvokeData(key, attackTargetId);
                         break;
                     case ObjectStateId.IsAttack:
-                        byte targetCount;
+                        byte effectCount;
                         bool isAttack;
                         DeserealizeBlock(out isAttack, data, ref offset);
                         // When an attack starts, the movement speed is zeroed first.
@@ -169,21 +169,21 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         {
                             break;
                         }
-                        DeserealizeBlock(out targetCount, data, ref offset);
-                        for (int i = 0; i < targetCount; i++)
+                        DeserealizeBlock(out effectCount, data, ref offset);
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out newCommandId, data, ref offset);
-                            EffectController.SyncEffectTarget((ObjectEffect)newCommandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            EffectController.SyncEffectTarget((ObjectEffect)effectId);
                         }
                         break;
                     case ObjectStateId.UseEffects:
                         // The count is read before the effect controller is used.
-                        DeserealizeBlock(out targetCount, data, ref offset);
-                        for (int i = 0; i < targetCount; i++)
+                        DeserealizeBlock(out effectCount, data, ref offset);
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out newCommandId, data, ref offset);
-                            EffectController.SyncEffectUser((ObjectEffect)newCommandId);
-                            InvokeData(key, (ObjectEffect)newCommandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            EffectController.SyncEffectUser((ObjectEffect)effectId);
+                            InvokeData(key, (ObjectEffect)effectId);
                         }
                         break;
                 }
