@@ -68,7 +68,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
         public Vector3 CenterOffset = new Vector3(0, 1, 0);
 
-        public List<Predicate<ITarget>> TargetingPredicates { get { return _data; } }
+        public List<Predicate<ITarget>> TargetingPredicates { get { return _targetingPredicates; } }
 
         /// <summary>
         /// Возвращает защиту в процентах (реально в процентах)
@@ -80,7 +80,7 @@ namespace Assets._Scripts.Game.GamePlayer
         }
 
 
-        private List<Predicate<ITarget>> _data = new List<Predicate<ITarget>>(3);
+        private List<Predicate<ITarget>> _targetingPredicates = new List<Predicate<ITarget>>(3);
 
         protected IPassiveSkill[] DefenceSkills;
 
@@ -88,7 +88,7 @@ namespace Assets._Scripts.Game.GamePlayer
 
         public virtual void Init()
         {
-            var components = GetComponent<PlayerDataHandler>();
+            var playerDataHandler = GetComponent<PlayerDataHandler>();
             var stats = GetComponent<ObjectStats>();
 
             IsFly = stats.IsFly;
@@ -98,8 +98,8 @@ namespace Assets._Scripts.Game.GamePlayer
             isClone_forFixBug = false;
 
             // Регистрация событий состояний
-            components.RegistrateEvent(ObjectStateId.Hp, new Action<float>(OnHpSync));
-            components.RegistrateEvent(ObjectStateId.CommandId, new Action<byte>(OnCommandIdSync));
+            playerDataHandler.RegistrateEvent(ObjectStateId.Hp, new Action<float>(OnHpSync));
+            playerDataHandler.RegistrateEvent(ObjectStateId.CommandId, new Action<byte>(OnCommandIdSync));
 
             // Layer 8 is assigned on every Init, whatever the prefab's own layer is.
             gameObject.layer = 8;

@@ -90,18 +90,18 @@ namespace Assets._Scripts.Game.GamePlayer
         public void AddTimeEvent(float time, Action action, bool isIgnorable)
         {
             time += _time;
-            var t = new TimeAction() {Time = time, Action = action, IsIgnorable = isIgnorable};
+            var timeAction = new TimeAction() {Time = time, Action = action, IsIgnorable = isIgnorable};
             int j;
             for (j = 0; j < _timeActions.Count; j++)
             {
                 // The strict comparison puts equal due times after existing ones, so they fire in
                 // insertion order. At clock 10, a delay of 5 is due at 15.
-                if (_timeActions[j].Time > t.Time) break;
+                if (_timeActions[j].Time > timeAction.Time) break;
             }
             if(j >= _timeActions.Count) //current is max time
-                _timeActions.Add(t);
+                _timeActions.Add(timeAction);
             else
-                _timeActions.Insert(j, t);
+                _timeActions.Insert(j, timeAction);
         }
 
         public void RemoveTimeEvent(Action action)

@@ -18,10 +18,10 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
         public void Init()
         {
             _timer = GetComponent<Timer>();
-            var components = GetComponent<PlayerDataHandler>();
+            var playerDataHandler = GetComponent<PlayerDataHandler>();
 
             // Регистрация событий состояний
-            components.RegistrateEvent(ObjectStateId.IsDeath, new System.Action<bool>(OnDeathSync));
+            playerDataHandler.RegistrateEvent(ObjectStateId.IsDeath, new System.Action<bool>(OnDeathSync));
             // The timer starts at Init, so a unit that never sends a death state still counts.
             _timer.ResetComponent();
         }

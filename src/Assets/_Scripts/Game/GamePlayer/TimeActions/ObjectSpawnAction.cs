@@ -32,9 +32,9 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
             {
                 // Reading this restarts the countdown once it runs out. With spawnDuration 30, a
                 // read 31 s after registration returns -1 and resets the start.
-                var s = spawnDuration - (Time.time - _registrationTime);
-                if (s <= 0) _registrationTime = Time.time;
-                return s;
+                var timeLeft = spawnDuration - (Time.time - _registrationTime);
+                if (timeLeft <= 0) _registrationTime = Time.time;
+                return timeLeft;
             }
         }
         private ObjectStats _stats;
