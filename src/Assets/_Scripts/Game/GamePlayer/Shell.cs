@@ -14,7 +14,7 @@ namespace Assets._Scripts.Game.GamePlayer
     class WrappTransform
     {
         bool isBuilding;
-        Vector3 getTransformPosition;
+        Vector3 buildingPosition;
         Transform targetTransform;
 
 
@@ -22,7 +22,7 @@ namespace Assets._Scripts.Game.GamePlayer
         {
             get
             {
-                if (isBuilding) return getTransformPosition;
+                if (isBuilding) return buildingPosition;
                 else return targetTransform.position;
             }
             set
@@ -30,14 +30,14 @@ namespace Assets._Scripts.Game.GamePlayer
 
             }
         }
-        public WrappTransform(Target _target)
+        public WrappTransform(Target target)
         {
 			
-            if (_target.IsBuilding) {
+            if (target.IsBuilding) {
                 isBuilding = true;
-                getTransformPosition =_target.transform.position;
+                buildingPosition =target.transform.position;
             }else{
-                targetTransform = _target.transform;
+                targetTransform = target.transform;
             }
         }
     }
