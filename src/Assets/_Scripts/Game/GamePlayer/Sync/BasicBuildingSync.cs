@@ -80,10 +80,10 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         break;
                     case ObjectStateId.Position:
                         float x;
-                        float y;
+                        float z;
                         DeserealizeBlock(out x, data, ref offset);
-                        DeserealizeBlock(out y, data, ref offset);
-                        InvokeData(key, x, y);
+                        DeserealizeBlock(out z, data, ref offset);
+                        InvokeData(key, x, z);
                         break;
                     case ObjectStateId.UseEffects:
                         // With no effect controller the count is not read. Any effect bytes that

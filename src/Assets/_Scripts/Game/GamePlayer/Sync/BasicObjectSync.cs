@@ -92,18 +92,18 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         return;
                     case ObjectStateId.Velocity:
                         float x;
-                        float y;
+                        float z;
                         DeserealizeBlock(out x, data, ref offset);
-                        DeserealizeBlock(out y, data, ref offset);
-                        InvokeData(key, x, y);
+                        DeserealizeBlock(out z, data, ref offset);
+                        InvokeData(key, x, z);
                         // Speed is the length of the planar velocity. For example, (3, 4) gives a
                         // speed of 5.
-                        InvokeData(ObjectStateId.Speed, Mathf.Sqrt(x * x + y * y));
+                        InvokeData(ObjectStateId.Speed, Mathf.Sqrt(x * x + z * z));
                         // Rotation is updated for any non-zero velocity, along one axis too. A
                         // unit standing still keeps its facing.
-                        if (x != 0 || y != 0)
+                        if (x != 0 || z != 0)
                         {
-                            InvokeData(ObjectStateId.Rotation, Quaternion.LookRotation(new Vector3(x, 0, y)));
+                            InvokeData(ObjectStateId.Rotation, Quaternion.LookRotation(new Vector3(x, 0, z)));
                         }
                         break;
                     case ObjectStateId.CommandId:
