@@ -59,9 +59,9 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
                             All.CrossSettings.BattleSettings.Player :
                             All.CrossSettings.BattleSettings.Opponent);
 
-                var dict = descriptor.Units;
+                var units = descriptor.Units;
 
-                spawnDuration = dict[dict[objectName].UnitData.linkedKey].UnitData.SpawnDalay;
+                spawnDuration = units[units[objectName].UnitData.linkedKey].UnitData.SpawnDalay;
             }
             catch
             {
