@@ -80,10 +80,10 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         break;
                     case ObjectStateId.Position:
                         float x;
-                        float y;
+                        float z;
                         DeserealizeBlock(out x, data, ref offset);
-                        DeserealizeBlock(out y, data, ref offset);
-                        InvokeData(key, x, y);
+                        DeserealizeBlock(out z, data, ref offset);
+                        InvokeData(key, x, z);
                         break;
                     case ObjectStateId.UseEffects:
                         // With no effect controller the count is not read. Any effect bytes that
@@ -92,13 +92,13 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         {
                            break;
                         }
-                        byte count;
-                        DeserealizeBlock(out count, data, ref offset);
+                        byte effectCount;
+                        DeserealizeBlock(out effectCount, data, ref offset);
                         // A count of 0 reads nothing further.
-                        for (int i = 0; i < count; i++)
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out commandId, data, ref offset);
-                            InvokeData(key, (ObjectEffect)commandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            InvokeData(key, (ObjectEffect)effectId);
                         }
                         break;
                 }

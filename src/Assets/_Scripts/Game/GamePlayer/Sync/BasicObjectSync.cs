@@ -92,18 +92,18 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         return;
                     case ObjectStateId.Velocity:
                         float x;
-                        float y;
+                        float z;
                         DeserealizeBlock(out x, data, ref offset);
-                        DeserealizeBlock(out y, data, ref offset);
-                        InvokeData(key, x, y);
+                        DeserealizeBlock(out z, data, ref offset);
+                        InvokeData(key, x, z);
                         // Speed is the length of the planar velocity. For example, (3, 4) gives a
                         // speed of 5.
-                        InvokeData(ObjectStateId.Speed, Mathf.Sqrt(x * x + y * y));
+                        InvokeData(ObjectStateId.Speed, Mathf.Sqrt(x * x + z * z));
                         // Rotation is updated for any non-zero velocity, along one axis too. A
                         // unit standing still keeps its facing.
-                        if (x != 0 || y != 0)
+                        if (x != 0 || z != 0)
                         {
-                            InvokeData(ObjectStateId.Rotation, Quaternion.LookRotation(new Vector3(x, 0, y)));
+                            InvokeData(ObjectStateId.Rotation, Quaternion.LookRotation(new Vector3(x, 0, z)));
                         }
                         break;
                     case ObjectStateId.CommandId:
@@ -150,7 +150,7 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         InvokeData(key, attackTargetId);
                         break;
                     case ObjectStateId.IsAttack:
-                        byte targetCount;
+                        byte effectCount;
                         bool isAttack;
                         DeserealizeBlock(out isAttack, data, ref offset);
                         // When an attack starts, the movement speed is zeroed first.
@@ -169,21 +169,21 @@ namespace Assets._Scripts.Game.GamePlayer.Sync
                         {
                             break;
                         }
-                        DeserealizeBlock(out targetCount, data, ref offset);
-                        for (int i = 0; i < targetCount; i++)
+                        DeserealizeBlock(out effectCount, data, ref offset);
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out newCommandId, data, ref offset);
-                            EffectController.SyncEffectTarget((ObjectEffect)newCommandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            EffectController.SyncEffectTarget((ObjectEffect)effectId);
                         }
                         break;
                     case ObjectStateId.UseEffects:
                         // The count is read before the effect controller is used.
-                        DeserealizeBlock(out targetCount, data, ref offset);
-                        for (int i = 0; i < targetCount; i++)
+                        DeserealizeBlock(out effectCount, data, ref offset);
+                        for (int i = 0; i < effectCount; i++)
                         {
-                            DeserealizeBlock(out newCommandId, data, ref offset);
-                            EffectController.SyncEffectUser((ObjectEffect)newCommandId);
-                            InvokeData(key, (ObjectEffect)newCommandId);
+                            DeserealizeBlock(out byte effectId, data, ref offset);
+                            EffectController.SyncEffectUser((ObjectEffect)effectId);
+                            InvokeData(key, (ObjectEffect)effectId);
                         }
                         break;
                 }

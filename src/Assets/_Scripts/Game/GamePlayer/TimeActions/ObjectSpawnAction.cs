@@ -32,9 +32,9 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
             {
                 // Reading this restarts the countdown once it runs out. With spawnDuration 30, a
                 // read 31 s after registration returns -1 and resets the start.
-                var s = spawnDuration - (Time.time - _registrationTime);
-                if (s <= 0) _registrationTime = Time.time;
-                return s;
+                var timeLeft = spawnDuration - (Time.time - _registrationTime);
+                if (timeLeft <= 0) _registrationTime = Time.time;
+                return timeLeft;
             }
         }
         private ObjectStats _stats;
@@ -59,9 +59,9 @@ namespace Assets._Scripts.Game.GamePlayer.TimeActions
                             All.CrossSettings.BattleSettings.Player :
                             All.CrossSettings.BattleSettings.Opponent);
 
-                var dict = descriptor.Units;
+                var units = descriptor.Units;
 
-                spawnDuration = dict[dict[objectName].UnitData.linkedKey].UnitData.SpawnDalay;
+                spawnDuration = units[units[objectName].UnitData.linkedKey].UnitData.SpawnDalay;
             }
             catch
             {
