@@ -19,7 +19,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
         public Transform ShelStart;
         public Vector3 ShelOffset;
 
-        Shell shels_load;
+        Shell _shellPrefab;
         List<Shell> _shells = new List<Shell>();
 
         private Vector3 _holdPlace = new Vector3(300, 300, 300);
@@ -79,10 +79,10 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
         {
             // The pool grows on demand, so rapid fire never runs short, and shells are never
             // destroyed here.
-            if (_shells.Count == 0) AddObject(Instantiate(shels_load, _holdPlace, Quaternion.identity));
-            var shel = _shells[0];
+            if (_shells.Count == 0) AddObject(Instantiate(_shellPrefab, _holdPlace, Quaternion.identity));
+            var shell = _shells[0];
             _shells.RemoveAt(0);
-            return shel;
+            return shell;
         }
 
         public void ReturnObject(Shell @object)
@@ -101,12 +101,12 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
 
             // ShelPrefabName must name a Shell under a Resources folder, or the Instantiate below
             // gets nothing.
-            shels_load = Resources.Load<Shell>(ShelPrefabName);
+            _shellPrefab = Resources.Load<Shell>(ShelPrefabName);
 
             // Pre-warms the pool with a single shell.
             for (int i = 0; i < 1; i++)
             {
-                AddObject(Instantiate(shels_load, _holdPlace, Quaternion.identity));
+                AddObject(Instantiate(_shellPrefab, _holdPlace, Quaternion.identity));
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
         public Transform ShelStart;
         public Vector3 ShelOffset;
 
-        Shell shels_load;
+        Shell _shellPrefab;
         List<Shell> _shells = new List<Shell>();
 
         private Vector3 _holdPlace = new Vector3(300, 300, 300);
@@ -77,10 +77,10 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
         public Shell GetFreeObject()
         {
             // The pool grows on demand whenever no free shell remains.
-            if (_shells.Count <= 0) AddObject(Instantiate(shels_load, _holdPlace, Quaternion.identity));
-            var shel = _shells[0];
+            if (_shells.Count <= 0) AddObject(Instantiate(_shellPrefab, _holdPlace, Quaternion.identity));
+            var shell = _shells[0];
             _shells.RemoveAt(0);
-            return shel;
+            return shell;
         }
 
         public void ReturnObject(Shell @object)
@@ -96,11 +96,11 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions
         {
             base.Init();
 
-            shels_load = Resources.Load<Shell>(ShelPrefabName);
+            _shellPrefab = Resources.Load<Shell>(ShelPrefabName);
 
             for (int i = 0; i < 1; i++)
             {
-                AddObject(Instantiate(shels_load, _holdPlace, Quaternion.identity));
+                AddObject(Instantiate(_shellPrefab, _holdPlace, Quaternion.identity));
             }
         }
     }
