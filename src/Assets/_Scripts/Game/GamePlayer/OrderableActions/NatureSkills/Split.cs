@@ -97,7 +97,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                         if (!AttackData.Target.Hex.Neighbors[i].IsEmpty(AttackData.Target, 0))
                             continue;
                         count--;
-                        InstObj(AttackData.Target.Hex.Neighbors[i]);
+                        SpawnUnit(AttackData.Target.Hex.Neighbors[i]);
                     }
 
                     if (count > 0)
@@ -120,7 +120,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                             if (!_pathNodes[i].IsEmpty(AttackData.Target, 0))
                                 continue;
                             count--;
-                            InstObj(_pathNodes[i]);
+                            SpawnUnit(_pathNodes[i]);
                         }
                     }
                     Stop();
@@ -144,7 +144,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
             Animator.SetBool(ActivationAnimationKey, _isAnimate);
         }
 
-        private void InstObj(HexPathfinding.PathNode node)
+        private void SpawnUnit(HexPathfinding.PathNode node)
         {
             var unit = NetServices.Instance.GetFreeObject(UnitName, AttackData.Target.CommandId, node.Index, transform.rotation);
             MergeAttack.SetSkillDamage(AttackData, unit.GetComponent<Target>().DefendData, this);

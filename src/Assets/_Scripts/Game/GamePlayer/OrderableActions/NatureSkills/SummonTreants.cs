@@ -78,7 +78,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 if (!AttackData.Target.Hex.Neighbors[i].IsEmpty(AttackData.Target, 0))
                     continue;
                 count--;
-                InstObj(AttackData.Target.Hex.Neighbors[i]);
+                SpawnUnit(AttackData.Target.Hex.Neighbors[i]);
             }
             // When the neighbours cannot hold every unit, the search widens to nodes within
             // _hexCount hexes of the caster.
@@ -104,13 +104,13 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                     if (!_pathNodes[i].IsEmpty(AttackData.Target, 0))
                         continue;
                     count--;
-                    InstObj(_pathNodes[i]);
+                    SpawnUnit(_pathNodes[i]);
                 }
             }
             Activate();
         }
 
-        private void InstObj(HexPathfinding.PathNode node)
+        private void SpawnUnit(HexPathfinding.PathNode node)
         {
             var unit = NetServices.Instance.GetFreeObject(summonObject, AttackData.Target.CommandId, node.Index, transform.rotation);
 

@@ -76,7 +76,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 if (!AttackData.Target.Hex.Neighbors[i].IsEmpty(AttackData.Target, 0))
                     continue;
 
-                InstObj(AttackData.Target.Hex.Neighbors[i]);
+                SpawnUnit(AttackData.Target.Hex.Neighbors[i]);
                 count--;
             }
 
@@ -97,7 +97,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
             Activate();
         }
 
-        private void InstObj(HexPathfinding.PathNode node)
+        private void SpawnUnit(HexPathfinding.PathNode node)
         {
             // The summoned unit joins the caster's team on the chosen hex with the caster's
             // rotation, and then receives this skill's effect.
