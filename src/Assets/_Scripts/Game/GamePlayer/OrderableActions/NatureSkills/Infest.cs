@@ -225,7 +225,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
         private void SpawnUnit(HexPathfinding.PathNode node)
         {
-            var unit = NetServices.Instance.GetFreeObject(UnitName, AttackData.Target.CommandId, node.Index, transform.rotation);
+            NetServices.Instance.GetFreeObject(UnitName, AttackData.Target.CommandId, node.Index, transform.rotation);
         }
 
         #endregion
