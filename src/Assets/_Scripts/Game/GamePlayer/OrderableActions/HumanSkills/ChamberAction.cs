@@ -43,9 +43,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 					return true;
 
 				// A cast is allowed only once RollbackTime has fully passed since _lastUseTime.
-				bool trueTime = _lastUseTime + RollbackTime < Time.time;
+				bool rollbackPassed = _lastUseTime + RollbackTime < Time.time;
 
-				if(!trueTime)
+				if(!rollbackPassed)
 					return false;
 				
 				if (!IsInBattleArea)

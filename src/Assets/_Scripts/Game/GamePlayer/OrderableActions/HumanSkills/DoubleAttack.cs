@@ -54,9 +54,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 				if (IsContinuous)
 					return true;
 
-				bool trueTime = _lastUseTime + RollbackTime < Time.time;
+				bool rollbackPassed = _lastUseTime + RollbackTime < Time.time;
 
-				if(!trueTime)
+				if(!rollbackPassed)
 					return false;
 				
 				if (!IsInBattleArea)

@@ -48,9 +48,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 				if (IsContinuous)
 					return true;
 
-				bool trueTime = _lastUseTime + RollbackTime < Time.time;
+				bool rollbackPassed = _lastUseTime + RollbackTime < Time.time;
 
-				if(!trueTime)
+				if(!rollbackPassed)
 					return false;
 
 				// Bumping _lastUseTime by one second delays the next check after a failed attempt.

@@ -87,8 +87,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 }
                 // Strict comparison, so the skill is ready only after RollbackTime has fully
                 // passed.
-                var cooldown = _lastUseTime + RollbackTime < Time.time;
-                if (!cooldown)
+                var rollbackPassed = _lastUseTime + RollbackTime < Time.time;
+                if (!rollbackPassed)
                     return false;
                 if (!IsInBattleArea)
                 {

@@ -48,9 +48,9 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 				// ticking.
 				if (IsContinuous) return true;
 
-				var rollback = (_lastUseTime + RollbackTime) < Time.time;
+				var rollbackPassed = (_lastUseTime + RollbackTime) < Time.time;
 
-				if (!rollback) return false; 
+				if (!rollbackPassed) return false; 
 
 				if (!IsInBattleArea)
 				{

@@ -77,11 +77,11 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         {
             // The incoming damage is never modified; this only triggers the heal effect.
             modify = 0;
-            var cooldown = _lastUseTime + RollbackTime < Time.time;
+            var rollbackPassed = _lastUseTime + RollbackTime < Time.time;
 
             // Triggers only when the cooldown has strictly passed and the defender's hp is at or
             // below the threshold.
-            if (!cooldown || _criticalHp < defendData.Target.Hp)
+            if (!rollbackPassed || _criticalHp < defendData.Target.Hp)
                 return false;
 
             _lastUseTime = Time.time;
