@@ -42,8 +42,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
             var factAreaRadius = radius;
 
             // Friends inside the radius, counted in hexes around the caster's current node.
-            int countEnamy = AttackData.TargetSystem.GetFriendsInArea(AttackData.TargetSystem.Current.Hex.Index, factAreaRadius, Targets);
-            for (int i = 0; i < countEnamy; i++)
+            int friendCount = AttackData.TargetSystem.GetFriendsInArea(AttackData.TargetSystem.Current.Hex.Index, factAreaRadius, Targets);
+            for (int i = 0; i < friendCount; i++)
             {
                 if (Targets[i].DefendData.Stats == null || !Targets[i].DefendData.EffectController)
                     continue;
