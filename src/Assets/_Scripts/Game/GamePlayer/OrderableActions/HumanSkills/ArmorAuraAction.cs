@@ -39,10 +39,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
             // enabled.
             _nextUseTime = Time.time + RollbackTime;
 
-            var factAreaRadius = radius;
-
             // Friends inside the radius, counted in hexes around the caster's current node.
-            int friendCount = AttackData.TargetSystem.GetFriendsInArea(AttackData.TargetSystem.Current.Hex.Index, factAreaRadius, Targets);
+            int friendCount = AttackData.TargetSystem.GetFriendsInArea(AttackData.TargetSystem.Current.Hex.Index, radius, Targets);
             for (int i = 0; i < friendCount; i++)
             {
                 if (Targets[i].DefendData.Stats == null || !Targets[i].DefendData.EffectController)
