@@ -161,7 +161,7 @@ namespace Assets._Scripts.Game.GamePlayer
                     DeathTime = Time.time,
                     Position = _target.Hex.Index,
                     Name = name,
-                    CommatnId = _target.CommandId
+                    CommandId = _target.CommandId
                 });
             }
             target = new Vector3(transform.position.x, transform.position.y - 5, transform.position.z);

@@ -78,7 +78,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 
 				for (; _index < RessurectionList.Count; _index++)
 				{
-					if (RessurectionList[_index].CommatnId == AttackData.Target.CommandId)
+					if (RessurectionList[_index].CommandId == AttackData.Target.CommandId)
 					{
 						// Only allies from this team that died within 20 units (squared distance
 						// 400) can be revived.
@@ -149,7 +149,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 
 	class DeathCertificate
 	{
-		public byte CommatnId;
+		public byte CommandId;
 		public float DeathTime;
 		public Index Position;
 		public string Name;
