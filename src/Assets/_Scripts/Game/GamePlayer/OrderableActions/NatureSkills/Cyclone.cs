@@ -19,7 +19,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
         private float _lastUseTime;
 
-        private bool _isAnimat;
+        private bool _isAnimate;
         private int _count;
 
         private readonly Target[] _targets = new Target[1];
@@ -74,12 +74,12 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         {
             if (IsContinuous)
             {
-                if (_isAnimat && _lastUseTime + 0.2f <= Time.time)
+                if (_isAnimate && _lastUseTime + 0.2f <= Time.time)
                 {
-                    _isAnimat = false;
+                    _isAnimate = false;
 
                     if (Animator)
-                        Animator.SetBool(ActivationAnimationKey, _isAnimat);
+                        Animator.SetBool(ActivationAnimationKey, _isAnimate);
                 }
 
                 if (_lastUseTime + ActivateTime <= Time.time)
@@ -95,20 +95,20 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
                 // The spawn uses the hex picked in the last IsCanInvoke call. If that target has
                 // moved since, the cyclone appears where it was.
-                var target = NetServices.Instance.GetFreeObject(objectName, AttackData.Target.CommandId, _targets[0].Hex.Index, Quaternion.identity, false);
+                var cyclone = NetServices.Instance.GetFreeObject(objectName, AttackData.Target.CommandId, _targets[0].Hex.Index, Quaternion.identity, false);
 
                 // The skill's effect goes on the spawned object, not on the enemy.
-                MergeAttack.SetSkillDamage(AttackData, target.GetComponent<Target>().DefendData, this);
+                MergeAttack.SetSkillDamage(AttackData, cyclone.GetComponent<Target>().DefendData, this);
             }
         }
 
         public void Stop()
         {
             IsContinuous = false;
-            _isAnimat = false;
+            _isAnimate = false;
 
             if (Animator)
-                Animator.SetBool(ActivationAnimationKey, _isAnimat);
+                Animator.SetBool(ActivationAnimationKey, _isAnimate);
         }
 
         public override ObjectEffect Effect
@@ -131,7 +131,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 
         public override void Activate()
         {
-            _isAnimat = true;
+            _isAnimate = true;
             ActiveActivate();
         }
 
