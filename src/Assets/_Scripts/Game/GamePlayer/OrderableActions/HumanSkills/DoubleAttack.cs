@@ -98,10 +98,10 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 		{
 			if (IsRotateToTarget && TargetSystem.FrozenTarget != null && TargetSystem.FrozenTarget.Hp > 0)
 			{
-				var targetPos = ((Component)TargetSystem.FrozenTarget).transform.position - transform.position;
-				if (targetPos != Vector3.zero)
+				var direction = ((Component)TargetSystem.FrozenTarget).transform.position - transform.position;
+				if (direction != Vector3.zero)
 				{
-					transform.rotation = Quaternion.LerpUnclamped(transform.rotation, Quaternion.LookRotation(targetPos),
+					transform.rotation = Quaternion.LerpUnclamped(transform.rotation, Quaternion.LookRotation(direction),
 						Time.deltaTime*5f);
 					transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, 0);
 				}
@@ -215,17 +215,17 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 		public override void Init()
 		{
 			base.Init();
-			var data = AttackData.Stats;
-			minDamage = data.MinDamage;
-			maxDamage = data.MaxDamage;
-			_maxDistance = data.MaxRangeSqr;
-			_minDistance = data.MinRangeSqr;
+			var stats = AttackData.Stats;
+			minDamage = stats.MinDamage;
+			maxDamage = stats.MaxDamage;
+			_maxDistance = stats.MaxRangeSqr;
+			_minDistance = stats.MinRangeSqr;
 
-			data.OnMinDamageChanged += (value) => minDamage = value;
-			data.OnMaxDamageChanged += (value) => maxDamage = value;
-			data.OnMinRangeChanged += (value) => { _minDistance = value*value; };
-			data.OnMaxRangeChanged += (value) => { _maxDistance = value*value; };
-			data.OnAttakSpeedChanged += (value) =>
+			stats.OnMinDamageChanged += (value) => minDamage = value;
+			stats.OnMaxDamageChanged += (value) => maxDamage = value;
+			stats.OnMinRangeChanged += (value) => { _minDistance = value*value; };
+			stats.OnMaxRangeChanged += (value) => { _maxDistance = value*value; };
+			stats.OnAttakSpeedChanged += (value) =>
 			{
 				// When the attack interval is shorter than the animation, the animator is sped up
 				// to fit, e.g. interval 0.5 with a 1-second clip gives speed 2.
@@ -237,7 +237,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 				}
 			};
 
-			AttackTime = 60f/data.AttakSpeed;
+			AttackTime = 60f/stats.AttakSpeed;
 			AnimatorSpeed = 1;
 			if (AttackTime < AttackAnimTime)
 			{
@@ -263,11 +263,11 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.HumanSkills
 			// AttackData is replaced here, so Init must run before any attack uses it.
 			AttackData = new AttackData
 			{
-				AttackType = data.attackType,
+				AttackType = stats.attackType,
 				EffectController = GetComponent<EffectController>(),
 				Parametrs = AttackParametrs,
 				Skills = AditiveSkils,
-				Stats = data,
+				Stats = stats,
 				TargetSystem = TargetSystem,
 				Target = GetComponent<Target>()
 			};
