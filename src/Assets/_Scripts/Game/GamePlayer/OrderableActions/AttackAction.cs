@@ -256,10 +256,10 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions {
             // Only passive skills that are not resist skills are attached to outgoing attacks.
             AditiveSkils = GetComponents<FightSystem.Skill>().Select(mb =>
             {
-                var ip = mb as IPassiveSkill;
-                if (ip == null || ip.IsRezist)
+                var passiveSkill = mb as IPassiveSkill;
+                if (passiveSkill == null || passiveSkill.IsRezist)
                     return null;
-                return ip;
+                return passiveSkill;
             }).Where(mb => mb != null).ToArray();
             AttackData = new AttackData() {
                 AttackType = objectStats.attackType,
