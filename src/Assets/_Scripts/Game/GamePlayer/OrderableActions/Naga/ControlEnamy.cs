@@ -24,7 +24,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
 
         public int Order { get { return order; } set { } }
 
-        readonly Target[] _targetCenter = new Target[5];
+        readonly Target[] _targets = new Target[5];
         private int _count = 0;
         private int _index = 0;
         List<int> candidateToControl = new List<int>();
@@ -38,7 +38,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
                 if (IsContinuous == false &&
                     (_lastUseTime + RollbackTime > Time.time || !IsInBattleArea)) return false;
                 else if (IsContinuous == true) return true;
-                _count = AttackData.TargetSystem.GetEnamyesInArea(AttackData.Target.Hex.Index, searchRadiys, _targetCenter);
+                _count = AttackData.TargetSystem.GetEnamyesInArea(AttackData.Target.Hex.Index, searchRadiys, _targets);
                 if (_count < 1)
                 {
                     _lastUseTime += 1f;
@@ -52,7 +52,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
                 _index = -1;
                 for (int i = 0; i < _count; i++)
                 {
-                    if (_targetCenter[i].IsBuilding || _targetCenter[i].DefendData.Stats.IsHero)
+                    if (_targets[i].IsBuilding || _targets[i].DefendData.Stats.IsHero)
                     {
                         continue;
                     }
@@ -93,7 +93,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.Naga
 
                 // Picks one qualifying candidate at random. The list is filled by the latest
                 // IsCanInvoke call, so that call must come just before this one.
-                MergeAttack.SetSkillDamage(AttackData, _targetCenter[candidateToControl[UnityEngine.Random.Range(0, candidateToControl.Count)]].DefendData, this);
+                MergeAttack.SetSkillDamage(AttackData, _targets[candidateToControl[UnityEngine.Random.Range(0, candidateToControl.Count)]].DefendData, this);
                 candidateToControl.Clear();
                 Activate();
             }
