@@ -44,9 +44,9 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Nature
         /// </summary>
         public override void StartEffectTarget(ObjectData user, ObjectData target)
         {
-            var pef = target.EffectController.PositivEffects();
-            if (pef.Count > 0)
-                target.EffectController.UpdateEffect(pef[0], (effect) => { effect.Time = 0f; });
+            var positiveEffects = target.EffectController.PositivEffects();
+            if (positiveEffects.Count > 0)
+                target.EffectController.UpdateEffect(positiveEffects[0], (effect) => { effect.Time = 0f; });
 
         }
 

@@ -51,10 +51,10 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Nature
         /// </summary>
         public override void StartEffectTarget(ObjectData user, ObjectData target)
         {
-            var pef = target.EffectController.PositivEffects();
-            for (var i = 0; i < pef.Count; i++)
+            var positiveEffects = target.EffectController.PositivEffects();
+            for (var i = 0; i < positiveEffects.Count; i++)
             {
-                target.EffectController.UpdateEffect(pef[i], (effect) => { effect.Time = 0f; });
+                target.EffectController.UpdateEffect(positiveEffects[i], (effect) => { effect.Time = 0f; });
             }
 
         }
