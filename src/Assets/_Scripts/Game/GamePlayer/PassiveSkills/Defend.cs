@@ -40,14 +40,14 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills
 
             // The reflected hit is tagged as Spells so it goes through the attacker's spell
             // defence, not a ranged one.
-            var par = new[]
+            var reflectParametrs = new[]
             {
                 AttackParametr.Spells
             };
 
             // With force 100 and reflect 0.3, 30 raw damage goes back to the attacker before its
             // defence is applied.
-            attackData.Target.Hp -= MergeAttack.GetDamage(force*reflect, attackData.AttackType, par, attackData.Target.DefendData,attackData);
+            attackData.Target.Hp -= MergeAttack.GetDamage(force*reflect, attackData.AttackType, reflectParametrs, attackData.Target.DefendData,attackData);
             modify = force*rangeForceReduce;
             return true;
         }

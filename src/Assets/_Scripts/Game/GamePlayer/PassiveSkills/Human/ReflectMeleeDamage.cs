@@ -32,14 +32,14 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Human
 
             Activate();
 
-            var par = new[]
+            var reflectParametrs = new[]
             {
                 AttackParametr.Spells
             };
 
             // With force 100 and percent 15 (0.15 after Init), 15 raw damage goes back as spell
             // damage.
-            attackData.Target.Hp -= MergeAttack.GetDamage(force*percent, attackData.AttackType, par, attackData.Target.DefendData, attackData);
+            attackData.Target.Hp -= MergeAttack.GetDamage(force*percent, attackData.AttackType, reflectParametrs, attackData.Target.DefendData, attackData);
             return true;
         }
 

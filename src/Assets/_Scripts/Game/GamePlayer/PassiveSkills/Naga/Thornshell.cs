@@ -38,9 +38,9 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills.Naga
             // unchanged.
             if (Array.Exists(attackParametrs, (p) => p == AttackParametr.Melee))
             {
-                var par = new[] {AttackParametr.Spells};
+                var reflectParametrs = new[] {AttackParametr.Spells};
                 // With force 100 and returnPercent 0.25, 25 raw damage goes back as spell damage.
-                attackData.Target.Hp -= MergeAttack.GetDamage(force*returnPercent, attackData.AttackType, par, attackData.Target.DefendData,attackData);
+                attackData.Target.Hp -= MergeAttack.GetDamage(force*returnPercent, attackData.AttackType, reflectParametrs, attackData.Target.DefendData,attackData);
                 Activate();
                 return true;
             }
