@@ -25,10 +25,10 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
         /// Places the sprite once and does not follow. The second argument is a world point to
         /// face, not an offset.
         /// </summary>
-        public override void Registrate(Transform pos1, Vector3 pos2)
+        public override void Registrate(Transform target, Vector3 lookPoint)
         {
-            transform.rotation = Quaternion.LookRotation(pos2 - pos1.position);
-            transform.position = pos1.position;
+            transform.rotation = Quaternion.LookRotation(lookPoint - target.position);
+            transform.position = target.position;
         }
 
         IEnumerator _Effect()

@@ -89,10 +89,10 @@ namespace Assets._Scripts.Game.GamePlayer.PassiveSkills
             ChainLightingDamage = NetServices.CalculateCoeffDamage(Damage, coef);
         }
 
-        public Effect GetFreeObject(Transform target1, Vector3 target2)
+        public Effect GetFreeObject(Transform target, Vector3 offset)
         {
             var effect = EffectPool.Instance.GetFreeObject(Effect);
-            effect.Registrate(target1, target2);
+            effect.Registrate(target, offset);
             effect.Play();
             return effect;
         }
