@@ -57,24 +57,24 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
             // 90° gives about 1.571.
             float sr = transform.eulerAngles.y* Mathf.Deg2Rad;
             main.startRotation = sr;
-            Vector3 tmpPos = target.position;
-            var tmpRot = transform.rotation;
+            Vector3 lastPosition = target.position;
+            var lastRotation = transform.rotation;
             while (IsRegistrate && target)
             {
                 
                 // Writes happen only when the target actually moved or turned. This avoids
                 // resetting the particle module every frame.
-                if (target.position != tmpPos)
+                if (target.position != lastPosition)
                 {
                     transform.position = target.position + offset;
-                    tmpPos = target.position;
+                    lastPosition = target.position;
                 }
-                if(tmpRot!= target.rotation)
+                if(lastRotation!= target.rotation)
                 {
                     transform.rotation = target.rotation;
                     var modul = ParticleSystem.rotationOverLifetime;
                     modul.y = target.eulerAngles.y * Mathf.Deg2Rad;
-                    tmpRot = target.rotation;
+                    lastRotation = target.rotation;
                 }
                 yield return null;
             }

@@ -29,10 +29,10 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
             // own command are skipped.
             Action<GameObject> onAdd = (o) =>
             {
-                Target sc = o.GetComponent<Target>();
-                if(!sc)return;
-                if (sc.IsBuilding || sc.IsFly || sc.CommandId == tsunami.AttackData.Target.CommandId) return;
-                Enemys.Add(sc);
+                Target enemy = o.GetComponent<Target>();
+                if(!enemy)return;
+                if (enemy.IsBuilding || enemy.IsFly || enemy.CommandId == tsunami.AttackData.Target.CommandId) return;
+                Enemys.Add(enemy);
 
             };
             NetServices.Instance.OnSpavnObject += onAdd;
@@ -43,11 +43,11 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
                 {
                     // An enemy killed meanwhile is dropped unhit.
                     if (!Enemys[i] || Enemys[i].Hp <= 0) { Enemys.RemoveAt(i); i--; continue; }
-                    Vector3 d = Enemys[i].transform.position - transform.position;
-                    d.Normalize();
+                    Vector3 toEnemy = Enemys[i].transform.position - transform.position;
+                    toEnemy.Normalize();
                     // An enemy is skipped while it still lies ahead along the direction of travel. It
                     // is hit once the wave has passed it.
-                    if (Vector3.Dot(d, dir) > 0) continue;
+                    if (Vector3.Dot(toEnemy, dir) > 0) continue;
                     Enemys[i].Hp -= MergeAttack.GetDamage(tsunami.Damage, Skill.AttackType, Skill.Parametrs, Enemys[i].DefendData, tsunami.AttackData );
                     // Each enemy is damaged only once, then dropped. i is stepped back so the next
                     // entry is not skipped.
