@@ -55,8 +55,7 @@ namespace Assets._Scripts.Game.GamePlayer.Effects
             var main = ParticleSystem.main;
             // Particle rotation takes radians, so the yaw in degrees is converted. For example,
             // 90° gives about 1.571.
-            float sr = transform.eulerAngles.y* Mathf.Deg2Rad;
-            main.startRotation = sr;
+            main.startRotation = transform.eulerAngles.y* Mathf.Deg2Rad;
             Vector3 lastPosition = target.position;
             var lastRotation = transform.rotation;
             while (IsRegistrate && target)
