@@ -67,8 +67,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
 					// Allies at full health, or those that cannot take the effect, are not worth
 					// casting on.
 					if (Targets[i].Hp >= Targets[i].DefendData.Stats.Hp)continue;
-					var effects = Targets[i].DefendData.EffectController;
-					if(effects == null || !effects.IsCanAddEffectTarget(Effect)) continue;
+					var effectController = Targets[i].DefendData.EffectController;
+					if(effectController == null || !effectController.IsCanAddEffectTarget(Effect)) continue;
 					
 					_index = i;
 					return true;
