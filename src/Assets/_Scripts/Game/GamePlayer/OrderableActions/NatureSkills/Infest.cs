@@ -172,7 +172,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         private void RiseSpider_OnDeath(IOrderableAction action)
         {
             var target = ((Component)action).GetComponent<Target>();
-            var node = target.Hex.Neighbors.FirstOrDefault(node1 => node1.IsEmpty(target, 0));
+            var node = target.Hex.Neighbors.FirstOrDefault(neighbor => neighbor.IsEmpty(target, 0));
             if (node == null)
             {
                 NetServices.Instance.GetFreeObject("Forest Spider Boss", target.CommandId, target.Hex.Index, transform.rotation);
