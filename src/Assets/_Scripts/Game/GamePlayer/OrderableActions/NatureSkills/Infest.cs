@@ -87,8 +87,8 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 }
                 // Strict comparison, so the skill is ready only after RollbackTime has fully
                 // passed.
-                var cooldown = _lastUseTime + RollbackTime < Time.time;
-                if (!cooldown)
+                var rollbackPassed = _lastUseTime + RollbackTime < Time.time;
+                if (!rollbackPassed)
                     return false;
                 if (!IsInBattleArea)
                 {
@@ -172,7 +172,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
         private void RiseSpider_OnDeath(IOrderableAction action)
         {
             var target = ((Component)action).GetComponent<Target>();
-            var node = target.Hex.Neighbors.FirstOrDefault(node1 => node1.IsEmpty(target, 0));
+            var node = target.Hex.Neighbors.FirstOrDefault(neighbor => neighbor.IsEmpty(target, 0));
             if (node == null)
             {
                 NetServices.Instance.GetFreeObject("Forest Spider Boss", target.CommandId, target.Hex.Index, transform.rotation);
@@ -196,7 +196,7 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                 if (!AttackData.Target.Hex.Neighbors[i].IsEmpty(AttackData.Target, 0))
                     continue;
                 count--;
-                InstObj(AttackData.Target.Hex.Neighbors[i]);
+                SpawnUnit(AttackData.Target.Hex.Neighbors[i]);
             }
 
             if (count > 0)
@@ -218,14 +218,14 @@ namespace Assets._Scripts.Game.GamePlayer.OrderableActions.NatureSkills
                     if (!_pathNodes[i].IsEmpty(target, 0))
                         continue;
                     count--;
-                    InstObj(_pathNodes[i]);
+                    SpawnUnit(_pathNodes[i]);
                 }
             }
         }
 
-        private void InstObj(HexPathfinding.PathNode node)
+        private void SpawnUnit(HexPathfinding.PathNode node)
         {
-            var unit = NetServices.Instance.GetFreeObject(UnitName, AttackData.Target.CommandId, node.Index, transform.rotation);
+            NetServices.Instance.GetFreeObject(UnitName, AttackData.Target.CommandId, node.Index, transform.rotation);
         }
 
         #endregion
