@@ -49,9 +49,7 @@ namespace Assets._Scripts.Game
                 { 
                     CommandCoins[commandId] += 150;
                     EmitCoinEffect(_target, commandId);
-                    if(OnCoinCountUpdate != null)
-                    OnCoinCountUpdate(commandId,CommandCoins[commandId]);
-                    photonView.RPC("SetEcononic", PhotonTargets.Others, CommandCoins, CommandBattlePoints, CommandCristals);
+                    ChangeCommandCoins(commandId, CommandCoins[commandId]);
                 }
                 return;
             }
