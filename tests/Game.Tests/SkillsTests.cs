@@ -152,7 +152,7 @@ namespace Game.Tests
             var ends = 0;
             myrmidon.GetComponent<EffectController>().RiseEffectTarget(ObjectEffect.Bash, 0, null, () => ends++, null);
             myrmidon.GetComponent<Target>().Hp = 0;
-            for (var second = 0; second < 10 && myrmidon.transform.position.y < 50; second++) Engine.Run(1f);
+            Battle.RunUntil(() => myrmidon.transform.position.y > 50, 10f);
 
             Assert.True(myrmidon.transform.position.y > 50);
             Assert.Equal(1, ends);
